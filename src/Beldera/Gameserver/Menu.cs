@@ -1,0 +1,9 @@
+namespace Beldera.Gameserver
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class Menu
+    {
+    }
+}

@@ -1,0 +1,37 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using UnityEngine;
+
+
+namespace Beldera.Gameserver.Model
+{
+	public class Friends : IAPIResult
+	{
+		public List<User> friends;
+
+		/// <summary>
+		/// Converts the list into leaderboard wher user is indexed by their current level
+		/// </summary>
+		/// <returns>Leaderboard with friend module</returns>
+		public Leaderboard ToLeaderboard()
+		{
+			// Rows keep the friends' list order; nothing here sorts them by level.
+			var friends = new Leaderboard { name = "Friends"};
+			friends.data = new ScoreItem[this.friends.Count];
+			int index = 0;
+			foreach (var item in this.friends)
+			{
+				var score = new Model.ScoreItem();
+				// Note a present but unparseable level yields 0.
+				score.score = 1; int.TryParse(item.userData.ContainsKey("level") ? item.userData["level"] : "1", out score.score);
+				score.user = item;
+				friends.data[index++] = score;
+			}
+			return friends;
+		}
+	}
+
+	public class NewFriends : Friends
+	{
+	}
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Support Queue for fall columns.
+/// </summary>
+public class ColumnQueue : Queue<PartHandler> {
+    private int c = 0;
+    private PartHandler peekCache = null;
+
+    /// <summary>
+    /// The head only changes when the queue was empty, so the cache is set on the first entry only.
+    /// </summary>
+    new public void Enqueue(PartHandler handler) {
+        if (c == 0) {
+            peekCache = handler;
+        }
+        ++c;
+        base.Enqueue(handler);
+    }
+
+    /// <summary>
+    /// Dequeues until it finds a handler whose part still exists. Returns null if the queue empties
+    /// first.
+    /// </summary>
+    new public PartHandler Dequeue() {
+        // Skip fallen not valid.
+        while (true) {
+            --c;
+            if (c < 0) {
+                // Guard against a negative count.
+                c = 0;
+            }
+            PartHandler p = base.Dequeue();
+            // Refreshes the head cache; the recursive Dequeue drops a head whose part is gone.
+            peekCache = c == 0 ? null : base.Peek();
+            if (peekCache != null && peekCache.part == null) {
+                // Skip an invalid head.
+                Dequeue();
+            }
+            if (p.part != null) {
+                return p;
+            }
+            if (c == 0) {
+                return null;
+            }
+        }
+    }
+
+    new public PartHandler Peek() {
+        return peekCache;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using TMPro;
+using UnityEngine.Events;
+
+namespace Confirmator
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no data; the event itself is the signal.
+/// </summary>
+public class MoveTerrainUp : BelderaEvent<MoveTerrainUp>
+{
+    public MoveTerrainUp()
+    {
+    }
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+
+
+public class SoundInfo : MonoBehaviour {
+	
+	public AudioListener source;
+	public float volume;
+	public Transform bar;
+
+	void Start () {	
+	}
+	
+	void Update () {
+		volume = getVolume();
+		if (bar != null) {
+		}
+	}
+
+	/// <summary>
+	/// Takes the peak sample of 256 from channel 0 of the listener output.
+	/// </summary>
+	static float getVolume()
+	{
+		float[] data = new float[256];
+		AudioListener.GetOutputData(data, 0);
+		float a = 0;
+		foreach (var s in data) {
+			if (s > a) {
+				a = s;
+			}
+		}
+		// The value is the log of Epsilon with the peak as the base.
+		return Mathf.Log(Mathf.Epsilon, a);
+	}
+}

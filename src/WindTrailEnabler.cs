@@ -1,0 +1,50 @@
+using UnityEngine;
+using Quality;
+
+[RequireComponent( typeof( ParticleSystem ) )]
+public class WindTrailEnabler:MonoBehaviour {
+	public TextureToVertexColor baker;
+	public ParticleSystem particles;
+	public MotionControl motionControl;
+
+	private bool emitting;
+	
+	// Quality level thresholds
+	public int useIfHigher=3;
+	public int bakeColorIfHigher=2;
+	// Use this for initialization
+	void Start () {
+		QualityManager.OnQualityChanged+=QualityChanged;
+	}
+	void Awake(){
+		// Bakes only at quality 2 or more by default, 0.05 s of real time after Awake.
+		if(QualityManager.Quality>=bakeColorIfHigher){
+			Invoker.InvokeDelayed(()=>{
+				baker.Bake();
+			},.05f,TimeType.RealTime);
+		}
+		particles=GetComponent<ParticleSystem>();
+	}
+	public void OnDestroy(){
+		QualityManager.OnQualityChanged-=QualityChanged;
+	}
+	void QualityChanged(int quality)	{
+		// Quality at or above useIfHigher keeps the trail active; with the default 3, quality 2
+		// hides it.
+		if(useIfHigher<=quality){
+			gameObject.SetActive(true);
+		} else {
+			gameObject.SetActive(false);
+		}
+	}
+	// Update is called once per frame
+	void Update () {
+		var E=!motionControl.inWalkRun;
+		// Emission is touched only when the state flips, not every frame.
+		if(E!=emitting){
+			var emission=particles.emission;
+			emission.enabled=E;
+			emitting=E;
+		}
+	}
+}
