@@ -1,5 +1,4 @@
 using UnityEngine;
-using UserActions;
 
 /// <summary>
 /// Only holds a bone setup for the inspector; it has no state callbacks.

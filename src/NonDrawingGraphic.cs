@@ -1,4 +1,3 @@
-using Lean.Touch;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -92,7 +92,7 @@ namespace Confirmator
             });
         }
         //Simple confirm for 1 buttons
-        public void Info(string header, string text, string buttonText, System.Action buttonCallback)
+        public void Info(string header, string text, string buttonText, System.Action buttonCallback = null)
         {
             this.Confirm(new Confirmation()
             {

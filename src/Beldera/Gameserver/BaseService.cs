@@ -1,7 +1,5 @@
 using System;
-using Beldera.Gameserver.Exception;
 using Beldera.Gameserver.Model;
-using GameHandling;
 namespace Beldera.Gameserver{
 	/**
 	 *  Interface to implement for command types

@@ -96,7 +96,7 @@ namespace Beldera.Persist
 			serialisedVersion = version;
 			for (int i = 0; i < connectors.Length; i++)
 			{
-				if (Application.isPlaying || connectors[i].Source == Source.Local)
+				if (Application.isPlaying || connectors[i].Source == Source.LocalStorage)
 				{
 					OnDataReadyToSave += connectors[i].SaveSerialisedData;
 					connectors[i].LoadSerialisedData(Deserialise);
@@ -138,7 +138,7 @@ namespace Beldera.Persist
 
 			for (int i = 0; i < connectors.Length; i++)
 			{
-				if (connectors[i].Source != Source.Local)
+				if (connectors[i].Source != Source.LocalStorage)
 				{
 					connectors[i].LoadSerialisedData(Deserialise);
 				}
@@ -241,7 +241,7 @@ namespace Beldera.Persist
 		public void Deserialise(string serialised, Source source, int version)
 		{
 			CLogger.LogFormat("#persist# async deserialisation start source {0}, version: {1}", source, version);
-			if (Application.isPlaying && source != Source.Local)
+			if (Application.isPlaying && source != Source.LocalStorage)
 			{
 				this.StartCoroutineAsync(DeserialiseAsync(serialised, source, version));
 			}
@@ -284,7 +284,7 @@ namespace Beldera.Persist
 
 			try
 			{
-				var deserialised = JsonConvert.DeserializeObject<KeyValuePair<string, object>[]>(serialised, settings);
+				var deserialised = JsonConvert.DeserializeObject<Dictionary<string, object>>(serialised, settings);
 				var dictionary = deserialised.ToDictionary(keyItem => keyItem.Key, valueItem => valueItem.Value);
 				lock (dataDeserialisingLock)
 				{
@@ -305,7 +305,7 @@ namespace Beldera.Persist
 			catch (Exception e)
 			{
 				CLogger.LogFormat("#persist# not serialised: {0}\n{1}", e.Message, e.StackTrace);
-				if (source == Source.Local)
+				if (source == Source.LocalStorage)
 				{
 					CLogger.LogFormat("#persist# Fail to load local storage, set version to 0");
 					serialisedVersion = version;

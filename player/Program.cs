@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+    /// <summary>
+    /// Starts the game: points PlayerPrefs at a data folder, registers the scenes, loads the boot scene, steps frames
+    /// and reads typed commands for the input devices from standard input.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int i = Array.IndexOf(args, "--data");
+            string data = i >= 0 && i + 1 < args.Length ? args[i + 1] : Path.Combine(Directory.GetCurrentDirectory(), "player-data");
+            Start(data);
+            Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+            string line;
+            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0) continue;
+                try { Commands.Run(words); }
+                catch (Exception e) { Console.WriteLine("! " + e.Message); }
+            }
+            if (!Engine.QuitRequested) Application.Quit();
+            return 0;
+        }
+
+        /// <summary>A start of the game with its data in the given folder; runs until the first scene after boot is there.</summary>
+        public static void Start(string dataFolder)
+        {
+            Engine.Reset();
+            Application.persistentDataPath = dataFolder;
+            PlayerPrefs.Reload();
+            Scenes.RegisterAll();
+            SceneManager.activeSceneChanged += (from, to) => Console.WriteLine("scene: " + from.name + " -> " + to.name);
+            SceneManager.LoadNow(Scenes.Boot);
+            Engine.Step(1);
+        }
+    }
+}

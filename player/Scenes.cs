@@ -1,0 +1,91 @@
+using System;
+using Beldera.Persist;
+using Levels;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// The scenes, as the scene files would hold them: each method creates that scene's objects with the game's
+    /// components and sets the values the scene holds. Tests use the same methods.
+    /// </summary>
+    public static partial class Scenes
+    {
+        public const string Boot = "boot";
+        public const string Permanent = "permanent";
+        public const string Menu = "menu";
+        public const string Tutorial = "tety";
+
+        public static void RegisterAll()
+        {
+            Engine.RegisterScene(Boot, BuildBoot);
+            Engine.RegisterScene(Permanent, BuildPermanent);
+            Engine.RegisterScene(Menu, BuildMenu);
+            Engine.RegisterScene(Tutorial, BuildTower);
+        }
+
+        /// <summary>A new object with the given components, under the parent when one is given.</summary>
+        public static GameObject Make(string name, Transform parent, params Type[] components)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            foreach (var c in components) go.AddComponent(c);
+            return go;
+        }
+
+        /// <summary>An inactive object: its components are set up before their Awake runs, as a scene file does.</summary>
+        public static GameObject MakeInactive(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            if (parent != null) go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        static void BuildBoot()
+        {
+            var go = MakeInactive("GameInitializer", null);
+            var init = go.AddComponent<GameInitializer>();
+            init.firstLoadScene = Tutorial;
+            init.normalScene = Menu;
+            go.AddComponent<PermanentLoader>().sceneName = Permanent;
+            go.SetActive(true);
+        }
+
+        static void BuildPermanent()
+        {
+            var root = MakeInactive("PermanentContainer", null);
+            root.AddComponent<PermanentContainer>();
+
+            var persist = MakeInactive("PersistData", root.transform);
+            var local = persist.AddComponent<DataStoreConnector>();
+            persist.AddComponent<PersistData>().connectors = new Connector[] { local };
+
+            var loaderObject = MakeInactive("LevelLoader", root.transform);
+            var black = Make("black", loaderObject.transform, typeof(Image)).GetComponent<Image>();
+            black.color = Color.black;
+            var loader = loaderObject.AddComponent<LevelLoader>();
+            loader.black = black;
+            loader.fillProgress = Make("progress", loaderObject.transform, typeof(Image)).GetComponent<Image>();
+
+            var language = MakeInactive("LanguageManager", root.transform);
+            language.AddComponent<LanguageManager>();
+
+            root.SetActive(true);
+            persist.SetActive(true);
+            loaderObject.SetActive(true);
+            language.SetActive(true);
+        }
+
+        static void BuildMenu()
+        {
+            Make("Menu", null);
+        }
+
+        static void BuildTower()
+        {
+            Make("Tower", null);
+        }
+    }
+}

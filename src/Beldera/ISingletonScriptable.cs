@@ -1,0 +1,7 @@
+namespace Beldera
+{
+    // Marker of the settings assets loaded by SingletonScriptable<T>.
+    public interface ISingletonScriptable
+    {
+    }
+}

@@ -1,0 +1,4 @@
+// Marker of the events that LevelOperations carries.
+public interface IBelderaEvent
+{
+}

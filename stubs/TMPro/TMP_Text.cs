@@ -1,0 +1,50 @@
+// Stand-in for TextMesh Pro's text components and settings (written from the game's calls; a property bag, nothing is drawn).
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    [Flags]
+    public enum FontStyles { Normal = 0, Bold = 1 }
+
+    public class TMP_Text : MaskableGraphic
+    {
+        [SerializeField] string m_text = string.Empty;
+        [SerializeField] float m_fontSize = 36f;
+        [SerializeField] FontStyles m_fontStyle;
+
+        public virtual string text { get { return m_text; } set { m_text = value ?? string.Empty; } }
+        public float fontSize { get { return m_fontSize; } set { m_fontSize = value; } }
+        public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; } }
+
+        public void SetText(string sourceText) { text = sourceText; }
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+    public class TextMeshPro : TMP_Text { }
+
+    public class TMP_InputField : Selectable
+    {
+        [SerializeField] string m_Text = string.Empty;
+
+        public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
+    }
+
+    public class TMP_Dropdown : Selectable
+    {
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int> { }
+
+        [SerializeField] int m_Value;
+        [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
+
+        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public int value
+        {
+            get { return m_Value; }
+            set { if (value == m_Value) return; m_Value = value; m_OnValueChanged.Invoke(value); }
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test begins on a fresh engine with its own empty data folder; the logged errors are collected.</summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+    protected readonly List<string> Errors = new List<string>();
+
+    protected GameTest()
+    {
+        Debug.PrintToConsole = false;
+        Engine.Reset();
+        Application.persistentDataPath = DataFolder;
+        PlayerPrefs.Reload();
+        Application.logMessageReceived += OnLog;
+    }
+
+    void OnLog(string message, string stack, LogType type)
+    {
+        if (type == LogType.Error || type == LogType.Exception) Errors.Add(message);
+    }
+
+    /// <summary>Starts the game as the player does, in this test's data folder; a second call is a restart.</summary>
+    protected void StartGame()
+    {
+        Player.Program.Start(DataFolder);
+        Application.logMessageReceived += OnLog;
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        try { Directory.Delete(DataFolder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+    }
+}
