@@ -71,6 +71,7 @@ namespace Player
 
             var language = MakeInactive("LanguageManager", root.transform);
             language.AddComponent<LanguageManager>();
+            BuildPermanentB(root.transform);
 
             root.SetActive(true);
             persist.SetActive(true);

@@ -1,7 +1,5 @@
 using UnityEngine;
-using Beldera.Debug;
 using UnityEngine.UI;
-using Quality = Beldera.Tetrun.Quality;
 public class FPSDisplay : MonoBehaviour {
 
 	float deltaTime = 0.0f;

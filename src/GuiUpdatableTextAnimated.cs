@@ -48,9 +48,9 @@ public class GuiUpdatableTextAnimated : GuiUpdatableText {
             this.text.SetTranslatedText(text);
 		};
 
-		ValAnimator.Command appearCommand = new ValAnimator.Command(transform, new TMPColor(new Color(1, 1, 1, 1)), duration * 0.5f, action, 0, null, TimeType.RealTime);
+		ValAnimator.Command appearCommand = new ValAnimator.Command(transform, new TMPColor(new Color(1, 1, 1, 1)), duration * 0.5f, action, 0, null, ValueAnimator.TimeType.RealTime);
 		// The zoom lasts ten times duration, for example 5 s at the default 0.5.
-		ValAnimator.Command zoomCommand = new ValAnimator.Command(transform, new Scale(new Vector3(1.2f, 1.2f, 1.2f)), 10 * duration, null, 0, null, TimeType.RealTime);
+		ValAnimator.Command zoomCommand = new ValAnimator.Command(transform, new Scale(new Vector3(1.2f, 1.2f, 1.2f)), 10 * duration, null, 0, null, ValueAnimator.TimeType.RealTime);
 		
 		if (animating) {
 			waitingCommnad.Enqueue(new CommandContainer(appearCommand, zoomCommand));
@@ -71,7 +71,7 @@ public class GuiUpdatableTextAnimated : GuiUpdatableText {
 	protected override void hideTextVisual() 
 	{
 		// The fade-out also resets scale to 1, undoing the 1.2 zoom.
-		ValAnimator.Command disappearCommand = new ValAnimator.Command(transform, new MultiValue(new TMPColor(new Color(1, 1, 1, 0)), new Scale(new Vector3(1, 1, 1))), duration * 0.5f, deleteText, ReplaceType.TheEnd, null, TimeType.RealTime);
+		ValAnimator.Command disappearCommand = new ValAnimator.Command(transform, new MultiValue(new TMPColor(new Color(1, 1, 1, 0)), new Scale(new Vector3(1, 1, 1))), duration * 0.5f, deleteText, ReplaceType.TheEnd, null, ValueAnimator.TimeType.RealTime);
 
 		if (animating) {
 			waitingCommnad.Enqueue(new CommandContainer(disappearCommand));

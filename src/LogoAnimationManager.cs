@@ -66,17 +66,17 @@ public class LogoAnimationManager : MonoBehaviour {
     }
 
     private void startFadeWhite() {
-        animator.addAnimation(tetBackground.transform, new GraphicColor(tetColor), tetColorTime, null, 0, AnimatorCurve.SmoothestEaseInOut, TimeType.GameTime);
+        animator.addAnimation(tetBackground.transform, new GraphicColor(tetColor), tetColorTime, null, 0, AnimatorCurve.SmoothestEaseInOut, ValueAnimator.TimeType.GameTime);
     }
 
     private void startRunAnimationShow() {
-        animator.addAnimation(runText, new LocalPostion(defPosition, false), runAnimTime, null, 0, AnimatorCurve.SmoothestEaseInOut, TimeType.GameTime);
+        animator.addAnimation(runText, new LocalPostion(defPosition, false), runAnimTime, null, 0, AnimatorCurve.SmoothestEaseInOut, ValueAnimator.TimeType.GameTime);
     }
 
     private void startRunAnimationHide() {
-        animator.addAnimation(runText, new LocalPostion(defPosition + animOffset, false), runAnimTime, null, 0, AnimatorCurve.SmoothestEaseInOut, TimeType.GameTime);
+        animator.addAnimation(runText, new LocalPostion(defPosition + animOffset, false), runAnimTime, null, 0, AnimatorCurve.SmoothestEaseInOut, ValueAnimator.TimeType.GameTime);
         // The background fades out in 30% of the text's slide time.
-        animator.addAnimation(tetBackground.transform, new GraphicColor(new Color(tetColor.r, tetColor.g, tetColor.b, 0)), runAnimTime * 0.3f, null, 0, AnimatorCurve.SmoothestEaseInOut, TimeType.GameTime);
+        animator.addAnimation(tetBackground.transform, new GraphicColor(new Color(tetColor.r, tetColor.g, tetColor.b, 0)), runAnimTime * 0.3f, null, 0, AnimatorCurve.SmoothestEaseInOut, ValueAnimator.TimeType.GameTime);
     }
 
     [Inspect]

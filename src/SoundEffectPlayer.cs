@@ -44,6 +44,7 @@ public class SoundEffectPlayer : Singleton<SoundEffectPlayer> {
 				) {
 				setup.source.Play();
 				setup.lastPlay = Time.timeSinceLevelLoad;
+				waiting.Remove(setup);
 			}
 		}
 	}
@@ -85,7 +86,7 @@ public class SoundEffectPlayer : Singleton<SoundEffectPlayer> {
 			// Volume is volumeOffset + strength × strengthScale; for example 0.2 + 1 × 0.5 = 0.7.
 			current.source.volume = current.volumeOffset + strength * current.strengthScale;
 			current.source.pitch = current.pitch;
-			if (current.sync == SyncType.none) {
+			if (current.sync == SyncType.no) {
 				current.source.Play();
 				current.lastPlay = Time.timeSinceLevelLoad;
 			} else {

@@ -1,0 +1,106 @@
+using System;
+using Confirmator;
+using Popup;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static partial class Scenes
+    {
+        /// <summary>
+        /// Area B's part of the permanent scene, under its root: the dialog window, the popup, the sound effects and
+        /// the music, with blank clips standing in for the sounds.
+        /// </summary>
+        public static void BuildPermanentB(Transform root)
+        {
+            var dialog = MakeInactive("ConfirmationManager", root);
+            var manager = dialog.AddComponent<ConfirmationManager>();
+            var connector = dialog.AddComponent<ConfirmationConnector>();
+            manager.animationSpeed = 10f;
+            manager.overlay = UiB("overlay", dialog.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.window = UiB("window", dialog.transform);
+            manager.header = LabelB("header", manager.window);
+            manager.text = LabelB("text", manager.window);
+            manager.cofirm = ButtonB("confirm", manager.window, connector.Confirm);
+            manager.confirmText = manager.cofirm.GetComponentInChildren<TMP_Text>();
+            manager.cancel = ButtonB("cancel", manager.window, connector.Cancel);
+            manager.cancelText = manager.cancel.GetComponentInChildren<TMP_Text>();
+            manager.ok = ButtonB("ok", manager.window, connector.Confirm);
+            manager.okText = manager.ok.GetComponentInChildren<TMP_Text>();
+
+            var popupObject = MakeInactive("PopupWindow", root);
+            var popup = popupObject.AddComponent<PopupWindow>();
+            popup.overlay = ButtonB("overlay", popupObject.transform, null).GetComponent<Button>();
+            popup.window = UiB("window", popupObject.transform, typeof(CanvasGroup));
+            popup.window.sizeDelta = new Vector2(600f, 900f);
+            popup.headerText = LabelB("header", popup.window);
+            popup.backButton = ButtonB("back", popup.window, null).GetComponent<Button>();
+            popup.closeButton = ButtonB("close", popup.window, null).GetComponent<Button>();
+            popup.body = UiB("body", popup.window);
+            var scroll = UiB("scroll", popup.window, typeof(ScrollRect)).GetComponent<ScrollRect>();
+            scroll.content = UiB("content", scroll.transform);
+            popup.scrollContent = scroll.content;
+
+            var effects = ScriptableObject.CreateInstance<SoundEffectList>();
+            effects.list = new[] { EffectB("footStep", 0.2f), EffectB("handStep", 0.2f), EffectB("breath", 1f), EffectB("bonus", 0f),
+                EffectB("touchPart", 0.1f), EffectB("debug", 0f) };
+            var sound = MakeInactive("SoundEffectPlayer", root);
+            sound.AddComponent<SoundEffectPlayer>().setup = effects;
+
+            var tracks = ScriptableObject.CreateInstance<BlendingMusicList>();
+            tracks.resourcePaths = new[] { "music/menu", "music/tower", "music/tower2" };
+            foreach (var path in tracks.resourcePaths) Engine.RegisterResource(path, ClipB(path, 120f));
+            var musicObject = MakeInactive("BlendingMusic", root);
+            var music = musicObject.AddComponent<BlendingMusic>();
+            music.setup = tracks;
+            music.firstAudioClip = Resources.Load<AudioClip>(tracks.resourcePaths[0]);
+            music.blendDuration = 1f;
+            music.pitchChangeDuration = 1f;
+            music.destroyFadeOutDuration = 1f;
+            // The permanent scene outlives every scene switch, so the music must not end with its first scene.
+            music.useOnlyOnScenesWithSameName = false;
+
+            dialog.SetActive(true);
+            popupObject.SetActive(true);
+            sound.SetActive(true);
+            musicObject.SetActive(true);
+        }
+
+        /// <summary>A new GUI object (with a RectTransform) and the given components.</summary>
+        public static RectTransform UiB(string name, Transform parent, params Type[] components)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            foreach (var c in components) go.AddComponent(c);
+            return (RectTransform)go.transform;
+        }
+
+        public static TMP_Text LabelB(string name, Transform parent)
+        {
+            return UiB(name, parent, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
+        }
+
+        /// <summary>A button with a label, its click running the action, as a scene's persistent call does.</summary>
+        public static RectTransform ButtonB(string name, Transform parent, UnityAction onClick)
+        {
+            var rect = UiB(name, parent, typeof(Image), typeof(Button));
+            LabelB("label", rect);
+            if (onClick != null) rect.GetComponent<Button>().onClick.AddListener(onClick);
+            return rect;
+        }
+
+        /// <summary>A blank clip of the given length.</summary>
+        public static AudioClip ClipB(string name, float seconds)
+        {
+            return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
+        }
+
+        static SoundEffectSetup EffectB(string key, float minPause)
+        {
+            return new SoundEffectSetup { key = key, minPause = minPause, multipleClips = new[] { ClipB(key, 0.3f) } };
+        }
+    }
+}

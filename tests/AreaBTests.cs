@@ -1,0 +1,255 @@
+using System.Linq;
+using Beldera.UI;
+using Confirmator;
+using Gesturator;
+using Player;
+using Popup;
+using Quality;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using ValueAnimator;
+using Xunit;
+
+public class AreaBTests : GameTest
+{
+    // The settings screen as a scene holds it: the pad first, then the size slider, a volume slider and its setter.
+    static (Slider size, Slider volume, Transform pad, AudioSource music) BuildSettings()
+    {
+        var panel = Scenes.MakeInactive("Settings", null);
+        var pad = Scenes.Make("pad", panel.transform, typeof(GesturatorScaler)).transform;
+        pad.GetComponent<GesturatorScaler>().liveUpdate = true;
+        var size = Slider(panel.transform, GesturatorScaler.GesutatorSizeKey, 0.5f, 2f);
+        var volume = Slider(panel.transform, "soundVolume", 0f, 1f);
+        var music = panel.AddComponent<AudioSource>();
+        var setter = panel.AddComponent<DataStoreFloatValueSetter>();
+        setter.value = "soundVolume";
+        setter.onValueChanged.AddListener(v => music.volume = v);
+        panel.SetActive(true);
+        return (size, volume, pad, music);
+    }
+
+    static Slider Slider(Transform parent, string key, float min, float max)
+    {
+        var slider = Scenes.UiB(key, parent, typeof(Slider)).GetComponent<Slider>();
+        slider.minValue = min;
+        slider.maxValue = max;
+        var connector = slider.gameObject.AddComponent<DataStoreSliderConnector>();
+        connector.value = key;
+        slider.onValueChanged.AddListener(connector.SetValue);
+        return slider;
+    }
+
+    [Fact]
+    public void SettingsAreStoredAppliedAndKeptAfterRestart()
+    {
+        StartGame();
+        var s = BuildSettings();
+        Assert.Equal(1.2f, s.pad.localScale.x, 3);
+        s.size.value = 1.5f;
+        s.volume.value = 0.4f;
+        QualityManager.Quality = QualityManager.Mode.LOW;
+        Engine.Run(0.5f);
+        Assert.Equal(1.5f, s.pad.localScale.x, 3);
+        Assert.Equal(0.4f, s.music.volume, 3);
+
+        StartGame();
+        s = BuildSettings();
+        Assert.Equal(1.5f, s.size.value, 3);
+        Assert.Equal(1.5f, s.pad.localScale.x, 3);
+        Assert.Equal(0.4f, s.music.volume, 3);
+        Assert.Equal(QualityManager.Mode.LOW, QualityManager.Quality);
+    }
+
+    [Fact]
+    public void DialogsQueueOneAtATimeAndRunTheirActions()
+    {
+        StartGame();
+        var manager = ConfirmationManager.instance;
+        string log = "";
+        manager.Confirm("Quit?", "Leave the run?", "No", "Yes", () => log += "yes ", () => log += "no ");
+        manager.Info("Saved", "Progress saved", "OK");
+        var ask = Scenes.Make("ask", null, typeof(Confirm)).GetComponent<Confirm>();
+        ask.header = "Buy?";
+        ask.confirmText = "Buy";
+        ask.successCallback.AddListener(() => log += "bought ");
+        ask.Show();
+        Engine.Run(0.5f);
+        Assert.Equal("Quit?", manager.header.text);
+        Assert.True(manager.cancel.gameObject.activeSelf);
+
+        Commands.Click("PermanentContainer/ConfirmationManager/window/cancel");
+        Assert.True(Engine.RunUntil(() => manager.header.text == "Saved"));
+        Assert.False(manager.cancel.gameObject.activeSelf);
+        Commands.Click("PermanentContainer/ConfirmationManager/window/ok");
+        Assert.True(Engine.RunUntil(() => manager.header.text == "Buy?"));
+        Commands.Click("PermanentContainer/ConfirmationManager/window/ok");
+        Assert.True(Engine.RunUntil(() => !manager.isActive));
+        Assert.Equal("no bought ", log);
+    }
+
+    // A list screen as a prefab: a viewer over a content rect, with an inactive row template of three texts,
+    // one coloured graphic and one button.
+    static GameObject ListPrefab(string path)
+    {
+        return Engine.CreatePrefab(path, go =>
+        {
+            var viewer = go.AddComponent<UIListViewer>();
+            viewer.content = Scenes.UiB("content", go.transform);
+            var row = Scenes.UiB("row", go.transform, typeof(UIListItem));
+            row.sizeDelta = new Vector2(500f, 80f);
+            row.gameObject.SetActive(false);
+            var item = row.GetComponent<UIListItem>();
+            item.texts = new[] { Scenes.LabelB("name", row), Scenes.LabelB("score", row), Scenes.LabelB("rank", row) };
+            item.colors = new Graphic[] { Scenes.UiB("bg", row, typeof(Image)).GetComponent<Image>() };
+            item.buttons = new[] { row.gameObject.AddComponent<Button>() };
+            viewer.itemTemplate = item;
+        });
+    }
+
+    [Fact]
+    public void PopupShowsAListUnderItsHeaderAndGoesBack()
+    {
+        StartGame();
+        var popup = PopupWindow.instance;
+        var detail = Engine.CreatePrefab("ui/detail", go => Scenes.LabelB("text", go.transform));
+        UIListViewer list = null;
+        popup.ShowPopup(ListPrefab("ui/friends"), "Friends", true, copy =>
+        {
+            list = copy.GetComponent<UIListViewer>();
+            list.Add("Anna", "12000", () => popup.ShowPopup(detail, "Anna", true), "1", Color.red);
+            list.Add("Bob", "9000", () => { }, "2", Color.blue);
+            list.AutoResize();
+        }, true, false, 650);
+        Engine.Run(0.5f);
+        Assert.True(PopupWindow.isActive);
+        Assert.False(PopupWindow.isAnimating);
+        Assert.Equal("Friends", popup.headerText.text);
+        Assert.Equal(650f, popup.window.sizeDelta.x);
+        var anna = list.GetItemContains("Ann", 0);
+        Assert.Equal(new[] { "Anna", "12000", "1" }, anna.texts.Select(t => t.text));
+        Assert.Equal(Color.red, anna.colors[0].color);
+        Assert.Equal(160f, list.content.sizeDelta.y);
+        Assert.Null(list.GetItemContains("Carl", 0));
+
+        anna.buttons[0].onClick.Invoke();
+        Assert.Equal("Anna", popup.headerText.text);
+        Assert.False(list.gameObject.activeSelf);
+        Commands.Click("PermanentContainer/PopupWindow/window/back");
+        Assert.Equal("Friends", popup.headerText.text);
+        Assert.True(list.gameObject.activeSelf);
+
+        list.Empty();
+        list.AutoResize();
+        Assert.Equal(0f, list.content.sizeDelta.y);
+        Assert.Null(list.GetItemContains("Anna", 0));
+        popup.Hide();
+        Engine.Run(0.5f);
+        Assert.False(PopupWindow.isActive);
+        Assert.False(popup.window.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void MusicSwitchesByIdAndEffectsPlayByKeyWithTheirPauseAndBeat()
+    {
+        StartGame();
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name != Scenes.Boot));
+        var music = BlendingMusic.Instance;
+        var sources = music.GetComponents<AudioSource>();
+        Assert.True(sources[0].isPlaying);
+        music.SwitchToId(1);
+        Engine.Run(0.5f);
+        Assert.InRange(sources[1].volume, 0.2f, 0.8f);
+        Engine.Run(1f);
+        Assert.Equal("music/tower", sources[1].clip.name);
+        Assert.Equal(1f, sources[1].volume);
+        Assert.False(sources[0].enabled);
+
+        var handler = Scenes.Make("runner", null, typeof(SoundEffectHandler)).GetComponent<SoundEffectHandler>();
+        var step = SoundEffectPlayer.Instance.setup.list.First(e => e.key == "footStep");
+        handler.Play("footStep");
+        Assert.True(step.source.isPlaying);
+        step.source.Stop();
+        handler.Play("footStep");
+        Assert.False(step.source.isPlaying);
+        Engine.Run(0.3f);
+        handler.Play("footStep");
+        Assert.True(step.source.isPlaying);
+
+        var bonus = SoundEffectPlayer.Instance.setup.list.First(e => e.key == "bonus");
+        bonus.sync = SyncType.anyBeat;
+        Scenes.Make("beat", null, typeof(BPMDetector)).GetComponent<BPMDetector>().music = sources[1];
+        handler.Play("bonus");
+        Assert.False(bonus.source.isPlaying);
+        Assert.True(Engine.RunUntil(() => bonus.source.isPlaying, 1f));
+        Assert.DoesNotContain(bonus, SoundEffectPlayer.Instance.waiting);
+    }
+
+    [Fact]
+    public void TweenFiresItsActionOnceAtItsTimeAndEndsOnTheCurveEnd()
+    {
+        var animator = ValAnimator.GetDefault();
+        var a = new GameObject("a").transform;
+        var b = new GameObject("b").transform;
+        int half = 0, end = 0, now = 0;
+        animator.addAnimation(a, new Scale(Vector3.one * 3), 1f, () => half++, 0.5f, AnimatorCurve.EaseIn, ValueAnimator.TimeType.RealTime);
+        animator.addAnimation(b, new LocalPostion(Vector3.right * 10), 1f, () => end++);
+        Engine.Run(0.4f);
+        Assert.InRange(a.localScale.x, 1.2f, 1.6f);
+        Assert.Equal(0, half);
+        Engine.Run(0.2f);
+        Assert.Equal(1, half);
+        Assert.Equal(0, end);
+        Engine.Run(0.5f);
+        Assert.Equal(1, half);
+        Assert.Equal(1, end);
+        Assert.Equal(3f, a.localScale.x, 3);
+        Assert.Equal(10f, b.localPosition.x, 3);
+
+        animator.addAnimation(a, new Scale(Vector3.one), 0, () => now++);
+        Engine.Step(2);
+        Assert.Equal(1, now);
+        Assert.Equal(1f, a.localScale.x, 3);
+    }
+
+    [Fact]
+    public void NewTweenOfTheSameTypeReplacesTheRunningOne()
+    {
+        var animator = ValAnimator.GetDefault();
+        var t = new GameObject("t").transform;
+        bool firstDone = false;
+        animator.addAnimation(t, new Scale(Vector3.one * 3), 1f, () => firstDone = true);
+        animator.addAnimation(t, new LocalPostion(Vector3.right * 4), 1f);
+        Engine.Run(0.5f);
+        animator.addAnimation(t, new Scale(Vector3.zero), 0.5f);
+        Engine.Run(1f);
+        Assert.False(firstDone);
+        Assert.Equal(0f, t.localScale.x, 3);
+        Assert.Equal(4f, t.localPosition.x, 3);
+    }
+
+    [Fact]
+    public void PopupStackKeepsChainedWindowsAndAFreshPopupClearsThem()
+    {
+        StartGame();
+        var popup = PopupWindow.instance;
+        var page = Engine.CreatePrefab("ui/page", go => Scenes.LabelB("text", go.transform));
+        popup.ShowPopup(page, "Categories", true);
+        popup.ShowPopup(page, "Add report to {0}|" + popup.headerText.text, true);
+        Assert.Equal("Add report to Categories", popup.headerText.text);
+        Assert.True(popup.backButton.gameObject.activeSelf);
+        popup.Back();
+        Assert.Equal("Categories", popup.headerText.text);
+        Assert.False(popup.backButton.gameObject.activeSelf);
+
+        popup.ShowPopup(page, "Settings", true);
+        popup.ShowPopup(page, "Leaderboards", false);
+        Engine.Step(1);
+        Assert.Equal(1, popup.scrollContent.childCount);
+        Assert.False(popup.backButton.gameObject.activeSelf);
+        popup.Back();
+        Engine.Run(0.5f);
+        Assert.False(PopupWindow.isActive);
+        Assert.Equal(0, popup.scrollContent.childCount);
+    }
+}
