@@ -72,6 +72,7 @@ namespace Player
             var language = MakeInactive("LanguageManager", root.transform);
             language.AddComponent<LanguageManager>();
             BuildPermanentB(root.transform);
+            AddPermanentC(root.transform);
 
             root.SetActive(true);
             persist.SetActive(true);
@@ -81,7 +82,8 @@ namespace Player
 
         static void BuildMenu()
         {
-            Make("Menu", null);
+            var root = Make("Menu", null);
+            AddMenuC(root.transform);
         }
 
         static void BuildTower()

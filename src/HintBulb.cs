@@ -1,5 +1,6 @@
 using UnityEngine;
 using TMPro;
+using Beldera.JSONBase;
 /// <summary>
 /// Shows one tip per scene load, rotating through the database, and fades it out as it moves toward
 /// endAlphaPosition.

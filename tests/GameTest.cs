@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -31,6 +32,23 @@ public abstract class GameTest : IDisposable
     {
         Player.Program.Start(DataFolder);
         Application.logMessageReceived += OnLog;
+    }
+
+    /// <summary>Quits the game as the device does, lets the save (on a worker thread) be written, and starts again.</summary>
+    protected void Restart()
+    {
+        bool saved = false;
+        Beldera.Persist.PersistData.Instance.OnDataReadyToSave += (data, version) => saved = true;
+        Engine.SendApplicationMessage("OnApplicationQuit");
+        var until = DateTime.UtcNow.AddSeconds(10);
+        while (!saved && DateTime.UtcNow < until)
+        {
+            Thread.Sleep(1);
+            Engine.Step(1);
+        }
+        Assert.True(saved);
+        StartGame();
+        Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != Player.Scenes.Boot));
     }
 
     public void Dispose()

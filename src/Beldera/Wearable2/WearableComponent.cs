@@ -181,7 +181,7 @@ namespace Beldera.Wearable2 {
             if(lastSavedIds != null && wearedIds.Length == lastSavedIds.Length && wearedIds.Except(lastSavedIds).Count() == 0) {
                 return;
             }
-            PersistData.Instance.Set(wearedIdKey, wearedIds, savePlayerPrefs: true, source: Source.UserChange);
+            PersistData.Instance.Set(wearedIdKey, wearedIds, source: Source.UserChange);
 
             lastSavedIds = new int[wearedIds.Length];
             wearedIds.CopyTo(lastSavedIds, 0);
@@ -215,13 +215,13 @@ namespace Beldera.Wearable2 {
 
 
         /// <summary>
-        /// For exclusive layers, removes the first worn item on the same layer before adding, so
+        /// For Overwrite layers, removes the first worn item on the same layer before adding, so
         /// that layer holds one item.
         /// </summary>
         public void setItem(int id, bool forceUpdate = true) {
             var item = this.cloth.GetItem(id);
             var idsList = new List<int>(wearedIds);
-            if(item.layer.mode == Layer.Mode.exclusive) {
+            if(item.layer.mode == LayerMode.Overwrite) {
                 for(int i = 0; i < this.wearedIds.Length; ++i) {
                     if(this.cloth.GetItem(this.wearedIds[i]).layer == item.layer) {
                         idsList.Remove(wearedIds[i]);

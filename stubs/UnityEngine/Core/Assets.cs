@@ -45,6 +45,7 @@ namespace UnityEngine
             {
                 var so = ScriptableObject.CreateInstance(type);
                 JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
+                (so as ISerializationCallbackReceiver)?.OnAfterDeserialize();
                 so.name = Path.GetFileName(path);
                 return so;
             }
@@ -153,6 +154,12 @@ namespace UnityEngine
         public static void FromJsonOverwrite(string json, object target) { JsonConvert.PopulateObject(json, target, settings); }
         public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, settings); }
         public static string ToJson(object obj, bool prettyPrint) { return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings); }
+    }
+
+    public interface ISerializationCallbackReceiver
+    {
+        void OnBeforeSerialize();
+        void OnAfterDeserialize();
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class SerializeField : Attribute { }

@@ -44,6 +44,7 @@ namespace UnityEngine
             Random.InitState(0);
             Advertisements.Advertisement.ResetForTests();
             Analytics.Analytics.userIds.Clear();
+            Purchasing.UnityPurchasing.ResetForTests();
             CurrentSceneName = "";
             QuitRequested = false;
             MainThreadId = Environment.CurrentManagedThreadId;
