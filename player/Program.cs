@@ -14,6 +14,8 @@ namespace Player
     {
         public static int Main(string[] args)
         {
+            if (args.Length > 0 && args[0] == "debug-server") return DebugServer.TesterServer.Run(args);
+            Scenes.TesterTool = args.Contains("--tester");
             int i = Array.IndexOf(args, "--data");
             string data = i >= 0 && i + 1 < args.Length ? args[i + 1] : Path.Combine(Directory.GetCurrentDirectory(), "player-data");
             Start(data);

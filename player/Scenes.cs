@@ -60,7 +60,8 @@ namespace Player
 
             var persist = MakeInactive("PersistData", root.transform);
             var local = persist.AddComponent<DataStoreConnector>();
-            persist.AddComponent<PersistData>().connectors = new Connector[] { local };
+            var server = AddServerConnector(persist);
+            persist.AddComponent<PersistData>().connectors = new Connector[] { local, server };
 
             var loaderObject = MakeInactive("LevelLoader", root.transform);
             var black = Make("black", loaderObject.transform, typeof(Image)).GetComponent<Image>();
@@ -73,6 +74,7 @@ namespace Player
             language.AddComponent<LanguageManager>();
             BuildPermanentB(root.transform);
             AddPermanentC(root.transform);
+            AddPermanentD(root.transform);
 
             root.SetActive(true);
             persist.SetActive(true);
@@ -84,6 +86,7 @@ namespace Player
         {
             var root = Make("Menu", null);
             AddMenuC(root.transform);
+            AddMenuD(root.transform);
         }
 
         static void BuildTower()

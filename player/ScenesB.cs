@@ -25,11 +25,11 @@ namespace Player
             manager.header = LabelB("header", manager.window);
             manager.text = LabelB("text", manager.window);
             manager.cofirm = ButtonB("confirm", manager.window, connector.Confirm);
-            manager.confirmText = manager.cofirm.GetComponentInChildren<TMP_Text>();
+            manager.confirmText = manager.cofirm.GetComponentInChildren<TMP_Text>(true);
             manager.cancel = ButtonB("cancel", manager.window, connector.Cancel);
-            manager.cancelText = manager.cancel.GetComponentInChildren<TMP_Text>();
+            manager.cancelText = manager.cancel.GetComponentInChildren<TMP_Text>(true);
             manager.ok = ButtonB("ok", manager.window, connector.Confirm);
-            manager.okText = manager.ok.GetComponentInChildren<TMP_Text>();
+            manager.okText = manager.ok.GetComponentInChildren<TMP_Text>(true);
 
             var popupObject = MakeInactive("PopupWindow", root);
             var popup = popupObject.AddComponent<PopupWindow>();

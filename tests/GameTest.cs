@@ -17,6 +17,8 @@ public abstract class GameTest : IDisposable
     {
         Debug.PrintToConsole = false;
         Engine.Reset();
+        PlayFab.PlayFabServer.Reset();
+        Facebook.Unity.FB.ResetForTest();
         Application.persistentDataPath = DataFolder;
         PlayerPrefs.Reload();
         Application.logMessageReceived += OnLog;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Beldera.Gameserver.Model;
 using Facebook.Unity;
-using GameHandling;
 namespace Beldera.Gameserver{
 	/// <summary>
 	/// Inside this namespace it takes precedence over System's five-argument Action.

@@ -162,7 +162,7 @@ public class CheckIfUserSignedIn : PeriodicActionWithContidion
 
     public void HideIfOffline()
     {
-        if (Singleton<Beldera.Gameserver.Connection, UnityEngine.DontDestroyOnLoad>.Instance.status == Beldera.Gameserver.Status.Offline)
+        if (Singleton<Beldera.Gameserver.Connection, UnityEngine.DontDestroyOnLoad>.Instance.status != Beldera.Gameserver.Status.Connected)
         {
             actionIfOffline.Invoke();
         }
@@ -320,7 +320,7 @@ namespace Beldera.Gameserver
 
         public void Share()
         {
-            Facebook.Unity.FB.ShareLink(
+            global::Facebook.Unity.FB.ShareLink(
                 new System.Uri(shareLink),
                 shareTitle,
                 shareDescription,

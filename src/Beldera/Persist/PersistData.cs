@@ -365,7 +365,8 @@ namespace Beldera.Persist
 				yield break;
 			}
 
-			string serialised = JsonConvert.SerializeObject(data, settings);
+			string serialised;
+			lock (data) serialised = JsonConvert.SerializeObject(data, settings);
 			foreach (KeyValuePair<string, string> pair in stripLibrary)
 			{
 				serialised = serialised.Replace(pair.Key, pair.Value);
@@ -401,7 +402,8 @@ namespace Beldera.Persist
 				return;
 			}
 
-			string serialised = JsonConvert.SerializeObject(data, settings);
+			string serialised;
+			lock (data) serialised = JsonConvert.SerializeObject(data, settings);
 			foreach (KeyValuePair<string, string> pair in stripLibrary)
 			{
 				serialised = serialised.Replace(pair.Key, pair.Value);
