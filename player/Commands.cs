@@ -19,6 +19,7 @@ namespace Player
                 case "wait": Engine.Run(w.Length > 1 ? F(w[1]) : 1f); break;
                 case "click": Click(string.Join(" ", w.Skip(1))); break;
                 case "tap": Tap(new Vector3(F(w[1]), F(w[2]), 0f)); break;
+                case "swipe": Swipe.Run(w[1]); break;
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
                     Engine.Step(1);
@@ -29,7 +30,7 @@ namespace Player
                 case "focus": Engine.SendApplicationMessage("OnApplicationFocus", w.Length < 2 || w[1] != "off"); break;
                 case "pause": Engine.SendApplicationMessage("OnApplicationPause", w.Length < 2 || w[1] != "off"); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine("? commands: wait <s>, click <path>, tap <x> <y>, key <name>, texts, scene, focus on|off, pause on|off, quit"); break;
+                default: Console.WriteLine("? commands: wait <s>, click <path>, swipe <gesture digits>, tap <x> <y>, key <name>, texts, scene, focus on|off, pause on|off, quit"); break;
             }
         }
 
@@ -54,8 +55,8 @@ namespace Player
         /// <summary>The texts a player sees: every active TMP and UI text, with its object's name.</summary>
         public static string[] Texts()
         {
-            return UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Select(t => t.name + ": " + t.text)
-                .Concat(UnityEngine.Object.FindObjectsOfType<Text>().Select(t => t.name + ": " + t.text)).ToArray();
+            return UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.name + ": " + t.text)
+                .Concat(UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.name + ": " + t.text)).ToArray();
         }
     }
 }

@@ -23,6 +23,7 @@ namespace Player
             Engine.RegisterScene(Permanent, BuildPermanent);
             Engine.RegisterScene(Menu, BuildMenu);
             Engine.RegisterScene(Tutorial, BuildTower);
+            Engine.RegisterScene(NightTower, BuildTower);
         }
 
         /// <summary>A new object with the given components, under the parent when one is given.</summary>
@@ -87,11 +88,15 @@ namespace Player
             var root = Make("Menu", null);
             AddMenuC(root.transform);
             AddMenuD(root.transform);
+            AddMenuG(root.transform);
+            AddMenuH(root.transform);
         }
 
         static void BuildTower()
         {
-            Make("Tower", null);
+            var tower = BuildTowerScene();
+            AddTowerG(tower);
+            AddTowerH(tower);
         }
     }
 }

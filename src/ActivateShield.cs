@@ -20,6 +20,7 @@ public class ActivateShield : Bonusator.BonusHandler
 
     public override void action(Bonusator.Bonus info, bool consume = true)
     {
+        this.info = info;
         if(this.playerField != null)
         {
             lives = info.bonus.GetLimit();
@@ -57,6 +58,7 @@ public class ActivateFlash : Bonusator.BonusHandler
 
     public override void action(Bonusator.Bonus info, bool consume = true)
     {
+        this.info = info;
         if (this.flashMode != null)
         {
             this.flashMode.shieldStrength = 1;

@@ -1,8 +1,6 @@
 using System;
-using UserActions;
 using ValueAnimator;
 using UnityEngine;
-using PointCollision;
 using PridaVia;
 
 /// <summary>
@@ -84,7 +82,7 @@ public class Alignator
         animator.MatchTarget(ikPosition, Quaternion.identity, target, new MatchTargetWeightMask(positionWeightMask, 0), animator.GetCurrentAnimatorStateInfo(0).normalizedTime % 1, normalizedTime);
         // A falling part already passed in the target column is touched.
         int step = CollisionResolver.getStep(ikPosition);
-        PartHandler handler = Singleton<Level>.Instance.terrain.activeColumns.strictActiveFallings[step].Peek();
+        PartHandler handler = Level.Instance.terrain.activeColumns.strictActiveFallings[step].Peek();
         if (handler != null)
         {
             if (handler.isPassed())

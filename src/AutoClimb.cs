@@ -1,9 +1,7 @@
 using UnityEngine;
-using UserActions;
 using Beldera;
 using ValueAnimator;
 using Rigidbody = UnityEngine.Rigidbody;
-using PointCollision;
 
 /// <summary>
 /// Sets universal1 once per visit, only when OnStateUpdate runs twice in the same frame.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UserActions;
 using Beldera;
 
 /// <summary>
@@ -24,7 +23,7 @@ public class AutoStep : StateMachineBehaviour
     void init(Animator animator)
     {
         mc = animator.GetComponent<MotionControl>();
-        terrain = Singleton<Level>.Instance.terrain;
+        terrain = Level.Instance.terrain;
         ts = mc.terrain;
         inited = true;
     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UserActions;
 
 /// <summary>
 /// While drawingGesture is true, the forced speed is held at zero every update.

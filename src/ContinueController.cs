@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using Popup;
 using Beldera.Gameserver;
-using Beldera.SceneSets;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
 

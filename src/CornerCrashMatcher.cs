@@ -1,5 +1,4 @@
 using UnityEngine;
-using UserActions;
 
 public class CornerCrashMatcher : StateMachineBehaviour
 {

@@ -186,7 +186,7 @@ public class CubeTouchHint : MonoBehaviour
 		{
 			return;
 		}
-		if(LevelStats.Instance.gamePhase != LevelPhase.Runnig)
+		if(LevelStats.Instance.gamePhase != GamePhases.Playing)
 		{
 			return;
 		}

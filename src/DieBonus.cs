@@ -37,6 +37,7 @@ public class DieBonus : BonusHandler
     /// </summary>
     public override void action(Bonus info, bool consume = true)
     {
+        this.info = info;
         if (playerField != null && playerField.isShieldActive)
         {
             lc.die();

@@ -181,7 +181,7 @@ public class EndGameController : MonoBehaviour {
 	void RunAnimation(){
 		// Parts animate one after another, each waiting the next part's timeOffset; next returns
 		// to 0 at the end.
-		animationSetup (animationName, animatedParts [next].part,-1);
+		animationSetup.Invoke (animationName, animatedParts [next].part,-1);
 		next++;
 		if (next < animatedParts.Length)
 			Invoker.InvokeDelayed (RunAnimation, animatedParts [next].timeOffset,TimeType.RealTime);

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UserActions;
-using PointCollision;
 
 public class FollorNearPart : StateMachineBehaviour
 {
@@ -26,7 +24,7 @@ public class FollorNearPart : StateMachineBehaviour
         if(!inited)
         {
             mc = animator.GetComponent<MotionControl>();
-            terrain = Singleton<Level>.Instance.terrain;
+            terrain = Level.Instance.terrain;
             ts = mc.terrain;
             controller = mc.controller;
             animator.GetBoneTransform(target);

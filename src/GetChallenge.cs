@@ -12,6 +12,7 @@ public class GetChallenge : Bonusator.BonusHandler
 
     public override void action(Bonusator.Bonus info, bool consume = true)
     {
+        this.info = info;
         // Refetched on every use in case the challenge manager was created after enable.
         manager = ChallengeManager.instance;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MovementEffects;
 
 public class GroundRotation : MonoBehaviour {
 

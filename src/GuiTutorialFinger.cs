@@ -153,9 +153,9 @@ public class GuiTutorialFinger : Singleton<GuiTutorialFinger> {
 		if (phase < gestureParts.Length) {
 			// Each animation's end callback calls moveGesture again, so the legs play in order.
 			// The last leg ends in slowHide instead.
-			anim.addAnimation(finger.transform, new Position(newPosition), partSpeed, moveGesture, ReplaceType.Decline, null, TimeType.RealTime);
+			anim.addAnimation(finger.transform, new Position(newPosition), partSpeed, moveGesture, ReplaceType.Decline, null, ValueAnimator.TimeType.RealTime);
 		} else {
-			anim.addAnimation(finger.transform, new Position(newPosition), partSpeed, slowHide, ReplaceType.Decline, null, TimeType.RealTime);
+			anim.addAnimation(finger.transform, new Position(newPosition), partSpeed, slowHide, ReplaceType.Decline, null, ValueAnimator.TimeType.RealTime);
 		}
 
 	}
@@ -168,7 +168,7 @@ public class GuiTutorialFinger : Singleton<GuiTutorialFinger> {
 		interuptable = true;
 		// User input is released and the finger fades to alpha 0.1 over 3 s rather than
 		// disappearing.
-		anim.addAnimation(finger.transform, new SvgColor(new Color(1, 1, 1, 0.1f)), 3, null, 0, null, TimeType.RealTime);
+		anim.addAnimation(finger.transform, new SvgColor(new Color(1, 1, 1, 0.1f)), 3, null, 0, null, ValueAnimator.TimeType.RealTime);
 
 	}
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MotionControl = Beldera.Tetrun.MotionControl;
-using CollisionResolver = Beldera.Tetrun.CollisionResolver;
 /// <summary>
 /// Drives foot and hand IK goals towards corrected contact points, easing the weights and positions
 /// so limbs do not snap.

@@ -71,7 +71,7 @@ public class InGameLeaderboard : MonoBehaviour {
         instance = this;
         // Without authentication or a connection the leaderboard hides itself and stays
         // uninitialised.
-        if (!GameserverManager.IsAuthenticated || Connection.Instance.status == PlayFabConnectionStatus.None)
+        if (!GameserverManager.IsAuthenticated || Connection.Instance.status != Status.Connected)
         {
             gameObject.SetActive(false);
             return;

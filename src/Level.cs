@@ -91,14 +91,14 @@ public class Level : Singleton<Level, DestroyOnLoad>
     public void OnApplicationFocus( bool hasFocus )
     {
         // Losing focus during play presses the pause button; skipped in the editor.
-        if (!hasFocus && !Application.isEditor && LevelStats.Instance.gamePhase == LevelStats.GamePhase.Play)
+        if (!hasFocus && !Application.isEditor && LevelStats.Instance.gamePhase == GamePhases.Playing)
         {
             pauseButton.onClick.Invoke();
         }
     }
     public void OnApplicationPause( bool pauseStatus )
     {
-        if ( pauseStatus && !Application.isEditor && LevelStats.Instance.gamePhase == LevelStats.GamePhase.Play )
+        if ( pauseStatus && !Application.isEditor && LevelStats.Instance.gamePhase == GamePhases.Playing )
         {
             pauseButton.onClick.Invoke();
         }

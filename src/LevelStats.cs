@@ -4,7 +4,6 @@ using Beldera.Gameserver;
 using SVGImporter;
 using Beldera.JSONBase;
 using Beldera.Gameserver.Model;
-using Beldera.Question;
 using Beldera.Money;
 using Beldera.Persist;
 using Beldera.Challenges;
@@ -69,7 +68,7 @@ public class LevelStats : Singleton<LevelStats, DestroyOnLoad>
 	/// </summary>
 	bool timePaused = false;
 
-	public GamePhases gamePhase = GamePhases.Swiping;
+	public GamePhases gamePhase = GamePhases.Playing;
 
 	int _bestCombo;
 	public int BestCombo

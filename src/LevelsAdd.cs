@@ -21,6 +21,7 @@ public class LevelsAdd : BonusHandler
 
     public override void action(Bonus info, bool consume)
     {
+        this.info = info;
         // debugCount is overwritten by the limit, so the inspector value only drives the test
         // method.
         debugCount = info.bonus.GetLimit();

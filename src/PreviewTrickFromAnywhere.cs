@@ -28,8 +28,8 @@ public class PreviewTrickFromAnywhere : MonoBehaviour
             if (menuOperations.viewName.Equals(viewToStart))
             {
                
-                // The delay lets the start view finish opening before the visualiser is driven; an
-                // unknown trick name does nothing.
+                // The delay lets the start view finish opening before the trick view is opened and the
+                // visualiser is driven; an unknown trick name does nothing.
                 Invoker.InvokeDelayed(new Invokable(()=>
                 {
                     var trickEntries = JSONBaseManager.getDatabase<TrickInfo>().data;
@@ -47,6 +47,7 @@ public class PreviewTrickFromAnywhere : MonoBehaviour
                     if(trickEntry == null)
                         return;
 
+                    menuOperations.InvokeOperation(operationToStart);
                     visualiser.HighlightGestureForChallenge(trickEntry.gesture);
                     visualiser.trickNameInChallenge = trickToView;
                 }),delayToStartVisualiser, TimeType.GameTime);

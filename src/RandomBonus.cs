@@ -14,6 +14,7 @@ public class RandomBonus : BonusHandler
     /// </summary>
     public override void action(Bonus info, bool consume = true)
     {
+        this.info = info;
         BonusSpawner handler = BonusSpawner.Instance;
         // Stops if no bonus can spawn; otherwise retries until a different point comes up.
         while(true)
@@ -23,7 +24,7 @@ public class RandomBonus : BonusHandler
             {
                 break;
             }
-            if(point != info.inGameSpawnObject)
+            if(point.info != info)
             {
                 point.info.handler.action(point.info, consume);
                 break;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AdvancedInspector;
 using System;
 using Gesturator;
-using TerrainRecorder;
 
 /// <summary>
 /// This is a scripted object for any level the replay of which I wanted to pass to someone for informational purposes for direct upgrading.

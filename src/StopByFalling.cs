@@ -1,6 +1,4 @@
 using UnityEngine;
-using UserActions;
-using PointCollision;
 
 /// <summary>
 /// With a falling block in the column ahead, compares hand height to its near edge to pick
@@ -25,7 +23,7 @@ public class StopByFalling : StateMachineBehaviour
         if(!inited)
         {
             mc = animator.GetComponent<MotionControl>();
-            terrain = Singleton<Level>.Instance.terrain;
+            terrain = Level.Instance.terrain;
             ts = mc.terrain;
             controller = mc.controller;
             // Takes the first two parts marked as hands; two must exist.

@@ -70,12 +70,14 @@ public class TowerSelect : MonoBehaviour
 
 
     /// <summary>
-    /// Confirming a tower that is not selectable snaps back to the saved tower.
+    /// Confirming a selectable tower saves it; one that is not selectable snaps back to the saved tower.
     /// </summary>
     public void ConfirmSelection()
     {     
         if(! towers[displayedTower].selectable )
             ShowSelectedTowerImmediatelly();       
+        else
+            PlayerPrefs.SetString(actualTowerKey, towers[displayedTower].sceneName);
     }
 
 

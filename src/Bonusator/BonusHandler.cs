@@ -33,8 +33,8 @@ namespace Bonusator
 
         private void Awake()
         {
-            // Looked up once on wake; consume fails if no connector exists in the scene at that
-            // time.
+            // Looked up on wake; subclasses that declare their own Awake hide this one, so consume
+            // looks it up again when it is missing.
             connector = FindObjectOfType<BonusButtonConnector>();
         }
 
@@ -44,6 +44,8 @@ namespace Bonusator
         protected void consume(int amount)
         {
             info.consume(amount);
+            if (connector == null)
+                connector = FindObjectOfType<BonusButtonConnector>();
             connector.updateCounts();
         }
 

@@ -4,7 +4,6 @@ using AdvancedInspector;
 using Beldera;
 using Beldera.Terrain;
 using Gesturator;
-using Level_Setup;
 using UnityEngine;
 
 namespace Gesturator

@@ -2,7 +2,6 @@ using System;
 using AdvancedInspector;
 using Beldera;
 using Gesturator;
-using HutongGames.PlayMaker.Actions;
 using UnityEngine.SceneManagement;
 using Beldera.Terrain;
 

@@ -86,6 +86,7 @@ namespace Popup
             current = new Entry { content = copy, closeButton = closeButton, width = width, closeOnOverlay = closeOnOverlay };
             Layout();
             headerText.SetTranslatedText(header);
+            window.gameObject.SetActive(true);
             if (onCreated != null)
                 onCreated(copy);
             if (!isActive)

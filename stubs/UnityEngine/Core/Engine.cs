@@ -467,7 +467,13 @@ namespace UnityEngine
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
             var type = v.GetType();
-            if (type.IsPrimitive || type.IsEnum || v is string || v is Delegate) return v;
+            if (v is Delegate d)
+            {
+                // A listener wired in the inspector on an object of the copied hierarchy calls the copy.
+                return d.Target is Object target && map.TryGetValue(target, out var copyTarget) && d.GetInvocationList().Length == 1
+                    ? Delegate.CreateDelegate(type, copyTarget, d.Method) : v;
+            }
+            if (type.IsPrimitive || type.IsEnum || v is string) return v;
             if (v is Array arr)
             {
                 var copy = Array.CreateInstance(type.GetElementType(), arr.Length);
