@@ -59,18 +59,6 @@ public class AreaDTests : GameTest, IDisposable
         Assert.True(Engine.RunUntil(() => Active == Scenes.Menu && GameObject.Find("Menu/Server") != null));
     }
 
-    // Web replies take real time: frames run with short pauses until the condition holds, for up to 20 s.
-    static bool Await(Func<bool> condition)
-    {
-        var until = DateTime.UtcNow.AddSeconds(20);
-        while (!condition() && DateTime.UtcNow < until && !Engine.QuitRequested)
-        {
-            Engine.Step(1);
-            System.Threading.Thread.Sleep(2);
-        }
-        return condition();
-    }
-
     static PlayFabServer.Player SignInAsGuest()
     {
         Commands.Click(Form + "guest");
@@ -92,7 +80,7 @@ public class AreaDTests : GameTest, IDisposable
         account.Data["device"] = "99";
         FB.SignInForTest("fb-1");
         StartInMenu();
-        Assert.True(Await(() => Persist.Get<int>("gameCount") == 20));
+        Assert.True(WaitFor(() => Persist.Get<int>("gameCount") == 20));
         Assert.Equal(6, PlayerPrefs.GetInt(PlayFabConnector.localVersionKey));
 
         // This device changed its progress (version 8) after syncing version 6; another device saved version 9.
@@ -106,7 +94,7 @@ public class AreaDTests : GameTest, IDisposable
         Assert.True(Engine.RunUntil(() => Dialog.isActive && Dialog.header.text == "Progress not synchronised"));
         Assert.Equal(25, Persist.Get<int>("gameCount"));
         Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
-        Assert.True(Await(() => Persist.Get<int>("gameCount") == 30));
+        Assert.True(WaitFor(() => Persist.Get<int>("gameCount") == 30));
         Assert.Equal(9, PlayerPrefs.GetInt(PlayFabConnector.localVersionKey));
     }
 
@@ -128,7 +116,7 @@ public class AreaDTests : GameTest, IDisposable
         new GameObject("switch").AddComponent<PlayFabConnectorDisabler>().SetPlayFabConnectorActive(false);
         Persist.Set("gameCount", 25);
         Engine.SendApplicationMessage("OnApplicationFocus", false);
-        Assert.True(Await(() => account.Data["serverVersion"] == "7"));
+        Assert.True(WaitFor(() => account.Data["serverVersion"] == "7"));
         Assert.Contains("\"gameCount\":25", account.Data["persist"]);
         Assert.False(Dialog.isActive);
     }
@@ -330,18 +318,18 @@ public class AreaDTests : GameTest, IDisposable
                 StartInMenu();
                 SignInAsGuest();
                 var debugger = Debugger.Instance;
-                Assert.True(Await(() => debugger.loginInfo != null && debugger.loginInfo.allowed));
+                Assert.True(WaitFor(() => debugger.loginInfo != null && debugger.loginInfo.allowed));
                 Engine.Run(10.5f);
-                Assert.True(Await(() => server.Testers[0].sessions == 1));
+                Assert.True(WaitFor(() => server.Testers[0].sessions == 1));
 
                 Commands.Click("Debugger/screenshot");
-                Assert.True(Await(() => ScreenhotManager.instance.screenshotCount.text == "1"));
+                Assert.True(WaitFor(() => ScreenhotManager.instance.screenshotCount.text == "1"));
                 UIReportCategory category = null;
                 Action openCategory = () =>
                 {
                     Commands.Click("Debugger/reportBug");
                     var categories = Shown<UIReportCategories>();
-                    Assert.True(Await(() => Rows(categories.categoriesList, 0).SequenceEqual(new[] { "Gameplay" })));
+                    Assert.True(WaitFor(() => Rows(categories.categoriesList, 0).SequenceEqual(new[] { "Gameplay" })));
                     categories.categoriesList.content.GetComponentInChildren<UIListItem>().buttons[0].onClick.Invoke();
                     category = Shown<UIReportCategory>();
                 };
@@ -351,26 +339,26 @@ public class AreaDTests : GameTest, IDisposable
                 add.nameField.text = "Stuck";
                 add.descritpionField.text = "Runner <stuck> at floor 3";
                 add.btn.onClick.Invoke();
-                Assert.True(Await(() => server.Reports.Count == 1));
+                Assert.True(WaitFor(() => server.Reports.Count == 1));
                 var report = server.Reports[0];
                 Assert.Equal(new object[] { "Stuck", "Tess", 1, 1 }, new object[] { report.name, report.author, report.category, report.screenshots.Count });
                 Engine.Run(1.5f);
                 openCategory();
-                Assert.True(Await(() => Rows(category.buglist, 0).SequenceEqual(new[] { "Stuck" })));
+                Assert.True(WaitFor(() => Rows(category.buglist, 0).SequenceEqual(new[] { "Stuck" })));
                 var row = category.buglist.content.GetComponentInChildren<UIListItem>();
                 row.buttons[1].onClick.Invoke();
-                Assert.True(Await(() => report.votes.SequenceEqual(new[] { "Tess" })));
+                Assert.True(WaitFor(() => report.votes.SequenceEqual(new[] { "Tess" })));
                 row.buttons[0].onClick.Invoke();
                 var detail = Shown<UIReportDetail>();
-                Assert.True(Await(() => detail.description.text == "Runner <stuck> at floor 3"));
+                Assert.True(WaitFor(() => detail.description.text == "Runner <stuck> at floor 3"));
                 detail.screenshots.content.GetComponentInChildren<UIListItem>().buttons[0].onClick.Invoke();
                 var shot = Shown<ScreenshotViewer>();
-                Assert.True(Await(() => shot.destination.sprite != null));
+                Assert.True(WaitFor(() => shot.destination.sprite != null));
                 Assert.Equal(64, shot.destination.sprite.texture.width);
 
                 SystemInfo.deviceUniqueIdentifier = "device-0002";
                 StartGame();
-                Assert.True(Await(() => Engine.QuitRequested));
+                Assert.True(WaitFor(() => Engine.QuitRequested));
             }
             finally
             {
@@ -432,7 +420,7 @@ public class AreaDTests : GameTest, IDisposable
             player.LinkedAccounts = new List<LinkedPlatformAccountModel> { new LinkedPlatformAccountModel { Platform = LoginIdentityProvider.Facebook, PlatformUserId = "f-1" } };
             player.LoadProfileImage(image);
             Assert.Equal(Color.black, image.color);
-            Assert.True(Await(() => image.color == Color.white));
+            Assert.True(WaitFor(() => image.color == Color.white));
             Assert.Equal(16, image.sprite.texture.width);
 
             Application.internetReachability = NetworkReachability.NotReachable;

@@ -23,7 +23,6 @@ public class AreaETests : GameTest
         if (tutorialDone)
             PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
         StartGame();
-        Engine.RegisterScene(Scenes.Tutorial, () => Scenes.BuildTowerScene());
         if (tutorialDone)
         {
             Assert.True(Engine.RunUntil(() => Active == Scenes.Menu));
@@ -165,7 +164,6 @@ public class AreaETests : GameTest
         PlayFabServer.Reset();
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
         StartGame();
-        Engine.RegisterScene(Scenes.Tutorial, () => Scenes.BuildTowerScene());
         Assert.True(Engine.RunUntil(() => Active == Scenes.Menu && GameObject.Find("PermanentContainer/LoginWindow/overlay/window/content/guest") != null));
         Commands.Click("PermanentContainer/LoginWindow/overlay/window/content/guest");
         Assert.True(Engine.RunUntil(() => GameserverManager.IsAuthenticated));

@@ -48,17 +48,6 @@ public class AreaFTests : GameTest
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
-    /// <summary>Steps frames until the condition holds, giving the game's worker threads wall-clock time (up to 3 s).</summary>
-    static bool WaitFor(Func<bool> condition)
-    {
-        for (int i = 0; i < 300 && !condition(); i++)
-        {
-            System.Threading.Thread.Sleep(10);
-            Engine.Step(1);
-        }
-        return condition();
-    }
-
     static ContinueController Offer()
     {
         return UnityEngine.Object.FindObjectsOfType<ContinueController>().FirstOrDefault(c => c.isActiveAndEnabled);

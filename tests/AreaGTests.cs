@@ -19,7 +19,6 @@ public class AreaGTests : GameTest
     Level StartTower(bool tutorialDone = true, bool flat = true)
     {
         StartGame();
-        Engine.RegisterScene(Scenes.Tutorial, () => Scenes.AddTowerG(Scenes.BuildTowerScene()));
         if (tutorialDone) PersistData.Instance.Set(TutorialManager.tutorialDoneKey, 1);
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial && BonusSpawner.Exists));
         Engine.Step(2);
@@ -31,8 +30,6 @@ public class AreaGTests : GameTest
     TowerSelect StartMenu()
     {
         StartGame();
-        Engine.RegisterScene(Scenes.Menu, () => Scenes.AddMenuG(Scenes.Make("Menu", null).transform));
-        Engine.RegisterScene(Scenes.NightTower, () => Scenes.Make("NightTower", null));
         PersistData.Instance.Set(TutorialManager.tutorialDoneKey, 1);
         Assert.True(GoTo(Scenes.Menu));
         return UnityEngine.Object.FindObjectOfType<TowerSelect>();
@@ -75,6 +72,7 @@ public class AreaGTests : GameTest
         Assert.True(Engine.RunUntil(() => point.state == BonusState.Used, 10));
         Assert.False(point.gameObject.activeSelf);
         Assert.False(BonusSpawner.Instance.IsSpawned<BonusHandler>());
+        Engine.Run(4f); // the picked bonus's own effect ends
 
         var freeze = BonusNamed("timeFreeze");
         Assert.Equal(10, freeze.getCount());
@@ -214,7 +212,7 @@ public class AreaGTests : GameTest
         Commands.Click("Menu/Play");
         const string path = "Menu/Towers/Bonuses/Upgrade shield";
         var shield = GameObject.Find(path).GetComponent<UIBonusButton>();
-        MoneyManager.addCoins(120);
+        MoneyManager.SetForceMoney(120);
         Commands.Click(path);
         Assert.True(shield.Maximalized);
         Assert.Equal(120, MoneyManager.GetMoneyAmount());

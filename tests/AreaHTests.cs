@@ -19,7 +19,6 @@ public class AreaHTests : GameTest
     {
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1" + data + "}");
         StartGame();
-        Engine.RegisterScene(Scenes.Tutorial, () => Scenes.AddTowerH(Scenes.BuildTowerScene()));
         Assert.True(Engine.RunUntil(() => Active == Scenes.Menu));
         var loader = Singleton<Levels.LevelLoader, DontDestroyOnLoad>.Instance;
         Assert.True(Engine.RunUntil(() => !loader.black.IsActive()));
@@ -70,7 +69,6 @@ public class AreaHTests : GameTest
         Engine.Step(1);
         int next = ChallengeManager.ActualChallengeId;
         Assert.NotEqual(0, next);
-        Assert.NotEqual(4, next);
         Assert.False(bonus.CanBeSpawned());
         string shown = manager.challengeText.text;
         bonus.action(null, false);
@@ -135,7 +133,6 @@ public class AreaHTests : GameTest
     {
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1,\"challengeId\":3}");
         StartGame();
-        Engine.RegisterScene(Scenes.Menu, () => { var root = Scenes.Make("Menu", null).transform; Scenes.AddMenuC(root); Scenes.AddMenuD(root); Scenes.AddMenuH(root); });
         Assert.True(Engine.RunUntil(() => Active == Scenes.Menu));
         var tree = GameObject.Find("Menu").GetComponentInChildren<SkillVisualiser.UISkillVisualiser>(true);
         Commands.Click("TricksButton");

@@ -33,7 +33,7 @@ public class FoundationTests : GameTest
         Assert.Single(UnityEngine.Object.FindObjectsOfType<PermanentContainer>());
         Assert.Single(UnityEngine.Object.FindObjectsOfType<PersistData>());
 
-        StartGame();
+        Restart();
         Assert.True(Engine.RunUntil(() => Shown(Player.Scenes.Menu)));
         Assert.Equal(1, PlayerPrefs.GetInt("firststart"));
         Assert.Empty(Errors);
@@ -51,7 +51,7 @@ public class FoundationTests : GameTest
         Assert.Equal(new[] { Source.UserChange, Source.UserChange }, heard);
 
         Engine.SendApplicationMessage("OnApplicationPause", false);
-        Assert.True(Engine.RunUntil(() => SyleMex.DataStore.Instance.GetString(DataStoreConnector.key).Contains("coins")));
+        Assert.True(WaitFor(() => SyleMex.DataStore.Instance.GetString(DataStoreConnector.key).Contains("coins")));
         StartGame();
         Assert.Equal(15, Persist.Get<int>("coins"));
     }

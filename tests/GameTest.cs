@@ -36,19 +36,26 @@ public abstract class GameTest : IDisposable
         Application.logMessageReceived += OnLog;
     }
 
-    /// <summary>Quits the game as the device does, lets the save (on a worker thread) be written, and starts again.</summary>
+    /// <summary>Steps frames until the condition holds, with short pauses in real time (up to 20 s): saves, web replies
+    /// and unlock hints are made on worker threads.</summary>
+    protected static bool WaitFor(Func<bool> condition)
+    {
+        var until = DateTime.UtcNow.AddSeconds(20);
+        while (!condition() && DateTime.UtcNow < until && !Engine.QuitRequested)
+        {
+            Thread.Sleep(1);
+            Engine.Step(1);
+        }
+        return condition();
+    }
+
+    /// <summary>Quits the game as the device does, lets the save be written, and starts again.</summary>
     protected void Restart()
     {
         bool saved = false;
         Beldera.Persist.PersistData.Instance.OnDataReadyToSave += (data, version) => saved = true;
         Engine.SendApplicationMessage("OnApplicationQuit");
-        var until = DateTime.UtcNow.AddSeconds(10);
-        while (!saved && DateTime.UtcNow < until)
-        {
-            Thread.Sleep(1);
-            Engine.Step(1);
-        }
-        Assert.True(saved);
+        Assert.True(WaitFor(() => saved));
         StartGame();
         Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != Player.Scenes.Boot));
     }
