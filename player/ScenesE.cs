@@ -65,7 +65,8 @@ namespace Player
             sceneSet.transparentMaterial = new Material(Shader.Find("CubesTransparent"));
 
             t.terrain = level.terrain = Make("Terrain", t.levelObject.transform, typeof(TerrainGenerator)).GetComponent<TerrainGenerator>();
-            level.cube = Engine.CreatePrefab("Block", go => go.AddComponent<BoxCollider>());
+            // A block holds its collider on a child, so the piece root is two parents above a hit collider.
+            level.cube = Engine.CreatePrefab("Block", go => Make("collider", go.transform, typeof(BoxCollider)));
 
             t.player = BuildRunner(level);
             t.mc = t.player.GetComponent<MotionControl>();

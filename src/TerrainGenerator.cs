@@ -165,7 +165,8 @@ public class TerrainGenerator : MonoBehaviour
             Vector3 p = CollisionResolver.toWorldPos(CollisionResolver.getPositionAngle(position + (int)cell.x), 0);
             block.transform.localPosition = new Vector3(p.x, (cell.y + 0.5f) * level.blockHeight, p.z);
             if (fallingLayer >= 0)
-                block.layer = fallingLayer;
+                foreach (Transform t in block.GetComponentsInChildren<Transform>(true))
+                    t.gameObject.layer = fallingLayer;
         }
         PartHandler handler = go.AddComponent<PartHandler>();
         handler.renderer = go.AddComponent<MeshRenderer>();

@@ -125,7 +125,7 @@ public class AreaGTests : GameTest
         Func<PartHandler, Vector3> sight = h => Camera.main.WorldToScreenPoint(h.GetComponentInChildren<BoxCollider>().transform.position);
         RaycastHit hit;
         Func<PartHandler, bool> touched = h => new Rect(0, 0, Screen.width, Screen.height).Contains(sight(h)) && h.transform.position.y - h.destinationY > 3
-            && Physics.Raycast(Camera.main.ScreenPointToRay(sight(h)), out hit, 1000f, level.settings.fallingCubeLayer) && hit.collider.transform.parent == h.transform;
+            && Physics.Raycast(Camera.main.ScreenPointToRay(sight(h)), out hit, 1000f, level.settings.fallingCubeLayer) && hit.collider.transform.parent.parent == h.transform;
         PartHandler piece = null;
         Assert.True(Engine.RunUntil(() => (piece = level.terrain.handlers.FirstOrDefault(h => h != null && !h.stay && touched(h))) != null));
         Commands.Click("HUD/BonusButtons/DestroyPiece");

@@ -87,12 +87,12 @@ namespace Bonusator
                 {
                     if (this.rayStart == null)
                     {
-                        // The piece root is the parent of the hit block.
-                        this.rayStart = h.collider.transform.parent;
+                        // The piece root is two parents above the hit collider.
+                        this.rayStart = h.collider.transform.parent.parent;
                     }
                     else if (this.rayStart != this)
                     {
-                        this.rayEnd = h.collider.transform.parent;
+                        this.rayEnd = h.collider.transform.parent.parent;
                     }
                 }
                 else
