@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
+using Beldera.Persist;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -20,6 +22,7 @@ namespace Player
                 case "click": Click(string.Join(" ", w.Skip(1))); break;
                 case "tap": Tap(new Vector3(F(w[1]), F(w[2]), 0f)); break;
                 case "swipe": Swipe.Run(w[1]); break;
+                case "set": Set(w[1], string.Join(" ", w.Skip(2))); break;
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
                     Engine.Step(1);
@@ -29,8 +32,8 @@ namespace Player
                 case "scene": Console.WriteLine("scene: " + SceneManager.GetActiveScene().name); break;
                 case "focus": Engine.SendApplicationMessage("OnApplicationFocus", w.Length < 2 || w[1] != "off"); break;
                 case "pause": Engine.SendApplicationMessage("OnApplicationPause", w.Length < 2 || w[1] != "off"); break;
-                case "quit": Application.Quit(); break;
-                default: Console.WriteLine("? commands: wait <s>, click <path>, swipe <gesture digits>, tap <x> <y>, key <name>, texts, scene, focus on|off, pause on|off, quit"); break;
+                case "quit": Quit(); break;
+                default: Console.WriteLine("? commands: wait <s>, click <path>, swipe <gesture digits>, set <path> <value>, tap <x> <y>, key <name>, texts, scene, focus on|off, pause on|off, quit"); break;
             }
         }
 
@@ -42,6 +45,33 @@ namespace Player
             if (button == null || !button.interactable) throw new InvalidOperationException("no active button at " + path);
             button.onClick.Invoke();
             Engine.Step(1);
+        }
+
+        /// <summary>Sets the slider, dropdown or text field at the object path, as dragging, choosing or typing would, and prints what it shows.</summary>
+        public static void Set(string path, string value)
+        {
+            var go = GameObject.Find(path);
+            var slider = go == null ? null : go.GetComponent<Slider>();
+            var dropdown = go == null ? null : go.GetComponent<TMPro.TMP_Dropdown>();
+            var field = go == null ? null : go.GetComponent<TMPro.TMP_InputField>();
+            if (slider != null) slider.value = F(value);
+            else if (dropdown != null) dropdown.value = int.Parse(value);
+            else if (field != null) field.text = value;
+            else throw new InvalidOperationException("no slider, dropdown or text field at " + path);
+            Engine.Step(1);
+            Console.WriteLine(go.name + ": " + (slider != null ? slider.value.ToString(CultureInfo.InvariantCulture) : dropdown != null ? dropdown.value.ToString() : field.text));
+        }
+
+        public static bool Ended;
+
+        /// <summary>Quits as the device does: the quit message, then the frames until the save it starts is written.</summary>
+        public static void Quit()
+        {
+            bool saved = !PersistData.Exists;
+            if (!saved) PersistData.Instance.OnDataReadyToSave += (data, version) => saved = true;
+            Engine.SendApplicationMessage("OnApplicationQuit");
+            for (var until = DateTime.UtcNow.AddSeconds(10); !saved && !Engine.QuitRequested && DateTime.UtcNow < until; Thread.Sleep(1)) Engine.Step(1);
+            Ended = true;
         }
 
         public static void Tap(Vector3 position)

@@ -18,17 +18,23 @@ namespace Player
             Scenes.TesterTool = args.Contains("--tester");
             int i = Array.IndexOf(args, "--data");
             string data = i >= 0 && i + 1 < args.Length ? args[i + 1] : Path.Combine(Directory.GetCurrentDirectory(), "player-data");
+            // --coupon CODE=ITEM (repeatable) puts a code in the coupon catalogue of the game server, which lives in this process.
+            for (int c = 0; c + 1 < args.Length; c++)
+            {
+                var coupon = args[c + 1].Split('=');
+                if (args[c] == "--coupon") PlayFab.PlayFabServer.AddCoupon(coupon[0], coupon.Last(), coupon.Last());
+            }
             Start(data);
             Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
             string line;
-            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            while (!Engine.QuitRequested && !Commands.Ended && (line = Console.ReadLine()) != null)
             {
                 var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0) continue;
                 try { Commands.Run(words); }
                 catch (Exception e) { Console.WriteLine("! " + e.Message); }
             }
-            if (!Engine.QuitRequested) Application.Quit();
+            if (!Engine.QuitRequested && !Commands.Ended) Commands.Quit();
             return 0;
         }
 

@@ -86,6 +86,7 @@ namespace Player
         static void BuildMenu()
         {
             var root = Make("Menu", null);
+            AddMenuB(root.transform);
             AddMenuC(root.transform);
             AddMenuD(root.transform);
             AddMenuG(root.transform);

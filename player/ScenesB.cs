@@ -69,6 +69,27 @@ namespace Player
             musicObject.SetActive(true);
         }
 
+        /// <summary>
+        /// Area B's part of the menu scene, under its root: the settings panel with the language choice and the size of
+        /// the gesture pad (stored under the key the tower's GesturatorScaler reads).
+        /// </summary>
+        public static void AddMenuB(Transform root)
+        {
+            var panel = UiB("Settings", root);
+            panel.gameObject.SetActive(false);
+            var language = UiB("Language", panel, typeof(TMP_Dropdown)).gameObject.AddComponent<LanguageManagerSelectConnector>();
+            language.languages = new[] { new LanguageManagerSelectConnector.LangSetup { name = "English", code = "en" }, new LanguageManagerSelectConnector.LangSetup { name = "Czech", code = "cs" } };
+            language.dropdown = language.GetComponent<TMP_Dropdown>();
+            language.dropdown.onValueChanged.AddPersistentListener(language.setLanguage);
+            var size = UiB("PadSize", panel, typeof(Slider)).GetComponent<Slider>();
+            size.minValue = 0.5f;
+            size.maxValue = 2f;
+            var connector = size.gameObject.AddComponent<DataStoreSliderConnector>();
+            connector.value = Gesturator.GesturatorScaler.GesutatorSizeKey;
+            size.onValueChanged.AddPersistentListener(connector.SetValue);
+            panel.gameObject.SetActive(true);
+        }
+
         /// <summary>A new GUI object (with a RectTransform) and the given components.</summary>
         public static RectTransform UiB(string name, Transform parent, params Type[] components)
         {

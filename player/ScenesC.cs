@@ -18,7 +18,7 @@ namespace Player
             Make("IAPStoreManager", root, typeof(IAPStoreManager));
         }
 
-        // Menu scene: the figure wearing the saved clothes, and the menu guide.
+        // Menu scene: the figure wearing the saved clothes with a button per item, and the menu guide.
         public static void AddMenuC(Transform root)
         {
             AddWardrobe(root);
@@ -50,6 +50,12 @@ namespace Player
             wearable.root = go.transform;
             wearable.materialToOverwrite = new Material(Shader.Find("Standard"));
             wearable.processingMaterial = new Material(Shader.Find("Hidden/ClothLayer"));
+            // A button per item: it puts the item on and keeps the choice.
+            foreach (var item in cloth.items)
+            {
+                int id = item.id;
+                ButtonB(item.name, go.transform, () => { wearable.setItem(id); wearable.SaveCloths(); }).GetComponentInChildren<TMP_Text>(true).text = item.name;
+            }
             go.SetActive(true);
             return wearable;
         }

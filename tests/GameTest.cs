@@ -49,13 +49,10 @@ public abstract class GameTest : IDisposable
         return condition();
     }
 
-    /// <summary>Quits the game as the device does, lets the save be written, and starts again.</summary>
+    /// <summary>Quits the game as the player's quit does (it waits for the save), and starts again.</summary>
     protected void Restart()
     {
-        bool saved = false;
-        Beldera.Persist.PersistData.Instance.OnDataReadyToSave += (data, version) => saved = true;
-        Engine.SendApplicationMessage("OnApplicationQuit");
-        Assert.True(WaitFor(() => saved));
+        Player.Commands.Quit();
         StartGame();
         Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != Player.Scenes.Boot));
     }
