@@ -1,7 +1,9 @@
 using System;
 using Beldera.Persist;
 using Levels;
+using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Player
@@ -42,6 +44,31 @@ namespace Player
             go.SetActive(false);
             if (parent != null) go.transform.SetParent(parent, false);
             return go;
+        }
+
+        /// <summary>A new GUI object (with a RectTransform) and the given components, under the parent.</summary>
+        public static RectTransform Ui(string name, Transform parent, params Type[] components)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            foreach (var c in components) go.AddComponent(c);
+            return (RectTransform)go.transform;
+        }
+
+        public static TMP_Text Label(string name, Transform parent, string text = "")
+        {
+            var label = Ui(name, parent, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
+            label.text = text;
+            return label;
+        }
+
+        /// <summary>A button with a child "label"; onClick is wired as the inspector wires it.</summary>
+        public static RectTransform UiButton(string name, Transform parent, UnityAction onClick, string label = "")
+        {
+            var rect = Ui(name, parent, typeof(Image), typeof(Button));
+            Label("label", rect, label);
+            if (onClick != null) rect.GetComponent<Button>().onClick.AddPersistentListener(onClick);
+            return rect;
         }
 
         static void BuildBoot()

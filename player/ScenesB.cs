@@ -20,28 +20,28 @@ namespace Player
             var manager = dialog.AddComponent<ConfirmationManager>();
             var connector = dialog.AddComponent<ConfirmationConnector>();
             manager.animationSpeed = 10f;
-            manager.overlay = UiB("overlay", dialog.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            manager.window = UiB("window", dialog.transform);
-            manager.header = LabelB("header", manager.window);
-            manager.text = LabelB("text", manager.window);
-            manager.cofirm = ButtonB("confirm", manager.window, connector.Confirm);
+            manager.overlay = Ui("overlay", dialog.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.window = Ui("window", dialog.transform);
+            manager.header = Label("header", manager.window);
+            manager.text = Label("text", manager.window);
+            manager.cofirm = UiButton("confirm", manager.window, connector.Confirm);
             manager.confirmText = manager.cofirm.GetComponentInChildren<TMP_Text>(true);
-            manager.cancel = ButtonB("cancel", manager.window, connector.Cancel);
+            manager.cancel = UiButton("cancel", manager.window, connector.Cancel);
             manager.cancelText = manager.cancel.GetComponentInChildren<TMP_Text>(true);
-            manager.ok = ButtonB("ok", manager.window, connector.Confirm);
+            manager.ok = UiButton("ok", manager.window, connector.Confirm);
             manager.okText = manager.ok.GetComponentInChildren<TMP_Text>(true);
 
             var popupObject = MakeInactive("PopupWindow", root);
             var popup = popupObject.AddComponent<PopupWindow>();
-            popup.overlay = ButtonB("overlay", popupObject.transform, null).GetComponent<Button>();
-            popup.window = UiB("window", popupObject.transform, typeof(CanvasGroup));
+            popup.overlay = UiButton("overlay", popupObject.transform, null).GetComponent<Button>();
+            popup.window = Ui("window", popupObject.transform, typeof(CanvasGroup));
             popup.window.sizeDelta = new Vector2(600f, 900f);
-            popup.headerText = LabelB("header", popup.window);
-            popup.backButton = ButtonB("back", popup.window, null).GetComponent<Button>();
-            popup.closeButton = ButtonB("close", popup.window, null).GetComponent<Button>();
-            popup.body = UiB("body", popup.window);
-            var scroll = UiB("scroll", popup.window, typeof(ScrollRect)).GetComponent<ScrollRect>();
-            scroll.content = UiB("content", scroll.transform);
+            popup.headerText = Label("header", popup.window);
+            popup.backButton = UiButton("back", popup.window, null).GetComponent<Button>();
+            popup.closeButton = UiButton("close", popup.window, null).GetComponent<Button>();
+            popup.body = Ui("body", popup.window);
+            var scroll = Ui("scroll", popup.window, typeof(ScrollRect)).GetComponent<ScrollRect>();
+            scroll.content = Ui("content", scroll.transform);
             popup.scrollContent = scroll.content;
 
             var effects = ScriptableObject.CreateInstance<SoundEffectList>();
@@ -75,13 +75,13 @@ namespace Player
         /// </summary>
         public static void AddMenuB(Transform root)
         {
-            var panel = UiB("Settings", root);
+            var panel = Ui("Settings", root);
             panel.gameObject.SetActive(false);
-            var language = UiB("Language", panel, typeof(TMP_Dropdown)).gameObject.AddComponent<LanguageManagerSelectConnector>();
+            var language = Ui("Language", panel, typeof(TMP_Dropdown)).gameObject.AddComponent<LanguageManagerSelectConnector>();
             language.languages = new[] { new LanguageManagerSelectConnector.LangSetup { name = "English", code = "en" }, new LanguageManagerSelectConnector.LangSetup { name = "Czech", code = "cs" } };
             language.dropdown = language.GetComponent<TMP_Dropdown>();
             language.dropdown.onValueChanged.AddPersistentListener(language.setLanguage);
-            var size = UiB("PadSize", panel, typeof(Slider)).GetComponent<Slider>();
+            var size = Ui("PadSize", panel, typeof(Slider)).GetComponent<Slider>();
             size.minValue = 0.5f;
             size.maxValue = 2f;
             var connector = size.gameObject.AddComponent<DataStoreSliderConnector>();
@@ -90,28 +90,8 @@ namespace Player
             panel.gameObject.SetActive(true);
         }
 
-        /// <summary>A new GUI object (with a RectTransform) and the given components.</summary>
-        public static RectTransform UiB(string name, Transform parent, params Type[] components)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            foreach (var c in components) go.AddComponent(c);
-            return (RectTransform)go.transform;
-        }
 
-        public static TMP_Text LabelB(string name, Transform parent)
-        {
-            return UiB(name, parent, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
-        }
 
-        /// <summary>A button with a label, its click running the action, as a scene's persistent call does.</summary>
-        public static RectTransform ButtonB(string name, Transform parent, UnityAction onClick)
-        {
-            var rect = UiB(name, parent, typeof(Image), typeof(Button));
-            LabelB("label", rect);
-            if (onClick != null) rect.GetComponent<Button>().onClick.AddListener(onClick);
-            return rect;
-        }
 
         /// <summary>A blank clip of the given length.</summary>
         public static AudioClip ClipB(string name, float seconds)

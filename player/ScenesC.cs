@@ -54,7 +54,7 @@ namespace Player
             foreach (var item in cloth.items)
             {
                 int id = item.id;
-                ButtonB(item.name, go.transform, () => { wearable.setItem(id); wearable.SaveCloths(); }).GetComponentInChildren<TMP_Text>(true).text = item.name;
+                UiButton(item.name, go.transform, () => { wearable.setItem(id); wearable.SaveCloths(); }).GetComponentInChildren<TMP_Text>(true).text = item.name;
             }
             go.SetActive(true);
             return wearable;

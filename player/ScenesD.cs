@@ -47,19 +47,19 @@ namespace Player
             var window = login.AddComponent<LoginWindowManager>();
             var form = login.GetComponent<GameserverConnector>();
             window.animationSpeed = 10f;
-            window.overlay = UiD("overlay", login.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            window.window = UiD("window", window.overlay.transform);
-            window.spinner = LabelD("spinner", window.window).gameObject;
+            window.overlay = Ui("overlay", login.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            window.window = Ui("window", window.overlay.transform);
+            window.spinner = Label("spinner", window.window).gameObject;
             window.spinner.GetComponent<TMP_Text>().text = "Signing in...";
-            var content = UiD("content", window.window);
+            var content = Ui("content", window.window);
             window.content = content.gameObject;
-            LabelD("header", content).text = "Sign in to keep your progress and see your friends";
+            Label("header", content).text = "Sign in to keep your progress and see your friends";
             form.buttons = new[] { Platform.Facebook, Platform.Android }.Select(p => new GameserverConnector.PlatformButton
             {
                 platform = p,
-                button = ButtonD(p == Platform.Facebook ? "facebook" : "guest", content, null, p == Platform.Facebook ? "Facebook" : "Play as guest").GetComponent<Button>()
+                button = UiButton(p == Platform.Facebook ? "facebook" : "guest", content, null, p == Platform.Facebook ? "Facebook" : "Play as guest").GetComponent<Button>()
             }).ToArray();
-            ButtonD("cancel", content, window.cancelHitted, "Not now");
+            UiButton("cancel", content, window.cancelHitted, "Not now");
             window.spinner.SetActive(false);
             content.gameObject.SetActive(false);
 
@@ -120,20 +120,20 @@ namespace Player
             signIn.action = new UnityEvent();
             signIn.action.AddPersistentListener(() => LoginWindowManager.loginInstance.ShowLogin(null, null));
 
-            var buttons = UiD("ServerButtons", server.transform);
-            ButtonD("Profile", buttons, () => PopupWindow.instance.ShowPopup(profile.gameObject, "Profile", true), "Profile");
-            ButtonD("Leaderboards", buttons, () => PopupWindow.instance.ShowPopup(leaderboard, "Leaderboards", true), "Leaderboards");
-            ButtonD("Friends", buttons, () => PopupWindow.instance.ShowPopup(friends, "Friends", true), "Friends");
-            ButtonD("Achievements", buttons, () =>
+            var buttons = Ui("ServerButtons", server.transform);
+            UiButton("Profile", buttons, () => PopupWindow.instance.ShowPopup(profile.gameObject, "Profile", true), "Profile");
+            UiButton("Leaderboards", buttons, () => PopupWindow.instance.ShowPopup(leaderboard, "Leaderboards", true), "Leaderboards");
+            UiButton("Friends", buttons, () => PopupWindow.instance.ShowPopup(friends, "Friends", true), "Friends");
+            UiButton("Achievements", buttons, () =>
             {
                 skill.Check();
                 PopupWindow.instance.ShowPopup(achievements, "Achievements", true);
             }, "Achievements");
-            ButtonD("PromoCode", buttons, () => PopupWindow.instance.ShowPopup(promo, "Promo code", true), "Promo code");
-            ButtonD("Website", buttons, () => links.openUrl("https://www.beldera.com"), "Website");
-            var connect = ButtonD("ConnectFacebook", buttons, () => LoginWindowManager.loginInstance.GetComponent<GameserverConnector>().SignIn(Platform.Facebook), "Connect Facebook");
+            UiButton("PromoCode", buttons, () => PopupWindow.instance.ShowPopup(promo, "Promo code", true), "Promo code");
+            UiButton("Website", buttons, () => links.openUrl("https://www.beldera.com"), "Website");
+            var connect = UiButton("ConnectFacebook", buttons, () => LoginWindowManager.loginInstance.GetComponent<GameserverConnector>().SignIn(Platform.Facebook), "Connect Facebook");
             connect.gameObject.AddComponent<PlatformStatusEnabler>().showIfSigned = false;
-            var connected = LabelD("FacebookConnected", buttons);
+            var connected = Label("FacebookConnected", buttons);
             connected.text = "Facebook connected";
             connected.gameObject.AddComponent<PlatformStatusEnabler>();
 
@@ -142,12 +142,12 @@ namespace Player
             share.shareTitle = "Climb the tower with me";
             share.shareDescription = "How high can you get?";
             share.shareImage = "https://www.beldera.com/share.png";
-            var shareResult = LabelD("ShareResult", buttons);
+            var shareResult = Label("ShareResult", buttons);
             share.onSuccess = new UnityEvent();
             share.onSuccess.AddPersistentListener(() => shareResult.text = "Shared, thank you!");
             share.onError = new UnityEvent();
             share.onError.AddPersistentListener(() => shareResult.text = "Sharing failed");
-            ButtonD("Share", buttons, share.Share, "Share");
+            UiButton("Share", buttons, share.Share, "Share");
             server.SetActive(true);
         }
 
@@ -156,30 +156,30 @@ namespace Player
         {
             var go = MakeInactive("Debugger", root);
             var debugger = go.AddComponent<Debugger>();
-            debugger.lastError = LabelD("lastError", go.transform);
+            debugger.lastError = Label("lastError", go.transform);
             var viewer = PrefabD("debug/screenshot", p =>
             {
                 var v = p.AddComponent<ScreenshotViewer>();
-                v.destination = UiD("image", p.transform, typeof(Image)).GetComponent<Image>();
+                v.destination = Ui("image", p.transform, typeof(Image)).GetComponent<Image>();
             });
             var add = PrefabD("debug/add", p =>
             {
                 var a = p.AddComponent<UIReportAdd>();
-                a.nameField = UiD("name", p.transform, typeof(TMP_InputField)).GetComponent<TMP_InputField>();
-                a.descritpionField = UiD("description", p.transform, typeof(TMP_InputField)).GetComponent<TMP_InputField>();
-                a.btn = CallD(ButtonD("send", p.transform, null), a, "Send");
+                a.nameField = Ui("name", p.transform, typeof(TMP_InputField)).GetComponent<TMP_InputField>();
+                a.descritpionField = Ui("description", p.transform, typeof(TMP_InputField)).GetComponent<TMP_InputField>();
+                a.btn = CallD(UiButton("send", p.transform, null), a, "Send");
             });
             var detail = PrefabD("debug/detail", p =>
             {
                 var d = p.AddComponent<UIReportDetail>();
-                d.description = LabelD("description", p.transform);
-                d.author = LabelD("author", p.transform);
-                d.status = LabelD("status", p.transform);
+                d.description = Label("description", p.transform);
+                d.author = Label("author", p.transform);
+                d.status = Label("status", p.transform);
                 d.comments = ListD("comments", p.transform, 2, 1, false, false);
                 d.screenshots = ListD("screenshots", p.transform, 1, 1, false, false);
                 d.addWindow = add.GetComponent<UIReportAdd>();
                 d.screenshotViewer = viewer.GetComponent<ScreenshotViewer>();
-                CallD(ButtonD("addComment", p.transform, null), d, "ShowAdd");
+                CallD(UiButton("addComment", p.transform, null), d, "ShowAdd");
             });
             var category = PrefabD("debug/category", p =>
             {
@@ -187,7 +187,7 @@ namespace Player
                 c.buglist = ListD("reports", p.transform, 3, 2, false, false);
                 c.reportDetail = detail.GetComponent<UIReportDetail>();
                 c.addWindow = add.GetComponent<UIReportAdd>();
-                CallD(ButtonD("addReport", p.transform, null), c, "ShowAdd");
+                CallD(UiButton("addReport", p.transform, null), c, "ShowAdd");
             });
             var categories = PrefabD("debug/categories", p =>
             {
@@ -196,10 +196,10 @@ namespace Player
                 c.categoryDetail = category.GetComponent<UIReportCategory>();
             });
             var shots = go.AddComponent<ScreenhotManager>();
-            shots.screenshotCount = LabelD("screenshotCount", go.transform);
-            shots.sendButton = ButtonD("reportBug", go.transform, () => PopupWindow.instance.ShowPopup(categories, "Report a bug", true), "Report a bug").GetComponent<Button>();
-            shots.resetButton = ButtonD("clearScreenshots", go.transform, shots.ClearCache, "Clear screenshots").GetComponent<Button>();
-            ButtonD("screenshot", go.transform, shots.MakeScreenshot, "Screenshot");
+            shots.screenshotCount = Label("screenshotCount", go.transform);
+            shots.sendButton = UiButton("reportBug", go.transform, () => PopupWindow.instance.ShowPopup(categories, "Report a bug", true), "Report a bug").GetComponent<Button>();
+            shots.resetButton = UiButton("clearScreenshots", go.transform, shots.ClearCache, "Clear screenshots").GetComponent<Button>();
+            UiButton("screenshot", go.transform, shots.MakeScreenshot, "Screenshot");
             go.SetActive(true);
             return debugger;
         }
@@ -209,27 +209,8 @@ namespace Player
             return Resources.Load<GameObject>(path) ?? Engine.CreatePrefab(path, build);
         }
 
-        static RectTransform UiD(string name, Transform parent, params Type[] components)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            foreach (var c in components) go.AddComponent(c);
-            return (RectTransform)go.transform;
-        }
 
-        static TMP_Text LabelD(string name, Transform parent)
-        {
-            return UiD(name, parent, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
-        }
 
-        // A button with its label; its click runs the action, as a scene's persistent call does.
-        static RectTransform ButtonD(string name, Transform parent, UnityAction onClick, string label = "")
-        {
-            var rect = UiD(name, parent, typeof(Image), typeof(Button));
-            LabelD("label", rect).text = label;
-            if (onClick != null) rect.GetComponent<Button>().onClick.AddPersistentListener(onClick);
-            return rect;
-        }
 
         static Button CallD(RectTransform button, Component target, string method)
         {
@@ -242,16 +223,16 @@ namespace Player
         // A list whose rows hold the given numbers of texts and buttons, a coloured background, and an avatar or an icon.
         static UIListViewer ListD(string name, Transform parent, int texts, int buttons, bool avatar, bool icon)
         {
-            var list = UiD(name, parent, typeof(UIListViewer)).GetComponent<UIListViewer>();
-            list.content = UiD("content", list.transform);
-            var row = UiD("row", list.transform, typeof(Image), typeof(UIListItem));
+            var list = Ui(name, parent, typeof(UIListViewer)).GetComponent<UIListViewer>();
+            list.content = Ui("content", list.transform);
+            var row = Ui("row", list.transform, typeof(Image), typeof(UIListItem));
             row.sizeDelta = new Vector2(600f, 80f);
             var item = row.GetComponent<UIListItem>();
-            item.texts = Enumerable.Range(0, texts).Select(i => LabelD("text" + i, row)).ToArray();
-            item.buttons = Enumerable.Range(0, buttons).Select(i => UiD("button" + i, row, typeof(Image), typeof(Button)).GetComponent<Button>()).ToArray();
+            item.texts = Enumerable.Range(0, texts).Select(i => Label("text" + i, row)).ToArray();
+            item.buttons = Enumerable.Range(0, buttons).Select(i => Ui("button" + i, row, typeof(Image), typeof(Button)).GetComponent<Button>()).ToArray();
             item.colors = new Graphic[] { row.GetComponent<Image>() };
-            item.images = avatar ? new[] { UiD("avatar", row, typeof(Image)).GetComponent<Image>() } : new Image[0];
-            item.svgImages = icon ? new[] { UiD("icon", row, typeof(SVGImage)).GetComponent<SVGImage>() } : new SVGImage[0];
+            item.images = avatar ? new[] { Ui("avatar", row, typeof(Image)).GetComponent<Image>() } : new Image[0];
+            item.svgImages = icon ? new[] { Ui("icon", row, typeof(SVGImage)).GetComponent<SVGImage>() } : new SVGImage[0];
             row.gameObject.SetActive(false);
             list.itemTemplate = item;
             return list;
@@ -263,17 +244,17 @@ namespace Player
             w.onLoadAction = UIStatsWindow.OnLoadAction.LocalUser;
             w.totalScoreKey = "TOTAL_SCORE";
             w.stats = new[] { "TOTAL_PLAYTIME", "BEST_COMBO", "MAX_LEVEL_REACH", "CHALLENGES" }.Select(key =>
-                new UIStatsWindow.Stat { key = key, value = LabelD(key, p.transform), isTime = key == "TOTAL_PLAYTIME" }).ToArray();
-            w.userData = new[] { new UIStatsWindow.UserData { key = "skill", value = LabelD("skill", p.transform), postfix = "%", defaultValue = "0" } };
-            w.wheelData = new[] { new UIStatsWindow.WheelData { key = "skill", value = LabelD("skillWheel", p.transform), postfix = "%", mask = UiD("skillMask", p.transform, typeof(Image)).GetComponent<Image>(), max = 100 } };
-            w.achievementsCountText = LabelD("achievements", p.transform);
-            w.achievementsMask = UiD("achievementsMask", p.transform, typeof(Image)).GetComponent<Image>();
-            w.progressCounter = LabelD("progress", p.transform);
-            w.currentLevel = LabelD("level", p.transform);
-            w.nextLevel = LabelD("nextLevel", p.transform);
-            w.progressLoader = UiD("progressBar", p.transform);
-            w.profileImage = UiD("picture", p.transform, typeof(Image)).GetComponent<Image>();
-            w.showInLocalUser = new[] { CallD(ButtonD("friends", p.transform, null), w, "ShowFriends").gameObject, CallD(ButtonD("leaderboards", p.transform, null), w, "ShowLeaderboards").gameObject };
+                new UIStatsWindow.Stat { key = key, value = Label(key, p.transform), isTime = key == "TOTAL_PLAYTIME" }).ToArray();
+            w.userData = new[] { new UIStatsWindow.UserData { key = "skill", value = Label("skill", p.transform), postfix = "%", defaultValue = "0" } };
+            w.wheelData = new[] { new UIStatsWindow.WheelData { key = "skill", value = Label("skillWheel", p.transform), postfix = "%", mask = Ui("skillMask", p.transform, typeof(Image)).GetComponent<Image>(), max = 100 } };
+            w.achievementsCountText = Label("achievements", p.transform);
+            w.achievementsMask = Ui("achievementsMask", p.transform, typeof(Image)).GetComponent<Image>();
+            w.progressCounter = Label("progress", p.transform);
+            w.currentLevel = Label("level", p.transform);
+            w.nextLevel = Label("nextLevel", p.transform);
+            w.progressLoader = Ui("progressBar", p.transform);
+            w.profileImage = Ui("picture", p.transform, typeof(Image)).GetComponent<Image>();
+            w.showInLocalUser = new[] { CallD(UiButton("friends", p.transform, null), w, "ShowFriends").gameObject, CallD(UiButton("leaderboards", p.transform, null), w, "ShowLeaderboards").gameObject };
             w.showInUser = new GameObject[0];
         }
 
@@ -290,12 +271,12 @@ namespace Player
             board.colorByPosition = new[] { new Color(1f, 0.84f, 0f), new Color(0.75f, 0.75f, 0.75f), new Color(0.8f, 0.5f, 0.2f), Color.white };
             board.viewer = ListD("list", p.transform, 3, 1, true, false);
             board.content = board.viewer.content;
-            board.spinner = LabelD("loading", p.transform).rectTransform;
-            board.error = LabelD("error", p.transform).rectTransform;
+            board.spinner = Label("loading", p.transform).rectTransform;
+            board.error = Label("error", p.transform).rectTransform;
             board.error.GetComponent<TMP_Text>().text = "No connection to the server";
-            board.noResultsSlide = LabelD("empty", p.transform).rectTransform;
+            board.noResultsSlide = Label("empty", p.transform).rectTransform;
             board.noResultsSlide.GetComponent<TMP_Text>().text = "Nobody here yet";
-            var divider = UiD("divider", p.transform, typeof(UIListItem));
+            var divider = Ui("divider", p.transform, typeof(UIListItem));
             divider.sizeDelta = new Vector2(600f, 20f);
             divider.gameObject.SetActive(false);
             board.divider = divider.GetComponent<UIListItem>();
@@ -313,10 +294,10 @@ namespace Player
         static void BuildPromoCode(GameObject p)
         {
             var window = p.AddComponent<PromoCodeWindow>();
-            window.input = UiD("code", p.transform, typeof(TMP_InputField)).GetComponent<TMP_InputField>();
-            window.loader = LabelD("sending", p.transform).gameObject;
+            window.input = Ui("code", p.transform, typeof(TMP_InputField)).GetComponent<TMP_InputField>();
+            window.loader = Label("sending", p.transform).gameObject;
             window.loader.SetActive(false);
-            window.button = CallD(ButtonD("send", p.transform, null, "Redeem"), window, "Send");
+            window.button = CallD(UiButton("send", p.transform, null, "Redeem"), window, "Send");
         }
 
         static void BuildRate(GameObject p)
@@ -325,7 +306,7 @@ namespace Player
             for (int stars = 1; stars <= 5; stars++)
             {
                 int count = stars;
-                var button = ButtonD(stars + "stars", p.transform, null, new string('*', stars));
+                var button = UiButton(stars + "stars", p.transform, null, new string('*', stars));
                 button.gameObject.AddComponent<RateStars>().stars = count;
                 button.GetComponent<RateStars>().window = window;
             }

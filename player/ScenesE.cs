@@ -174,38 +174,38 @@ namespace Player
             rect.sizeDelta = new Vector2(Screen.width, Screen.height);
             hud.AddComponent<ValAnimator>().id = "gui";
             var tricks = player.GetComponent<TrickManager>();
-            tricks.scoreText = HudText("Score", hud.transform);
-            tricks.floorText = HudText("Floor", hud.transform);
-            tricks.timeText = HudText("Time", hud.transform);
-            HudText("Message", hud.transform).gameObject.AddComponent<GuiUpdatableText>().id = "universal";
+            tricks.scoreText = Label("Score", hud.transform);
+            tricks.floorText = Label("Floor", hud.transform);
+            tricks.timeText = Label("Time", hud.transform);
+            Label("Message", hud.transform).gameObject.AddComponent<GuiUpdatableText>().id = "universal";
 
             var pauseMenu = new GameObject("PauseMenu", typeof(RectTransform));
             pauseMenu.transform.SetParent(hud.transform, false);
             pauseMenu.SetActive(false);
-            level.pauseButton = HudButton("Pause", hud.transform, () =>
+            level.pauseButton = UiButton("Pause", hud.transform, () =>
             {
                 helper.pauseStart();
                 TimeScaler.Instance.setTime(0);
                 pauseMenu.SetActive(true);
-            });
-            HudButton("Resume", pauseMenu.transform, () =>
+            }).GetComponent<Button>();
+            UiButton("Resume", pauseMenu.transform, () =>
             {
                 pauseMenu.SetActive(false);
                 TimeScaler.resetToGameTime();
                 helper.pauseEnd();
-            });
-            HudButton("Restart", pauseMenu.transform, () =>
+            }).GetComponent<Button>();
+            UiButton("Restart", pauseMenu.transform, () =>
             {
                 TimeScaler.resetToGameTime();
                 helper.restart();
                 Singleton<LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(Tutorial);
-            });
-            HudButton("Exit", pauseMenu.transform, () =>
+            }).GetComponent<Button>();
+            UiButton("Exit", pauseMenu.transform, () =>
             {
                 TimeScaler.resetToGameTime();
                 helper.exit();
                 Singleton<LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(Menu);
-            });
+            }).GetComponent<Button>();
             return hud.transform;
         }
 
@@ -222,7 +222,7 @@ namespace Player
             template.transform.SetParent(boardObject.transform, false);
             var mark = template.AddComponent<LeaderboardMark>();
             mark.alpha = template.AddComponent<CanvasGroup>();
-            mark.nameLabel = HudText("Name", template.transform);
+            mark.nameLabel = Label("Name", template.transform);
             mark.image = new GameObject("Picture", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
             mark.image.transform.SetParent(template.transform, false);
             var pool = boardObject.AddComponent<LeaderboardMarkManager>();
@@ -241,21 +241,6 @@ namespace Player
                 board.gameHighlights = end.gameHighlights;
         }
 
-        static TMP_Text HudText(string name, Transform parent)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<TextMeshProUGUI>();
-        }
 
-        static Button HudButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            go.AddComponent<Image>();
-            var button = go.AddComponent<Button>();
-            button.onClick.AddPersistentListener(onClick);
-            return button;
-        }
     }
 }

@@ -28,24 +28,24 @@ namespace Player
         static partial void BuildTowerF(TowerParts t)
         {
             Transform hud = t.hud;
-            UiF("TutorialAnimator", hud).AddComponent<ValAnimator>().id = "tutorial";
+            Ui("TutorialAnimator", hud).gameObject.AddComponent<ValAnimator>().id = "tutorial";
 
-            var pad = UiF("Gesturator", hud, typeof(GesturatorScaler)).AddComponent<GesturatorRoot>();
+            var pad = Ui("Gesturator", hud, typeof(GesturatorScaler)).gameObject.AddComponent<GesturatorRoot>();
             pad.transform.position = new Vector3(Screen.width / 2f, Screen.height * 0.2f, 0f);
             pad.image = pad.gameObject.AddComponent<SVGImage>();
             pad.gAnimator = pad.gameObject.AddComponent<ValAnimator>();
             pad.leafs = LeavesF<GesturatorLeaf>(pad.transform);
             t.level.gesturator = pad;
 
-            var finger = UiF("TutorialFinger", hud, typeof(SVGImage)).GetComponent<SVGImage>();
+            var finger = Ui("TutorialFinger", hud, typeof(SVGImage)).gameObject.GetComponent<SVGImage>();
             finger.rectTransform.anchorMin = finger.rectTransform.anchorMax = new Vector2(0.5f, 0f);
-            var tutorialPad = UiF("TutorialGesturator", hud).AddComponent<GesturatorTutorialRoot>();
+            var tutorialPad = Ui("TutorialGesturator", hud).gameObject.AddComponent<GesturatorTutorialRoot>();
             tutorialPad.image = tutorialPad.gameObject.AddComponent<SVGImage>();
             tutorialPad.mousePosition = finger.rectTransform;
             tutorialPad.gAnimator = tutorialPad.gameObject.AddComponent<ValAnimator>();
             tutorialPad.gestEnabled = false;
             tutorialPad.leafs = LeavesF<GesturatorTutorialLeaf>(tutorialPad.transform);
-            var tutorial = UiF("GuiTutorialFinger", hud).AddComponent<GuiTutorialFinger>();
+            var tutorial = Ui("GuiTutorialFinger", hud).gameObject.AddComponent<GuiTutorialFinger>();
             tutorial.finger = finger;
             tutorial.gesture = tutorialPad;
             tutorial.canvas = (RectTransform)hud;
@@ -68,20 +68,12 @@ namespace Player
                 animator.SetStateLength(flip, 0.8f);
         }
 
-        /// <summary>An object on the HUD canvas (its transform a RectTransform) with the given components.</summary>
-        public static GameObject UiF(string name, Transform parent, params Type[] components)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            foreach (var c in components) go.AddComponent(c);
-            return go;
-        }
 
         static T[] LeavesF<T>(Transform pad) where T : GesturatorLeaf
         {
             return LeafCodesF().Select(code =>
             {
-                var leaf = UiF("leaf " + code, pad, typeof(SVGImage)).AddComponent<T>();
+                var leaf = Ui("leaf " + code, pad, typeof(SVGImage)).gameObject.AddComponent<T>();
                 leaf.gesture = code;
                 leaf.image = leaf.GetComponent<SVGImage>();
                 return leaf;
@@ -90,35 +82,23 @@ namespace Player
 
         static TMPTextCountUpdate CounterF(string name, Transform parent)
         {
-            var counter = UiF(name, parent, typeof(TextMeshProUGUI)).AddComponent<TMPTextCountUpdate>();
+            var counter = Ui(name, parent, typeof(TextMeshProUGUI)).gameObject.AddComponent<TMPTextCountUpdate>();
             counter.text = counter.GetComponent<TMP_Text>();
             counter.time = 0.3f;
             return counter;
         }
 
-        static Button ButtonF(string name, Transform parent, UnityAction onClick)
-        {
-            var button = UiF(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
-            button.onClick.AddPersistentListener(onClick);
-            return button;
-        }
 
-        static TMP_Text TextF(string name, Transform parent, string text = "")
-        {
-            var label = UiF(name, parent, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
-            label.text = text;
-            return label;
-        }
 
         /// <summary>The end screen (EndGameController) and the continue offer it shows in the popup.</summary>
         static void BuildEndScreenF(Transform hud)
         {
-            var endObject = UiF("EndGame", hud);
+            var endObject = Ui("EndGame", hud).gameObject;
             var end = endObject.AddComponent<EndGameController>();
-            end.background = UiF("EndBackground", endObject.transform, typeof(Image)).GetComponent<Image>();
-            end.controlAnimator = UiF("Controls", endObject.transform, typeof(Animator)).GetComponent<Animator>();
+            end.background = Ui("EndBackground", endObject.transform, typeof(Image)).gameObject.GetComponent<Image>();
+            end.controlAnimator = Ui("Controls", endObject.transform, typeof(Animator)).gameObject.GetComponent<Animator>();
 
-            var menu = UiF("EndMenu", endObject.transform, typeof(CanvasGroup), typeof(Animator));
+            var menu = Ui("EndMenu", endObject.transform, typeof(CanvasGroup), typeof(Animator)).gameObject;
             menu.SetActive(false);
             end.endMenu = (RectTransform)menu.transform;
             end.endMenuGroup = menu.GetComponent<CanvasGroup>();
@@ -128,12 +108,12 @@ namespace Player
             end.level = CounterF("Level", menu.transform);
             end.total = CounterF("Total", menu.transform);
             end.totalMoney = CounterF("Coins", menu.transform);
-            end.doubleCoins = ButtonF("DoubleCoins", menu.transform, end.ShowDoubleAd);
-            ButtonF("Replay", menu.transform, end.replay);
+            end.doubleCoins = UiButton("DoubleCoins", menu.transform, end.ShowDoubleAd).GetComponent<Button>();
+            UiButton("Replay", menu.transform, end.replay).GetComponent<Button>();
             end.variants = new[] { "GESTURE_UNLOCKED", "TRICK_AVAILABLE" }.Select(name =>
             {
-                var variant = UiF(name, menu.transform);
-                TextF("Text", variant.transform, name == "GESTURE_UNLOCKED" ? "New gesture unlocked" : "New trick available");
+                var variant = Ui(name, menu.transform).gameObject;
+                Label("Text", variant.transform, name == "GESTURE_UNLOCKED" ? "New gesture unlocked" : "New trick available");
                 variant.SetActive(false);
                 return new Variant { name = name, enable = variant };
             }).ToArray();
@@ -143,28 +123,28 @@ namespace Player
             end.animationName = "show";
             end.animatedParts = new[] { new ShowPart { part = end.score.transform }, new ShowPart { part = end.total.transform, timeOffset = 0.2f } };
 
-            var highlights = UiF("Highlights", menu.transform).AddComponent<Beldera.UI.UIListViewer>();
+            var highlights = Ui("Highlights", menu.transform).gameObject.AddComponent<Beldera.UI.UIListViewer>();
             highlights.content = (RectTransform)highlights.transform;
-            var row = UiF("Row", highlights.transform);
+            var row = Ui("Row", highlights.transform).gameObject;
             row.SetActive(false);
             highlights.itemTemplate = row.AddComponent<Beldera.UI.UIListItem>();
-            highlights.itemTemplate.texts = new[] { TextF("Name", row.transform), TextF("Value", row.transform) };
-            highlights.itemTemplate.svgImages = new[] { UiF("Icon", row.transform, typeof(SVGImage)).GetComponent<SVGImage>() };
+            highlights.itemTemplate.texts = new[] { Label("Name", row.transform), Label("Value", row.transform) };
+            highlights.itemTemplate.svgImages = new[] { Ui("Icon", row.transform, typeof(SVGImage)).gameObject.GetComponent<SVGImage>() };
             end.gameHighlights = highlights;
             end.trickIcon = ScriptableObject.CreateInstance<SVGAsset>();
 
             // The popup shows a copy of this inactive template; the copy's buttons call the copy.
-            var offer = UiF("ContinueController", endObject.transform);
+            var offer = Ui("ContinueController", endObject.transform).gameObject;
             offer.SetActive(false);
             var cont = offer.AddComponent<ContinueController>();
             cont.time = 5;
-            cont.progress = UiF("Progress", offer.transform, typeof(Image)).GetComponent<Image>();
-            cont.text = TextF("Countdown", offer.transform);
-            cont.resurrectionPriceText = TextF("Price", offer.transform);
-            cont.buttonPrice = ButtonF("BuyContinue", offer.transform, cont.BuyResurection);
-            cont.buttonAd = ButtonF("AdContinue", offer.transform, cont.ShowAd);
-            cont.buttonPurchased = ButtonF("StoredContinue", offer.transform, cont.UsePurchasedResurrection);
-            cont.purchasedAmount = TextF("StoredCount", cont.buttonPurchased.transform);
+            cont.progress = Ui("Progress", offer.transform, typeof(Image)).gameObject.GetComponent<Image>();
+            cont.text = Label("Countdown", offer.transform);
+            cont.resurrectionPriceText = Label("Price", offer.transform);
+            cont.buttonPrice = UiButton("BuyContinue", offer.transform, cont.BuyResurection).GetComponent<Button>();
+            cont.buttonAd = UiButton("AdContinue", offer.transform, cont.ShowAd).GetComponent<Button>();
+            cont.buttonPurchased = UiButton("StoredContinue", offer.transform, cont.UsePurchasedResurrection).GetComponent<Button>();
+            cont.purchasedAmount = Label("StoredCount", cont.buttonPurchased.transform);
             end.continueController = cont;
         }
     }

@@ -54,24 +54,24 @@ namespace Player
             var spawner = Make("BonusSpawner", root.transform).AddComponent<BonusSpawner>();
             spawner.timeToNextSpawn = 8f;
 
-            var countdown = UiB("Countdown", t.hud).gameObject.AddComponent<GuiCountdown>();
-            countdown.panel = UiB("Panel", countdown.transform).gameObject;
-            countdown.label = LabelB("Label", countdown.panel.transform);
-            countdown.counter = LabelB("Counter", countdown.panel.transform);
+            var countdown = Ui("Countdown", t.hud).gameObject.AddComponent<GuiCountdown>();
+            countdown.panel = Ui("Panel", countdown.transform).gameObject;
+            countdown.label = Label("Label", countdown.panel.transform);
+            countdown.counter = Label("Counter", countdown.panel.transform);
             countdown.panel.SetActive(false);
 
-            var buttons = UiB("BonusButtons", t.hud).gameObject;
+            var buttons = Ui("BonusButtons", t.hud).gameObject;
             buttons.AddComponent<BonusButtonConnector>().buttons = new[] { "DestroyPiece", "TimeFreeze", "FallingPause" }.Select(name =>
             {
-                var b = UiB(name, buttons.transform, typeof(Image), typeof(Button)).gameObject.AddComponent<BonusButton>();
+                var b = Ui(name, buttons.transform, typeof(Image), typeof(Button)).gameObject.AddComponent<BonusButton>();
                 b.icon = b.GetComponent<Image>();
-                b.count = UiB("Count", b.transform, typeof(Text)).GetComponent<Text>();
+                b.count = Ui("Count", b.transform, typeof(Text)).GetComponent<Text>();
                 return b;
             }).ToArray();
 
             var end = t.hud.GetComponentInChildren<EndGameController>();
-            var hint = UiB("BONUS_UPDATE", end.endMenu);
-            LabelB("Text", hint).text = "Upgrade your bonuses in the menu";
+            var hint = Ui("BONUS_UPDATE", end.endMenu);
+            Label("Text", hint).text = "Upgrade your bonuses in the menu";
             hint.gameObject.SetActive(false);
             end.variants = end.variants.Concat(new[] { new Variant { name = "BONUS_UPDATE", enable = hint.gameObject } }).ToArray();
 
@@ -102,36 +102,36 @@ namespace Player
                     return new Tower { name = w.Item1, sceneName = w.Item2, root = tower, bonusPoisitions = places, selectable = w.Item3 };
                 }).ToArray();
 
-            var view = UiB("Towers", root);
+            var view = Ui("Towers", root);
             view.gameObject.SetActive(false);
             view.sizeDelta = new Vector2(Screen.width, Screen.height);
             var select = view.gameObject.AddComponent<TowerSelect>();
             select.towers = towers;
             select.scrolledObject = carousel.transform;
             select.scrollMultiplier = new Vector3(-12f, 0f, 0f);
-            select.towerName = LabelB("TowerName", view);
+            select.towerName = Label("TowerName", view);
 
-            var scroll = UiB("Scroll", view, typeof(ScrollRect)).GetComponent<ScrollRect>();
+            var scroll = Ui("Scroll", view, typeof(ScrollRect)).GetComponent<ScrollRect>();
             ((RectTransform)scroll.transform).sizeDelta = new Vector2(Screen.width, Screen.height / 2f);
-            scroll.content = UiB("Content", scroll.transform);
+            scroll.content = Ui("Content", scroll.transform);
             scroll.content.sizeDelta = new Vector2(Screen.width * towers.Length, Screen.height / 2f);
             scroll.vertical = false;
             var snap = select.snapScroller = scroll.gameObject.AddComponent<ScrollRectSnapHelper>();
             snap.NumberOfScreens = towers.Length;
             snap.onScreenChanged.AddPersistentListener(select.TowerChanged);
 
-            select.bonusesGui = UiB("Bonuses", view).gameObject;
+            select.bonusesGui = Ui("Bonuses", view).gameObject;
             select.bonuses = UpgradableG.Select(name =>
             {
-                var rect = UiB("Upgrade " + name, select.bonusesGui.transform, typeof(Image), typeof(Button));
+                var rect = Ui("Upgrade " + name, select.bonusesGui.transform, typeof(Image), typeof(Button));
                 var b = rect.gameObject.AddComponent<UIBonusButton>();
                 b.bonus = Resources.Load<BonusSetup>("bonuses/" + name);
                 b.button = rect.GetComponent<Button>();
                 b.scalableTransform = rect;
-                b.progressTransform = UiB("Progress", rect, typeof(Image));
-                b.bonusName = LabelB("Name", rect);
-                b.price = LabelB("Price", rect);
-                b.longText = LabelB("Text", rect);
+                b.progressTransform = Ui("Progress", rect, typeof(Image));
+                b.bonusName = Label("Name", rect);
+                b.price = Label("Price", rect);
+                b.longText = Label("Text", rect);
                 b.longTextFormat = "{0} now, +{1} with the upgrade";
                 b.longTextFormatUpgraded = "{0}, fully upgraded";
                 b.shortTextFormat = "{0}";
@@ -146,10 +146,10 @@ namespace Player
             show.actions.AddPersistentListener(select.ShowSelectedTowerImmediatelly);
             show.actions.AddPersistentListener(() => select.bonusesGui.SetActive(true));
             operations.operations = new[] { show };
-            ButtonB("Play", root, () => operations.InvokeOperation(MenuOperation.TowerShow));
-            ButtonB("Prev", view, snap.down);
-            ButtonB("Next", view, snap.up);
-            ButtonB("Go", view, () =>
+            UiButton("Play", root, () => operations.InvokeOperation(MenuOperation.TowerShow));
+            UiButton("Prev", view, snap.down);
+            UiButton("Next", view, snap.up);
+            UiButton("Go", view, () =>
             {
                 select.ConfirmSelection();
                 Singleton<LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(TowerSelect.SelectedTowerScene());

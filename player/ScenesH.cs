@@ -37,13 +37,13 @@ namespace Player
                 return built;
             var ui = MakeInactive("Challenge", t.hud);
             var visualiser = ui.AddComponent<UIChallengeVisualiser>();
-            visualiser.visual = UiB("ChallengeProgress", ui.transform).gameObject;
-            visualiser.progressImage = UiB("Fill", visualiser.visual.transform, typeof(Image)).GetComponent<Image>();
+            visualiser.visual = Ui("ChallengeProgress", ui.transform).gameObject;
+            visualiser.progressImage = Ui("Fill", visualiser.visual.transform, typeof(Image)).GetComponent<Image>();
             visualiser.progressImage.type = Image.Type.Filled;
 
             var go = MakeInactive("Challenges", t.levelObject.transform);
             var manager = go.AddComponent<ChallengeManager>();
-            manager.challengeText = LabelB("ChallengeName", ui.transform);
+            manager.challengeText = Label("ChallengeName", ui.transform);
             foreach (var kind in new[] { typeof(RunChecker), typeof(StayChecker), typeof(ComboChecker), typeof(DontTurnChecker),
                 typeof(TrickChecker), typeof(MulticountTrickChecker), typeof(TrickOnTopChecker), typeof(NearTrickChecker) })
                 go.AddComponent(kind);
@@ -67,10 +67,10 @@ namespace Player
             var preview = Make("TrickPreview", root, typeof(TrickPreview)).GetComponent<TrickPreview>();
             preview.runner = Make("PreviewRunner", preview.transform, typeof(Animator)).GetComponent<Animator>();
 
-            var panel = UiB("Tricks", root).gameObject;
+            var panel = Ui("Tricks", root).gameObject;
             panel.SetActive(false);
-            UiB("TutorialAnimator", panel.transform, typeof(ValAnimator)).GetComponent<ValAnimator>().id = "tutorial";
-            var tree = UiB("Tree", panel.transform, typeof(ValAnimator), typeof(ValAnimationSet));
+            Ui("TutorialAnimator", panel.transform, typeof(ValAnimator)).GetComponent<ValAnimator>().id = "tutorial";
+            var tree = Ui("Tree", panel.transform, typeof(ValAnimator), typeof(ValAnimationSet));
             var visualiser = tree.gameObject.AddComponent<UISkillVisualiser>();
             visualiser.loadOnStart = true;
             visualiser.inAppPurchasePrefixName = "gesture.unlock.";
@@ -85,10 +85,10 @@ namespace Player
             visualiser.purchasedTrickTextColor = Color.black;
             visualiser.trickColorText = Color.white;
 
-            var list = UiB("TrickList", panel.transform, typeof(UIListViewer));
+            var list = Ui("TrickList", panel.transform, typeof(UIListViewer));
             list.gameObject.SetActive(false);
             visualiser.tricksList = list.GetComponent<UIListViewer>();
-            visualiser.tricksList.content = UiB("content", list);
+            visualiser.tricksList.content = Ui("content", list);
             visualiser.tricksList.itemTemplate = RowTemplateH(list, visualiser);
 
             var sets = tree.GetComponent<ValAnimationSet>();
@@ -101,29 +101,29 @@ namespace Player
             };
             visualiser.valAnimation = sets;
 
-            visualiser.buyArea = UiB("BuyArea", panel.transform);
-            var buy = ButtonB("Buy", visualiser.buyArea, visualiser.buyActualTrick);
-            visualiser.buyText = LabelB("BuyText", buy).gameObject;
+            visualiser.buyArea = Ui("BuyArea", panel.transform);
+            var buy = UiButton("Buy", visualiser.buyArea, visualiser.buyActualTrick);
+            visualiser.buyText = Label("BuyText", buy).gameObject;
             visualiser.buyText.GetComponent<TMP_Text>().text = "Buy";
-            visualiser.lockImage = UiB("Locked", buy, typeof(Image)).gameObject;
-            visualiser.actualPrice = LabelB("Price", visualiser.buyArea);
+            visualiser.lockImage = Ui("Locked", buy, typeof(Image)).gameObject;
+            visualiser.actualPrice = Label("Price", visualiser.buyArea);
             visualiser.buyArea.gameObject.SetActive(false);
-            visualiser.percent = LabelB("Percent", panel.transform);
-            LabelH(ButtonB("Back", panel.transform, visualiser.backButton), "Back");
+            visualiser.percent = Label("Percent", panel.transform);
+            LabelH(UiButton("Back", panel.transform, visualiser.backButton), "Back");
             visualiser.inAppList = Engine.CreatePrefab("ui/unlockGesture", p =>
             {
                 p.AddComponent<RectTransform>();
                 foreach (var name in new[] { "UnlockGesture", "UnlockAll" })
-                    ButtonB(name, p.transform, null).gameObject.AddComponent<ProductConnector>().productId = name == "UnlockAll" ? Beldera.Tetrun.Info.UNLOCK_ALL_GESTURES_ID : "";
+                    UiButton(name, p.transform, null).gameObject.AddComponent<ProductConnector>().productId = name == "UnlockAll" ? Beldera.Tetrun.Info.UNLOCK_ALL_GESTURES_ID : "";
             });
 
-            var fingerObject = UiB("Finger", panel.transform, typeof(SVGImage));
-            var pad = UiB("TutorialGesturator", panel.transform).gameObject.AddComponent<GesturatorTutorialRoot>();
+            var fingerObject = Ui("Finger", panel.transform, typeof(SVGImage));
+            var pad = Ui("TutorialGesturator", panel.transform).gameObject.AddComponent<GesturatorTutorialRoot>();
             pad.image = pad.gameObject.AddComponent<SVGImage>();
             pad.mousePosition = fingerObject;
             pad.gestEnabled = false;
             pad.leafs = LeavesF<GesturatorTutorialLeaf>(pad.transform);
-            var finger = UiB("GuiTutorialFinger", panel.transform).gameObject.AddComponent<GuiTutorialFinger>();
+            var finger = Ui("GuiTutorialFinger", panel.transform).gameObject.AddComponent<GuiTutorialFinger>();
             finger.finger = fingerObject.GetComponent<SVGImage>();
             finger.gesture = pad;
             finger.canvas = (RectTransform)panel.transform;
@@ -146,24 +146,24 @@ namespace Player
                 operations.Add(home);
             menu.operations = operations.ToArray();
 
-            var buttons = UiB("TrickButtons", root);
-            LabelH(ButtonB("TricksButton", buttons, () => menu.InvokeOperation(MenuOperation.TricksShow)), "Tricks");
+            var buttons = Ui("TrickButtons", root);
+            LabelH(UiButton("TricksButton", buttons, () => menu.InvokeOperation(MenuOperation.TricksShow)), "Tricks");
             var anywhere = Make("PreviewTrickFromAnywhere", buttons, typeof(PreviewTrickFromAnywhere)).GetComponent<PreviewTrickFromAnywhere>();
             anywhere.visualiser = visualiser;
             anywhere.menuOperations = menu;
-            LabelH(ButtonB("ChallengeTrick", buttons, anywhere.Show), "Challenge trick");
+            LabelH(UiButton("ChallengeTrick", buttons, anywhere.Show), "Challenge trick");
             return visualiser;
         }
 
         // The leaf of a gesture: its button, lock and challenge marks, and the place of its child leaves.
         static UIGesture LeafTemplateH(Transform tree)
         {
-            var leaf = UiB("template", tree, typeof(Image), typeof(Button)).gameObject.AddComponent<UIGesture>();
+            var leaf = Ui("template", tree, typeof(Image), typeof(Button)).gameObject.AddComponent<UIGesture>();
             leaf.rootButton = leaf.GetComponent<Button>();
             leaf.background = leaf.GetComponent<Image>();
-            leaf.@lock = UiB("lock", leaf.transform, typeof(Image)).gameObject;
-            leaf.challengeIcon = UiB("challenge", leaf.transform, typeof(Image)).gameObject;
-            leaf.rootForChilds = UiB("childs", leaf.transform);
+            leaf.@lock = Ui("lock", leaf.transform, typeof(Image)).gameObject;
+            leaf.challengeIcon = Ui("challenge", leaf.transform, typeof(Image)).gameObject;
+            leaf.rootForChilds = Ui("childs", leaf.transform);
             leaf.rootForChilds.localPosition = new Vector3(0, 120, 0);
             return leaf;
         }
@@ -171,14 +171,14 @@ namespace Player
         // A row: name and price texts, terrain icon, challenge mark, background and text colours, and its button.
         static UIListItem RowTemplateH(Transform list, UISkillVisualiser visualiser)
         {
-            var row = UiB("row", list, typeof(Image), typeof(Button));
+            var row = Ui("row", list, typeof(Image), typeof(Button));
             row.sizeDelta = new Vector2(500, 80);
             row.gameObject.SetActive(false);
             var item = row.gameObject.AddComponent<UIListItem>();
-            var name = LabelB("name", row);
-            item.texts = new[] { name, LabelB("price", row) };
-            item.images = new[] { UiB("terrain", row, typeof(Image)).GetComponent<Image>() };
-            var mark = UiB("challenge", row, typeof(SVGImage));
+            var name = Label("name", row);
+            item.texts = new[] { name, Label("price", row) };
+            item.images = new[] { Ui("terrain", row, typeof(Image)).GetComponent<Image>() };
+            var mark = Ui("challenge", row, typeof(SVGImage));
             mark.gameObject.SetActive(false);
             item.svgImages = new[] { mark.GetComponent<SVGImage>() };
             item.colors = new Graphic[] { row.GetComponent<Image>(), name };

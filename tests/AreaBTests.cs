@@ -31,7 +31,7 @@ public class AreaBTests : GameTest
 
     static Slider Slider(Transform parent, string key, float min, float max)
     {
-        var slider = Scenes.UiB(key, parent, typeof(Slider)).GetComponent<Slider>();
+        var slider = Scenes.Ui(key, parent, typeof(Slider)).GetComponent<Slider>();
         slider.minValue = min;
         slider.maxValue = max;
         var connector = slider.gameObject.AddComponent<DataStoreSliderConnector>();
@@ -95,13 +95,13 @@ public class AreaBTests : GameTest
         return Engine.CreatePrefab(path, go =>
         {
             var viewer = go.AddComponent<UIListViewer>();
-            viewer.content = Scenes.UiB("content", go.transform);
-            var row = Scenes.UiB("row", go.transform, typeof(UIListItem));
+            viewer.content = Scenes.Ui("content", go.transform);
+            var row = Scenes.Ui("row", go.transform, typeof(UIListItem));
             row.sizeDelta = new Vector2(500f, 80f);
             row.gameObject.SetActive(false);
             var item = row.GetComponent<UIListItem>();
-            item.texts = new[] { Scenes.LabelB("name", row), Scenes.LabelB("score", row), Scenes.LabelB("rank", row) };
-            item.colors = new Graphic[] { Scenes.UiB("bg", row, typeof(Image)).GetComponent<Image>() };
+            item.texts = new[] { Scenes.Label("name", row), Scenes.Label("score", row), Scenes.Label("rank", row) };
+            item.colors = new Graphic[] { Scenes.Ui("bg", row, typeof(Image)).GetComponent<Image>() };
             item.buttons = new[] { row.gameObject.AddComponent<Button>() };
             viewer.itemTemplate = item;
         });
@@ -112,7 +112,7 @@ public class AreaBTests : GameTest
     {
         StartGame();
         var popup = PopupWindow.instance;
-        var detail = Engine.CreatePrefab("ui/detail", go => Scenes.LabelB("text", go.transform));
+        var detail = Engine.CreatePrefab("ui/detail", go => Scenes.Label("text", go.transform));
         UIListViewer list = null;
         popup.ShowPopup(ListPrefab("ui/friends"), "Friends", true, copy =>
         {
@@ -233,7 +233,7 @@ public class AreaBTests : GameTest
     {
         StartGame();
         var popup = PopupWindow.instance;
-        var page = Engine.CreatePrefab("ui/page", go => Scenes.LabelB("text", go.transform));
+        var page = Engine.CreatePrefab("ui/page", go => Scenes.Label("text", go.transform));
         popup.ShowPopup(page, "Categories", true);
         popup.ShowPopup(page, "Add report to {0}|" + popup.headerText.text, true);
         Assert.Equal("Add report to Categories", popup.headerText.text);

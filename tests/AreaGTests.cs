@@ -276,33 +276,33 @@ public class AreaGTests : GameTest
         ls.levelPrefab = Engine.CreatePrefab("ui/level", p =>
         {
             p.AddComponent<RectTransform>().sizeDelta = new Vector2(400f, 300f);
-            Scenes.UiB("Name", p.transform, typeof(Text));
-            Scenes.UiB("Image", p.transform, typeof(Image), typeof(Button));
+            Scenes.Ui("Name", p.transform, typeof(Text));
+            Scenes.Ui("Image", p.transform, typeof(Image), typeof(Button));
         });
         ls.bonusPrefab = Engine.CreatePrefab("ui/bonus", p =>
         {
             p.AddComponent<RectTransform>().sizeDelta = new Vector2(300f, 80f);
             var b = p.AddComponent<LevelSelectBonus>();
             p.AddComponent<Button>();
-            b.hover = Scenes.UiB("Hover", p.transform, typeof(Image)).GetComponent<Image>();
-            b.levelName = Scenes.UiB("Name", p.transform, typeof(Text)).GetComponent<Text>();
-            b.plus = Scenes.UiB("Plus", p.transform);
-            Scenes.UiB("Image", p.transform, typeof(Image));
+            b.hover = Scenes.Ui("Hover", p.transform, typeof(Image)).GetComponent<Image>();
+            b.levelName = Scenes.Ui("Name", p.transform, typeof(Text)).GetComponent<Text>();
+            b.plus = Scenes.Ui("Plus", p.transform);
+            Scenes.Ui("Image", p.transform, typeof(Image));
         });
         ls.buttonPrefab = Engine.CreatePrefab("ui/slot", p =>
         {
             var b = p.AddComponent<BonusButtonMenu>();
             p.AddComponent<Button>();
-            b.icon = Scenes.UiB("Icon", p.transform, typeof(Image)).GetComponent<Image>();
-            b.hover = Scenes.UiB("Hover", p.transform);
+            b.icon = Scenes.Ui("Icon", p.transform, typeof(Image)).GetComponent<Image>();
+            b.hover = Scenes.Ui("Hover", p.transform);
         });
-        ls.levelContainer = Scenes.UiB("Levels", go.transform);
-        ls.bonusContainer = Scenes.UiB("Bonuses", go.transform);
-        ls.buttonsRoot = Scenes.UiB("Slots", go.transform);
-        ls.buttonAdd = Scenes.UiB("Add", go.transform);
-        ls.prev = Scenes.UiB("Prev", go.transform, typeof(Button)).GetComponent<Button>();
-        ls.next = Scenes.UiB("Next", go.transform, typeof(Button)).GetComponent<Button>();
-        ls.levelScroll = Scenes.UiB("Scroll", go.transform, typeof(ScrollRect)).GetComponent<ScrollRect>();
+        ls.levelContainer = Scenes.Ui("Levels", go.transform);
+        ls.bonusContainer = Scenes.Ui("Bonuses", go.transform);
+        ls.buttonsRoot = Scenes.Ui("Slots", go.transform);
+        ls.buttonAdd = Scenes.Ui("Add", go.transform);
+        ls.prev = Scenes.Ui("Prev", go.transform, typeof(Button)).GetComponent<Button>();
+        ls.next = Scenes.Ui("Next", go.transform, typeof(Button)).GetComponent<Button>();
+        ls.levelScroll = Scenes.Ui("Scroll", go.transform, typeof(ScrollRect)).GetComponent<ScrollRect>();
         ls.levelScroll.content = ls.levelContainer;
         var strip = ls.levelScroll.gameObject.AddComponent<LevelSelectDraggingHandler>();
         go.SetActive(true);
