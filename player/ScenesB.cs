@@ -90,9 +90,6 @@ namespace Player
             panel.gameObject.SetActive(true);
         }
 
-
-
-
         /// <summary>A blank clip of the given length.</summary>
         public static AudioClip ClipB(string name, float seconds)
         {

@@ -209,9 +209,6 @@ namespace Player
             return Resources.Load<GameObject>(path) ?? Engine.CreatePrefab(path, build);
         }
 
-
-
-
         static Button CallD(RectTransform button, Component target, string method)
         {
             var call = button.gameObject.AddComponent<ButtonCall>();

@@ -240,7 +240,5 @@ namespace Player
             if (end != null)
                 board.gameHighlights = end.gameHighlights;
         }
-
-
     }
 }

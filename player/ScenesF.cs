@@ -4,6 +4,7 @@ using Beldera.JSONBase;
 using Gesturator;
 using SVGImporter;
 using TMPro;
+using Levels;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -51,7 +52,7 @@ namespace Player
             tutorial.canvas = (RectTransform)hud;
             tutorial.testTime = 0.3f;
 
-            BuildEndScreenF(hud);
+            BuildEndScreenF(hud, t.levelObject.GetComponent<LevelOperationsHelper>());
             Make("GestureHints", t.levelObject.transform, typeof(ResolveNewUnlockedGestures));
 
             var replay = Make("Replay", t.levelObject.transform, typeof(GestureReplay), typeof(CameraChanger), typeof(TerrainModeChanger));
@@ -67,7 +68,6 @@ namespace Player
             foreach (var flip in new[] { "frontflip", "backflip", "wallbackflip" })
                 animator.SetStateLength(flip, 0.8f);
         }
-
 
         static T[] LeavesF<T>(Transform pad) where T : GesturatorLeaf
         {
@@ -88,10 +88,8 @@ namespace Player
             return counter;
         }
 
-
-
         /// <summary>The end screen (EndGameController) and the continue offer it shows in the popup.</summary>
-        static void BuildEndScreenF(Transform hud)
+        static void BuildEndScreenF(Transform hud, LevelOperationsHelper operations)
         {
             var endObject = Ui("EndGame", hud).gameObject;
             var end = endObject.AddComponent<EndGameController>();
@@ -110,6 +108,11 @@ namespace Player
             end.totalMoney = CounterF("Coins", menu.transform);
             end.doubleCoins = UiButton("DoubleCoins", menu.transform, end.ShowDoubleAd).GetComponent<Button>();
             UiButton("Replay", menu.transform, end.replay).GetComponent<Button>();
+            UiButton("Menu", menu.transform, () =>
+            {
+                operations.exit();
+                Singleton<LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(Menu);
+            });
             end.variants = new[] { "GESTURE_UNLOCKED", "TRICK_AVAILABLE" }.Select(name =>
             {
                 var variant = Ui(name, menu.transform).gameObject;
