@@ -53,8 +53,6 @@ namespace UnityEngine
         }
         public AnimationState this[string name] => name != null && States.TryGetValue(name, out var s) ? s : null;
         public bool isPlaying => States.Values.Any(s => s.enabled);
-        public bool IsPlaying(string name) => this[name]?.enabled == true;
-        public int GetClipCount() => States.Count;
         public IEnumerator GetEnumerator() => States.Values.ToList().GetEnumerator();
 
         public void AddClip(AnimationClip clip, string newName)

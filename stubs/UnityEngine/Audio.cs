@@ -26,14 +26,10 @@ namespace UnityEngine
         public bool loop, mute, playOnAwake = true;
         bool paused;
         public bool isPlaying { get; private set; }
-        public int oneShotCount { get; private set; }
 
         public void Play() { isPlaying = true; paused = false; }
         public void Stop() { isPlaying = false; paused = false; time = 0f; }
         public void Pause() { paused = true; }
-        public void UnPause() { paused = false; }
-        public void PlayOneShot(AudioClip clip) { oneShotCount++; }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { oneShotCount++; }
 
         void OnEnable() { if (playOnAwake && clip != null) Play(); }
         void OnDisable() { isPlaying = false; }

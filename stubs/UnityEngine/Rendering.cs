@@ -28,8 +28,6 @@ namespace UnityEngine
         public static void SetGlobalColor(int id, Color value) { globals[id] = value; }
         public static void SetGlobalFloat(string name, float value) { globals[PropertyToID(name)] = new Vector4(value, 0f, 0f); }
         public static void SetGlobalFloat(int id, float value) { globals[id] = new Vector4(value, 0f, 0f); }
-        public static Color GetGlobalColor(string name) => globals.TryGetValue(PropertyToID(name), out var v) ? v : default(Color);
-        public static float GetGlobalFloat(string name) => globals.TryGetValue(PropertyToID(name), out var v) ? v.x : 0f;
     }
 
     public class Material : Object
@@ -77,10 +75,8 @@ namespace UnityEngine
         Vector4 ST(int id) => textureST.TryGetValue(id, out var v) ? v : new Vector4(1f, 1f, 0f, 0f);
         public void SetTextureOffset(string name, Vector2 value) => SetTextureOffset(Shader.PropertyToID(name), value);
         public void SetTextureOffset(int id, Vector2 value) { var v = ST(id); textureST[id] = new Vector4(v.x, v.y, value.x, value.y); }
-        public Vector2 GetTextureOffset(string name) { var v = ST(Shader.PropertyToID(name)); return new Vector2(v.z, v.w); }
         public void SetTextureScale(string name, Vector2 value) => SetTextureScale(Shader.PropertyToID(name), value);
         public void SetTextureScale(int id, Vector2 value) { var v = ST(id); textureST[id] = new Vector4(value.x, value.y, v.z, v.w); }
-        public Vector2 GetTextureScale(string name) => ST(Shader.PropertyToID(name));
     }
 
     public class Mesh : Object
@@ -201,8 +197,6 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = color;
         }
-        public Color[] GetPixels() => (Color[])m_Pixels.Clone();
-        public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
         public void Apply() { }
         public void ReadPixels(Rect source, int destX, int destY)
         {
@@ -314,7 +308,6 @@ namespace UnityEngine
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect { get => aspectValue > 0f ? aspectValue : pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; set => aspectValue = value; }
-        public void ResetAspect() { aspectValue = 0f; }
 
         public Ray ScreenPointToRay(Vector3 position)
         {
@@ -431,7 +424,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         static int level;
-        public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index) { level = index; }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
     }

@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum AvatarTarget { Root, Body, LeftFoot, RightFoot, LeftHand, RightHand }
     public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
     public enum HumanBodyBones { Hips = 0, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head, LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand }
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
     public struct MatchTargetWeightMask
     {
@@ -31,8 +30,6 @@ namespace UnityEngine
         public float length { get { return stateLength; } }
         public float speed { get { return stateSpeed; } }
         public bool loop { get { return looping; } }
-        public bool IsName(string name) { return Animator.StringToHash(name) == hash || Animator.StringToHash(name) == fullPathHash; }
-        public bool IsTag(string tag) { return false; }
     }
 
     public class StateMachineBehaviour : ScriptableObject
@@ -44,7 +41,6 @@ namespace UnityEngine
         public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    public class RuntimeAnimatorController : Object { }
 
     public class Animator : Behaviour
     {
@@ -58,9 +54,6 @@ namespace UnityEngine
         float transitionLeft;
 
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public bool isMatchingTarget { get; private set; }
         public Vector3 deltaPosition { get { return Vector3.zero; } }
         public Quaternion deltaRotation { get { return Quaternion.identity; } }
@@ -95,8 +88,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
         public float GetFloat(int id) { return parameters.TryGetValue(id, out var v) && v is float f ? f : 0f; }
-        /// <summary>Whether a trigger is set and not yet consumed (for the host and tests).</summary>
-        public bool IsTriggerSet(string name) { return GetBool(StringToHash(name)); }
 
         // States
         public void SetStateLength(string state, float seconds) { lengths[StringToHash(state)] = seconds; }
@@ -126,8 +117,6 @@ namespace UnityEngine
         {
             Enter(hash, normalizedTime, duration * Length(hash));
         }
-        public void CrossFadeInFixedTime(int hash, float duration) { Enter(hash, 0f, duration); }
-        public void CrossFadeInFixedTime(string state, float duration) { Enter(StringToHash(state), 0f, duration); }
 
         float Length(int hash) { return lengths.TryGetValue(hash, out var l) ? l : 1f; }
         void Enter(int hash, float normalizedTime, float transition)
@@ -156,7 +145,6 @@ namespace UnityEngine
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return current; }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return current; }
         public bool IsInTransition(int layer) { return transitionLeft > 0f; }
         public int layerCount { get { return 1; } }
 
@@ -169,7 +157,6 @@ namespace UnityEngine
         public void SetIKRotation(AvatarIKGoal goal, Quaternion rotation) { }
         public void SetIKPositionWeight(AvatarIKGoal goal, float weight) { }
         public void SetIKRotationWeight(AvatarIKGoal goal, float weight) { }
-        public void Rebind() { parameters.Clear(); hasState = false; }
         public void Update(float deltaTime) { Advance(deltaTime); }
     }
 

@@ -76,7 +76,6 @@ namespace UnityEngine
             return Engine.resources.Where(r => (prefix == "" || r.Key.StartsWith(prefix) || r.Key == path) && type.IsInstanceOfType(r.Value))
                 .Select(r => r.Value).ToArray();
         }
-        public static void UnloadUnusedAssets() { }
     }
 
     public static class PlayerPrefs
@@ -103,9 +102,7 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out var v) && v.Type == JTokenType.Integer ? (int)v : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { return values.TryGetValue(key, out var v) && (v.Type == JTokenType.Float || v.Type == JTokenType.Integer) ? (float)v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out var v) && v.Type == JTokenType.String ? (string)v : defaultValue; }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (values.Remove(key)) Save(); }
-        public static void DeleteAll() { values.Clear(); Save(); }
     }
 
     public static class JsonUtility
@@ -152,8 +149,6 @@ namespace UnityEngine
             return JsonConvert.DeserializeObject(json, type, settings);
         }
         public static void FromJsonOverwrite(string json, object target) { JsonConvert.PopulateObject(json, target, settings); }
-        public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, settings); }
-        public static string ToJson(object obj, bool prettyPrint) { return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings); }
     }
 
     public interface ISerializationCallbackReceiver

@@ -25,7 +25,6 @@ namespace UnityEngine
         static float fixedAccumulator;
         internal static string CurrentSceneName = "";
         public static bool QuitRequested { get; internal set; }
-        public static int MainThreadId { get; private set; } = Environment.CurrentManagedThreadId;
 
         /// <summary>A fresh engine: no objects, no scenes, time at zero, PlayerPrefs and the input cleared.</summary>
         public static void Reset()
@@ -47,7 +46,6 @@ namespace UnityEngine
             Purchasing.UnityPurchasing.ResetForTests();
             CurrentSceneName = "";
             QuitRequested = false;
-            MainThreadId = Environment.CurrentManagedThreadId;
         }
 
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
@@ -283,7 +281,7 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
-            var co = new Coroutine { owner = owner, root = routine };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             if (owner.destroyed || !owner.gameObject.activeInHierarchy)
             {
@@ -294,10 +292,6 @@ namespace UnityEngine
             coroutines.Add(co);
             Advance(co);
             return co;
-        }
-        internal static void StopCoroutine(MonoBehaviour owner, Func<Coroutine, bool> match)
-        {
-            foreach (var co in coroutines.Where(c => c.owner == owner && match(c)).ToList()) { co.done = true; coroutines.Remove(co); }
         }
         static void ResumeCoroutines(bool endOfFrame)
         {

@@ -36,7 +36,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy
         {
@@ -105,11 +104,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
 
         public void SendMessage(string methodName) { foreach (var c in components.ToArray()) Engine.Send(c, methodName); }
-        public void BroadcastMessage(string methodName)
-        {
-            SendMessage(methodName);
-            foreach (Transform child in transform) child.gameObject.BroadcastMessage(methodName);
-        }
 
         public static GameObject Find(string name)
         {
@@ -126,8 +120,6 @@ namespace UnityEngine
             }
             return Engine.objects.FirstOrDefault(o => !o.destroyed && o.name == name && o.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return Engine.objects.FirstOrDefault(o => !o.destroyed && o.tag == tag && o.activeInHierarchy); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
     }
 
     public class Component : Object
@@ -150,7 +142,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
         public void SendMessage(string methodName) { go.SendMessage(methodName); }
-        public void BroadcastMessage(string methodName) { go.BroadcastMessage(methodName); }
     }
 
     public class Behaviour : Component
@@ -172,27 +163,15 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; }
         public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(System.Collections.IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var co = StartCoroutine((System.Collections.IEnumerator)Engine.Call(this, methodName));
-            if (co != null) co.method = methodName;
-            return co;
-        }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, c => c == routine); }
-        public void StopCoroutine(System.Collections.IEnumerator routine) { Engine.StopCoroutine(this, c => c.root == routine); }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutine(this, c => c.method == methodName); }
-        public void StopAllCoroutines() { Engine.StopCoroutine(this, c => true); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine((System.Collections.IEnumerator)Engine.Call(this, methodName)); }
 
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking() { return Engine.invokes.Any(i => i.owner == this); }
-        public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && i.method == methodName); }
     }
 
     public class ScriptableObject : Object

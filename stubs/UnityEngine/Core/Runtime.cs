@@ -117,8 +117,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void Break() { }
     }
 
@@ -133,11 +131,9 @@ namespace UnityEngine
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
         public static float dpi { get; set; } = 420f;
-        public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static void SetResolution(int w, int h, bool full) { SetResolution(w, h, full, 0); }
-        public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) { width = w; height = h; }
     }
 
     public enum GraphicsDeviceType { OpenGLES2 = 8, OpenGLES3 = 11, Vulkan = 21, Null = 4 }
@@ -163,42 +159,34 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
-        static readonly bool[] mouse = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
+        static readonly bool[] mouse = new bool[3];
         static readonly List<Touch> touches = new List<Touch>();
         public static Vector3 mousePosition { get; set; }
         public static string inputString { get; set; } = "";
         public static bool touchSupported { get { return true; } }
-        public static bool multiTouchEnabled { get; set; }
         public static int touchCount { get { return touches.Count; } }
         public static Touch GetTouch(int index) { return touches[index]; }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetMouseButton(int button) { return mouse[button]; }
-        public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
-        public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
-        public static float GetAxis(string axis) { return 0f; }
 
         // What the host's input device says for the coming frame.
         public static void PressKey(KeyCode key) { held.Add(key); down.Add(key); }
         public static void ReleaseKey(KeyCode key) { held.Remove(key); }
         public static void SetMouse(Vector3 position, bool pressed)
         {
-            if (pressed && !mouse[0]) mouseDown[0] = true;
-            if (!pressed && mouse[0]) mouseUp[0] = true;
             mouse[0] = pressed;
             mousePosition = position;
         }
-        public static void SetTouches(params Touch[] current) { touches.Clear(); touches.AddRange(current); }
         internal static void EndFrame()
         {
             down.Clear();
-            mouseDown[0] = mouseUp[0] = false;
             inputString = "";
         }
         internal static void ResetState()
         {
             held.Clear(); down.Clear(); touches.Clear();
-            for (int i = 0; i < 3; i++) mouse[i] = mouseDown[i] = mouseUp[i] = false;
+            for (int i = 0; i < 3; i++) mouse[i] = false;
             mousePosition = Vector3.zero; inputString = "";
         }
     }

@@ -108,7 +108,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string name) => name != null && layers.TryGetValue(name, out var l) ? l : -1;
-        public static string LayerToName(int layer) { foreach (var p in layers) if (p.Value == layer) return p.Key; return ""; }
         public static int GetMask(params string[] names)
         {
             int mask = 0;
