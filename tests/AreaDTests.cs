@@ -93,7 +93,8 @@ public class AreaDTests : GameTest, IDisposable
         Commands.Click(Form + "facebook");
         Assert.True(Engine.RunUntil(() => Dialog.isActive && Dialog.header.text == "Progress not synchronised"));
         Assert.Equal(25, Persist.Get<int>("gameCount"));
-        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
+        // The save and the load each may ask first; their dialogs put "Restore server version" on different buttons.
+        Commands.Click("PermanentContainer/ConfirmationManager/window/" + (Dialog.confirmText.text == "Restore server version" ? "confirm" : "cancel"));
         Assert.True(WaitFor(() => Persist.Get<int>("gameCount") == 30));
         Assert.Equal(9, PlayerPrefs.GetInt(PlayFabConnector.localVersionKey));
     }
