@@ -123,6 +123,7 @@ namespace Player
         static void BuildTower()
         {
             var tower = BuildTowerScene();
+            AddTowerB(tower);
             AddTowerG(tower);
             AddTowerH(tower);
         }

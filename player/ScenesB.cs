@@ -11,8 +11,8 @@ namespace Player
     public static partial class Scenes
     {
         /// <summary>
-        /// Area B's part of the permanent scene, under its root: the dialog window, the popup, the sound effects and
-        /// the music, with blank clips standing in for the sounds.
+        /// Area B's part of the permanent scene, under its root: the dialog window, the popup and the sound effects, with
+        /// blank clips standing in for the sounds.
         /// </summary>
         public static void BuildPermanentB(Transform root)
         {
@@ -46,27 +46,14 @@ namespace Player
 
             var effects = ScriptableObject.CreateInstance<SoundEffectList>();
             effects.list = new[] { EffectB("footStep", 0.2f), EffectB("handStep", 0.2f), EffectB("breath", 1f), EffectB("bonus", 0f),
-                EffectB("touchPart", 0.1f), EffectB("debug", 0f) };
+                EffectB("touchPart", 0.1f), EffectB("debug", 0f), EffectB("floor", 0f) };
+            effects.list[6].sync = SyncType.anyBeat;
             var sound = MakeInactive("SoundEffectPlayer", root);
             sound.AddComponent<SoundEffectPlayer>().setup = effects;
-
-            var tracks = ScriptableObject.CreateInstance<BlendingMusicList>();
-            tracks.resourcePaths = new[] { "music/menu", "music/tower", "music/tower2" };
-            foreach (var path in tracks.resourcePaths) Engine.RegisterResource(path, ClipB(path, 120f));
-            var musicObject = MakeInactive("BlendingMusic", root);
-            var music = musicObject.AddComponent<BlendingMusic>();
-            music.setup = tracks;
-            music.firstAudioClip = Resources.Load<AudioClip>(tracks.resourcePaths[0]);
-            music.blendDuration = 1f;
-            music.pitchChangeDuration = 1f;
-            music.destroyFadeOutDuration = 1f;
-            // The permanent scene outlives every scene switch, so the music must not end with its first scene.
-            music.useOnlyOnScenesWithSameName = false;
 
             dialog.SetActive(true);
             popupObject.SetActive(true);
             sound.SetActive(true);
-            musicObject.SetActive(true);
         }
 
         /// <summary>
@@ -88,6 +75,50 @@ namespace Player
             connector.value = Gesturator.GesturatorScaler.GesutatorSizeKey;
             size.onValueChanged.AddPersistentListener(connector.SetValue);
             panel.gameObject.SetActive(true);
+
+            Engine.RegisterResource("music/menu", ClipB("music/menu", 120f));
+            var music = MakeInactive("Music", root).AddComponent<AudioSource>();
+            music.clip = Resources.Load<AudioClip>("music/menu");
+            music.loop = true;
+            music.gameObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// Area B's part of the tower scene: the music, whose first track is the first scene set's and whose list holds
+        /// one track per scene set (it keeps playing through a restart of the tower and fades out on leaving it); its beat
+        /// for the synced effects; the runner's steps (its clips' animation events) and the mark
+        /// that rises with each completed floor.
+        /// </summary>
+        public static void AddTowerB(TowerParts t)
+        {
+            var tracks = ScriptableObject.CreateInstance<BlendingMusicList>();
+            tracks.resourcePaths = new[] { "music/tower", "music/tower2", "music/tower3" };
+            foreach (var path in tracks.resourcePaths) Engine.RegisterResource(path, ClipB(path, 120f));
+            var musicObject = MakeInactive("BlendingMusic", null);
+            var music = musicObject.AddComponent<BlendingMusic>();
+            music.setup = tracks;
+            music.firstAudioClip = Resources.Load<AudioClip>(tracks.resourcePaths[0]);
+            music.blendDuration = 1f;
+            music.pitchChangeDuration = 1f;
+            music.destroyFadeOutDuration = 1f;
+            musicObject.SetActive(true);
+            // The music blends between its two sources: a beat detector follows each, and the playing one gives the beat.
+            foreach (var source in BlendingMusic.Instance.GetComponents<AudioSource>())
+                Make("BPMDetector", t.levelObject.transform).AddComponent<BPMDetector>().music = source;
+
+            t.player.AddComponent<SoundEffectHandler>();
+            var animator = t.player.GetComponent<Animator>();
+            animator.AddEvent(MotionControl.RunState, 0.25f, "Play", "footStep;1");
+            animator.AddEvent(MotionControl.RunState, 0.75f, "Play", "footStep;1");
+            animator.AddEvent("climb", 0.5f, "Play", "handStep;1");
+
+            var mark = MakeInactive("NextLevel", null);
+            var animation = mark.AddComponent<Animation>();
+            animation.clip = new AnimationClip { name = "nextLevel", length = 1f };
+            var next = mark.AddComponent<NextLevelReached>();
+            next.root = t.levelObject.transform;
+            next.sound = "floor";
+            mark.SetActive(true);
         }
 
         /// <summary>A blank clip of the given length.</summary>

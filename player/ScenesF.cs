@@ -61,6 +61,10 @@ namespace Player
             global.gestureReplay = replay.GetComponent<GestureReplay>();
             global.cameraChanger = replay.GetComponent<CameraChanger>();
             global.terrainModeChanger = replay.GetComponent<TerrainModeChanger>();
+            // The run is recorded from its start, once the scene's objects are awake, for the end screen's Replay.
+            var record = replay.AddComponent<Beldera.EnableDisableActions>();
+            record.delay = 0.01f;
+            record.onEnable.AddPersistentListener(global.StartRecord);
 
             var animator = t.player.GetComponent<Animator>();
             animator.SetStateLength("climb", 0.5f);

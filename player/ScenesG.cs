@@ -27,6 +27,7 @@ namespace Player
             Tuple.Create("die", typeof(DieBonus), true),
             Tuple.Create("random", typeof(RandomBonus), true),
             Tuple.Create("pauseCubes", typeof(PauseCubes), true),
+            Tuple.Create("challenge", typeof(GetChallenge), true),
         };
 
         static readonly string[] UpgradableG = BonusesG.Take(6).Select(b => b.Item1).ToArray();

@@ -32,7 +32,7 @@ public class SoundEffectHandler : MonoBehaviour {
 			float value;
 			if (float.TryParse(parts[1], out value)) {
 				// second part is a number
-				SoundEffectPlayer.Instance.play(effect);
+				SoundEffectPlayer.Instance.play(parts[0], value);
 				Emit(effect);
 			} else {
 				// We have to gain the parameter from animator
@@ -40,7 +40,7 @@ public class SoundEffectHandler : MonoBehaviour {
 					PridaVia.CLogger.LogWarningFormat("#sounds# Attach sound effect handler to object with Animator for volume driven by parameter.");
 					return;
 				}
-				SoundEffectPlayer.Instance.play(effect, animator.GetFloat(parts[1]));
+				SoundEffectPlayer.Instance.play(parts[0], animator.GetFloat(parts[1]));
 				Emit(effect);
 			}
 		}

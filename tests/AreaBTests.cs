@@ -150,39 +150,50 @@ public class AreaBTests : GameTest
     }
 
     [Fact]
-    public void MusicSwitchesByIdAndEffectsPlayByKeyWithTheirPauseAndBeat()
+    public void Job30_TheTowerPlaysItsTrackStepsAndANewFloorOnTheBeat_AlsoAfterTheTrackAndTheSceneChange()
     {
-        StartGame();
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name != Scenes.Boot));
-        var music = BlendingMusic.Instance;
-        var sources = music.GetComponents<AudioSource>();
-        Assert.True(sources[0].isPlaying);
-        music.SwitchToId(1);
-        Engine.Run(0.5f);
-        Assert.InRange(sources[1].volume, 0.2f, 0.8f);
-        Engine.Run(1f);
-        Assert.Equal("music/tower", sources[1].clip.name);
-        Assert.Equal(1f, sources[1].volume);
-        Assert.False(sources[0].enabled);
+        var printed = new System.IO.StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(printed);
+        try
+        {
+            StartGame();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial && Level.Exists));
+            Assert.Contains("[audio] music/tower\n", printed.ToString());
+            Player.Swipe.Run("3");
+            Engine.Run(2f);
+            Assert.Contains("[audio] footStep\n", printed.ToString());
 
-        var handler = Scenes.Make("runner", null, typeof(SoundEffectHandler)).GetComponent<SoundEffectHandler>();
-        var step = SoundEffectPlayer.Instance.setup.list.First(e => e.key == "footStep");
-        handler.Play("footStep");
-        Assert.True(step.source.isPlaying);
-        step.source.Stop();
-        handler.Play("footStep");
-        Assert.False(step.source.isPlaying);
-        Engine.Run(0.3f);
-        handler.Play("footStep");
-        Assert.True(step.source.isPlaying);
+            var floor = SoundEffectPlayer.Instance.setup.list.First(e => e.key == "floor");
+            foreach (var track in new[] { 0, 1 })
+            {
+                BlendingMusic.Instance.SwitchToId(track);
+                Engine.Run(1.5f);
+                floor.source.Stop();
+                Level.Instance.terrain.moveTerrainUp();
+                Engine.Step(1);
+                Assert.False(floor.source.isPlaying);
+                Assert.True(Engine.RunUntil(() => floor.source.isPlaying, 1f));
+            }
 
-        var bonus = SoundEffectPlayer.Instance.setup.list.First(e => e.key == "bonus");
-        bonus.sync = SyncType.anyBeat;
-        Scenes.Make("beat", null, typeof(BPMDetector)).GetComponent<BPMDetector>().music = sources[1];
-        handler.Play("bonus");
-        Assert.False(bonus.source.isPlaying);
-        Assert.True(Engine.RunUntil(() => bonus.source.isPlaying, 1f));
-        Assert.DoesNotContain(bonus, SoundEffectPlayer.Instance.waiting);
+            int left = printed.ToString().Length;
+            Levels.LevelLoader.Instance.loadLevel(Scenes.Menu);
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Menu));
+            Assert.Contains("[audio] music/menu\n", printed.ToString().Substring(left));
+            Assert.True(Engine.RunUntil(() => !Levels.LevelLoader.Instance.black.IsActive()));
+            Levels.LevelLoader.Instance.loadLevel(Scenes.Tutorial);
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial && Level.Exists));
+            Engine.Run(1f);
+            int at = printed.ToString().Length;
+            Player.Swipe.Run("3");
+            Engine.Run(2f);
+            Assert.Contains("[audio] footStep\n", printed.ToString().Substring(at));
+            Assert.Empty(Errors);
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
     }
 
     [Fact]

@@ -323,15 +323,16 @@ public class AreaFTests : GameTest
     {
         var mc = StartRun();
         var replay = GlobalReplay.Instance;
+        Assert.Equal(GlobalReplay.State.Recording, replay.state);
         var pieces = new List<string>();
         LevelOperations.Instance.subscribe<PartSpawned>(p => pieces.Add(p.handler.part.id + "/" + p.handler.rotation + "/" + p.handler.position));
-        replay.StartRecord();
         Player.Swipe.Run("3");
         Engine.Run(1.5f);
         Player.Swipe.Run("8");
         Engine.Run(3);
         Die();
         var recorded = pieces.ToList();
+        int scored = LevelStats.Instance.score;
         var record = replay.getLastRecord();
         Assert.Equal(new[] { 3, 8 }, record.gesturator.Select(g => g.gesture));
         Assert.NotEmpty(recorded);
@@ -344,7 +345,8 @@ public class AreaFTests : GameTest
         Assert.Equal(GlobalReplay.State.Replaying, replay.state);
         Engine.RunUntil(() => replay.state == GlobalReplay.State.Disabled, 20);
         Assert.Equal(new[] { 3, 8 }, newGestures);
-        Assert.Equal(recorded, pieces);
+        Assert.Equal(recorded, pieces.Skip(pieces.Count - recorded.Count));
+        Assert.Equal(2 * scored, LevelStats.Instance.score);
         Assert.Contains(cam, CircleCamera.Instance.setup.camera);
         NoErrors();
     }

@@ -63,7 +63,9 @@ public class AreaHTests : GameTest
         Engine.Run(2);
         Assert.True(bar.visual.transform.localScale.x < 0.01f);
 
-        var bonus = Scenes.Make("ChallengeBonus", null, typeof(GetChallenge)).GetComponent<GetChallenge>();
+        var challengeBonus = Bonusator.BonusManager.Instance.bonuses.First(b => b.handler is GetChallenge);
+        var bonus = (GetChallenge)challengeBonus.handler;
+        Assert.NotNull(challengeBonus.inGameSpawnObject);
         Assert.True(bonus.CanBeSpawned());
         manager.newChallengeAfter = 0;
         Engine.Step(1);
@@ -71,7 +73,7 @@ public class AreaHTests : GameTest
         Assert.NotEqual(0, next);
         Assert.False(bonus.CanBeSpawned());
         string shown = manager.challengeText.text;
-        bonus.action(null, false);
+        bonus.action(challengeBonus, false);
         Assert.NotEqual(next, ChallengeManager.ActualChallengeId);
         Engine.Step(1);
         Assert.NotEqual(shown, manager.challengeText.text);

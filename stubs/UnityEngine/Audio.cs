@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's audio (AudioSource, AudioClip, AudioListener, AudioMixer): property bags with no output;
-// a playing source advances its time. Written from the game's calls.
+// a playing source advances its time. A source that plays a clip prints it ("[audio] music/tower"). Written from the
+// game's calls.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
@@ -27,11 +28,11 @@ namespace UnityEngine
         bool paused;
         public bool isPlaying { get; private set; }
 
-        public void Play() { isPlaying = true; paused = false; }
+        public void Play() { isPlaying = true; paused = false; if (clip != null) Console.WriteLine("[audio] " + clip.name); }
         public void Stop() { isPlaying = false; paused = false; time = 0f; }
         public void Pause() { paused = true; }
 
-        void OnEnable() { if (playOnAwake && clip != null) Play(); }
+        void OnEnable() { if (playOnAwake && clip != null && !isPlaying) Play(); }
         void OnDisable() { isPlaying = false; }
         void Update()
         {

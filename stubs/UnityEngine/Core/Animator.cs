@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Animator: a parameter store (by name or hash) and a current state that Play and
 // CrossFade set, with normalizedTime advancing with time; state machine behaviours run on the state the host attached
-// them to (OnStateEnter on entry, OnStateUpdate each frame, OnStateExit on leaving). No root motion, no blending.
+// them to (OnStateEnter on entry, OnStateUpdate each frame, OnStateExit on leaving), and the animation events the host
+// put on a state's clip call their function on the object's components. No root motion, no blending.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +50,7 @@ namespace UnityEngine
         readonly Dictionary<int, float> lengths = new Dictionary<int, float>();
         readonly Dictionary<int, List<StateMachineBehaviour>> behaviours = new Dictionary<int, List<StateMachineBehaviour>>();
         readonly Dictionary<int, Transform> bones = new Dictionary<int, Transform>();
+        readonly Dictionary<int, List<(float time, string function, string parameter)>> events = new Dictionary<int, List<(float, string, string)>>();
         AnimatorStateInfo current;
         bool hasState;
         float transitionLeft;
@@ -97,6 +99,13 @@ namespace UnityEngine
             if (!behaviours.TryGetValue(h, out var list)) behaviours[h] = list = new List<StateMachineBehaviour>();
             list.Add(behaviour);
         }
+        /// <summary>An animation event of the state's clip, as the clip asset holds it: each time the state passes that normalized time (within a loop), the function is called with the parameter.</summary>
+        public void AddEvent(string state, float normalizedTime, string function, string parameter)
+        {
+            int h = StringToHash(state);
+            if (!events.TryGetValue(h, out var list)) events[h] = list = new List<(float, string, string)>();
+            list.Add((normalizedTime, function, parameter));
+        }
         public T GetBehaviour<T>() where T : StateMachineBehaviour { return behaviours.Values.SelectMany(l => l).OfType<T>().FirstOrDefault(); }
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return behaviours.Values.SelectMany(l => l).OfType<T>().ToArray(); }
         public void SetBoneTransform(HumanBodyBones bone, Transform t) { bones[(int)bone] = t; }
@@ -139,7 +148,12 @@ namespace UnityEngine
         {
             if (!hasState) return;
             float step = dt * speed;
+            float before = current.normalizedTime;
             current.time += step;
+            if (events.TryGetValue(current.hash, out var list))
+                foreach (var e in list.ToList())
+                    if (Mathf.Floor(current.normalizedTime - e.time) > Mathf.Floor(before - e.time))
+                        foreach (var c in gameObject.GetComponents<Component>()) Engine.Send(c, e.function, e.parameter);
             transitionLeft = Math.Max(0f, transitionLeft - step);
             Notify(current.hash, (b, info) => b.OnStateUpdate(this, info, 0));
         }
