@@ -40,6 +40,7 @@ namespace Player
         /// <summary>Invokes the Button at the object path, as a finger on it would.</summary>
         public static void Click(string path)
         {
+            if (GameObject.Find("PermanentContainer/LevelLoader/black") != null) throw new InvalidOperationException("the loader's black overlay is up: the click does not reach " + path);
             var go = GameObject.Find(path);
             var button = go == null ? null : go.GetComponent<Button>();
             if (button == null || !button.interactable) throw new InvalidOperationException("no active button at " + path);
@@ -56,7 +57,7 @@ namespace Player
             var field = go == null ? null : go.GetComponent<TMPro.TMP_InputField>();
             if (slider != null) slider.value = F(value);
             else if (dropdown != null) dropdown.value = int.Parse(value);
-            else if (field != null) field.text = value;
+            else if (field != null) { field.text = value; field.onEndEdit.Invoke(value); }
             else throw new InvalidOperationException("no slider, dropdown or text field at " + path);
             Engine.Step(1);
             Console.WriteLine(go.name + ": " + (slider != null ? slider.value.ToString(CultureInfo.InvariantCulture) : dropdown != null ? dropdown.value.ToString() : field.text));
@@ -74,10 +75,11 @@ namespace Player
             Ended = true;
         }
 
+        /// <summary>A finger down at the screen point, held there for a few frames, and up.</summary>
         public static void Tap(Vector3 position)
         {
             Input.SetMouse(position, true);
-            Engine.Step(1);
+            Engine.Step(5);
             Input.SetMouse(position, false);
             Engine.Step(1);
         }

@@ -16,6 +16,8 @@ namespace Player
         {
             if (args.Length > 0 && args[0] == "debug-server") return DebugServer.TesterServer.Run(args);
             Scenes.TesterTool = args.Contains("--tester");
+            int r = Array.IndexOf(args, "--remote-version");
+            if (r >= 0 && r + 1 < args.Length) Scenes.RemoteVersion = int.Parse(args[r + 1]);
             int i = Array.IndexOf(args, "--data");
             string data = i >= 0 && i + 1 < args.Length ? args[i + 1] : Path.Combine(Directory.GetCurrentDirectory(), "player-data");
             // --coupon CODE=ITEM (repeatable) puts a code in the coupon catalogue of the game server, which lives in this process.

@@ -78,6 +78,7 @@ namespace Player
             init.firstLoadScene = Tutorial;
             init.normalScene = Menu;
             go.AddComponent<PermanentLoader>().sceneName = Permanent;
+            go.AddComponent<UnityAdsInitializer>();
             go.SetActive(true);
         }
 

@@ -20,6 +20,8 @@ namespace Player
     {
         // Set by the player's --tester option.
         public static bool TesterTool;
+        // Set by the player's --remote-version option: the newest version, as the remote settings hand it to the menu.
+        public static int? RemoteVersion;
 
         // A button's persistent call as a scene file stores it: a target and its method. The target is re-pointed
         // when the object is copied (a popup shows a copy of its content), so a copy calls its own parts.
@@ -149,6 +151,8 @@ namespace Player
             share.onError.AddPersistentListener(() => shareResult.text = "Sharing failed");
             UiButton("Share", buttons, share.Share, "Share");
             server.SetActive(true);
+            if (RemoteVersion.HasValue)
+                update.RemoteVersion = RemoteVersion.Value;
         }
 
         // The tester tool: the Debugger, the screenshot buttons and the report windows it opens in the popup.
@@ -292,6 +296,11 @@ namespace Player
         {
             var window = p.AddComponent<PromoCodeWindow>();
             window.input = Ui("code", p.transform, typeof(TMP_InputField)).GetComponent<TMP_InputField>();
+            // Each code typed goes to the server as an event.
+            var sender = p.AddComponent<GameserverEventSender>();
+            sender.eventName = "promo_code_entered";
+            sender.eventBodyKey = "code";
+            window.input.onEndEdit.AddPersistentListener(sender.SentCustomEvent);
             window.loader = Label("sending", p.transform).gameObject;
             window.loader.SetActive(false);
             window.button = CallD(UiButton("send", p.transform, null, "Redeem"), window, "Send");

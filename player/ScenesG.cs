@@ -111,7 +111,8 @@ namespace Player
             select.scrollMultiplier = new Vector3(-12f, 0f, 0f);
             select.towerName = Label("TowerName", view);
 
-            var scroll = Ui("Scroll", view, typeof(ScrollRect)).GetComponent<ScrollRect>();
+            // The drag area of the carousel stands outside the view, so its snap helper has started before Play.
+            var scroll = Ui("Scroll", root, typeof(ScrollRect)).GetComponent<ScrollRect>();
             ((RectTransform)scroll.transform).sizeDelta = new Vector2(Screen.width, Screen.height / 2f);
             scroll.content = Ui("Content", scroll.transform);
             scroll.content.sizeDelta = new Vector2(Screen.width * towers.Length, Screen.height / 2f);
@@ -143,6 +144,7 @@ namespace Player
 
             var operations = Make("TowerMenu", root).AddComponent<MenuOperations>();
             var show = new MenuOperations.Operation { operation = MenuOperation.TowerShow, view = "tower", back = MenuOperation.HomeShow };
+            show.actions.AddPersistentListener(() => view.gameObject.SetActive(true));
             show.actions.AddPersistentListener(select.ShowSelectedTowerImmediatelly);
             show.actions.AddPersistentListener(() => select.bonusesGui.SetActive(true));
             operations.operations = new[] { show };
@@ -154,8 +156,6 @@ namespace Player
                 select.ConfirmSelection();
                 Singleton<LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(TowerSelect.SelectedTowerScene());
             });
-
-            view.gameObject.SetActive(true);
             return select;
         }
     }

@@ -65,6 +65,7 @@ public class AreaBTests : GameTest
     public void DialogsQueueOneAtATimeAndRunTheirActions()
     {
         StartGame();
+        Assert.True(Settled(Scenes.Tutorial));
         var manager = ConfirmationManager.instance;
         string log = "";
         manager.Confirm("Quit?", "Leave the run?", "No", "Yes", () => log += "yes ", () => log += "no ");
@@ -111,6 +112,7 @@ public class AreaBTests : GameTest
     public void PopupShowsAListUnderItsHeaderAndGoesBack()
     {
         StartGame();
+        Assert.True(Settled(Scenes.Tutorial));
         var popup = PopupWindow.instance;
         var detail = Engine.CreatePrefab("ui/detail", go => Scenes.Label("text", go.transform));
         UIListViewer list = null;

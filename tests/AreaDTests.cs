@@ -38,6 +38,7 @@ public class AreaDTests : GameTest, IDisposable
     {
         PlayFabServer.Reset();
         FB.ResetForTest();
+        Scenes.RemoteVersion = null;
         SystemInfo.deviceUniqueIdentifier = "device-0001";
         Dispose();
     }
@@ -56,7 +57,7 @@ public class AreaDTests : GameTest, IDisposable
     {
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1" + progress + "}");
         StartGame();
-        Assert.True(Engine.RunUntil(() => Active == Scenes.Menu && GameObject.Find("Menu/Server") != null));
+        Assert.True(Settled(Scenes.Menu));
     }
 
     static PlayFabServer.Player SignInAsGuest()
@@ -247,16 +248,16 @@ public class AreaDTests : GameTest, IDisposable
         Assert.Equal(3000, me.Statistics["1"]);
 
         GameserverManager.LocalUser.UpdateStatistics(new Dictionary<string, int> { { "best_combo", 12 }, { "TOTAL_SCORE", 2500 } });
-        var sender = new GameObject("sender").AddComponent<GameserverEventSender>();
-        sender.eventName = "tower_selected";
-        sender.eventBodyKey = "tower";
-        sender.SentCustomEvent("tety");
+        // A code typed into the promo code window goes to the server as an event.
+        Commands.Click(Buttons + "PromoCode");
+        Commands.Set("PermanentContainer/PopupWindow/window/scroll/content/promocode(Clone)/code", "SPRING");
         Engine.Step(2);
         Assert.Equal(12, me.Statistics["3"]);
         Assert.Equal(3000, me.Statistics["1"]);
         Assert.Equal(3000, GameserverManager.LocalUser.GetStatistic("TOTAL_SCORE"));
-        var e = me.Events.Single(x => x.EventName == "tower_selected");
-        Assert.Equal("tety", e.Body["tower"]);
+        var e = me.Events.Single(x => x.EventName == "promo_code_entered");
+        Assert.Equal("SPRING", e.Body["code"]);
+        Commands.Click("PermanentContainer/PopupWindow/window/close");
 
         FB.SignInForTest("fb-3");
         Commands.Click(Buttons + "ConnectFacebook");
@@ -267,7 +268,11 @@ public class AreaDTests : GameTest, IDisposable
     [Fact]
     public void PromptsComeWhenTheirConditionsHoldAndOpenTheStoreTheUrlOrTheShare()
     {
+        Scenes.RemoteVersion = 101;
         StartInMenu(",\"gameCount\":61");
+        Assert.True(Engine.RunUntil(() => Dialog.isActive && Dialog.header.text == "Update available"));
+        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
+        Assert.Equal(new[] { "market://details?id=" + Application.identifier }, Application.OpenedUrls);
         var me = SignInAsGuest();
         var rating = UnityEngine.Object.FindObjectOfType<CheckUserRate>();
         rating.minutesAfterStartup = 0;
@@ -282,11 +287,6 @@ public class AreaDTests : GameTest, IDisposable
         Assert.Equal(new[] { "user_rate", "user_rate_publish" }, me.Events.Select(x => x.EventName));
         rating.Check();
         Assert.False(Popup.PopupWindow.isActive);
-
-        UnityEngine.Object.FindObjectOfType<CheckForUpdate>().RemoteVersion = 101;
-        Assert.True(Engine.RunUntil(() => Dialog.isActive && Dialog.header.text == "Update available"));
-        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
-        Assert.Equal(2, Application.OpenedUrls.Count(u => u.StartsWith("market://")));
 
         Commands.Click(Buttons + "Website");
         Assert.Equal("https://www.beldera.com", Application.OpenedUrls.Last());

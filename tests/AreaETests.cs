@@ -164,7 +164,7 @@ public class AreaETests : GameTest
         PlayFabServer.Reset();
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
         StartGame();
-        Assert.True(Engine.RunUntil(() => Active == Scenes.Menu && GameObject.Find("PermanentContainer/LoginWindow/overlay/window/content/guest") != null));
+        Assert.True(Settled(Scenes.Menu) && Engine.RunUntil(() => GameObject.Find("PermanentContainer/LoginWindow/overlay/window/content/guest") != null));
         Commands.Click("PermanentContainer/LoginWindow/overlay/window/content/guest");
         Assert.True(Engine.RunUntil(() => GameserverManager.IsAuthenticated));
         var me = PlayFabServer.Find(GameserverManager.LocalUser.id);

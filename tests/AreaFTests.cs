@@ -195,6 +195,8 @@ public class AreaFTests : GameTest
         StartRun();
         var template = EndGameController.instance.continueController;
         MoneyManager.addCoins(100);
+        // An ad owed from an earlier continue closes the ad's way.
+        PlayerPrefs.SetInt("resurrectAdOnEnd", 1);
         Assert.False(template.CanBeRessurected());
         LevelStats.Instance.AddScore(1000);
         Assert.True(template.CanBeRessurected());
@@ -204,10 +206,9 @@ public class AreaFTests : GameTest
         Assert.Equal(1, PersistData.Instance.Get<int>(ContinueController.resurrectCountKey));
         Assert.True(template.CanBeRessurected());
         template.PurchasedRessurections = 0;
-        Advertisement.Initialize("game", true);
+        // The ad, which the boot's UnityAdsInitializer made ready.
+        PlayerPrefs.SetInt("resurrectAdOnEnd", 0);
         Assert.True(template.CanBeRessurected());
-        PlayerPrefs.SetInt("resurrectAdOnEnd", 1);
-        Assert.False(template.CanBeRessurected());
         NoErrors();
     }
 
@@ -216,7 +217,7 @@ public class AreaFTests : GameTest
     {
         var mc = StartRun();
         LevelStats.Instance.AddScore(1500);
-        Advertisement.Initialize("game", true);
+        Advertisement.HoldShowForTests = true;
         Die();
         Offer().buttonAd.onClick.Invoke();
         Assert.Equal("resurrect", Advertisement.pendingPlacement);
@@ -231,9 +232,10 @@ public class AreaFTests : GameTest
         Assert.False(mc.GetComponent<LifeControl>().dead);
         Assert.Equal(1, PersistData.Instance.Get<int>(ContinueController.resurrectCountKey));
 
+        // Unheld, as in the player, the ad ends at once as skipped: the run ends.
+        Advertisement.HoldShowForTests = false;
         Die();
         Offer().buttonAd.onClick.Invoke();
-        Advertisement.FinishShowForTests(ShowResult.Skipped);
         Engine.Run(2);
         Assert.True(EndGameController.instance.endMenu.gameObject.activeSelf);
         Assert.False(EndGameController.instance.doubleCoins.gameObject.activeSelf);
@@ -245,7 +247,7 @@ public class AreaFTests : GameTest
     {
         StartRun();
         LevelStats.Instance.AddScore(500);
-        Advertisement.Initialize("game", true);
+        Advertisement.HoldShowForTests = true;
         Die();
         Assert.False(PopupWindow.isActive);
         var end = EndGameController.instance;

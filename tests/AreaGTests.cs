@@ -26,12 +26,14 @@ public class AreaGTests : GameTest
         return Level.Instance;
     }
 
-    /// <summary>The menu as the player's start joins it, after the tutorial.</summary>
+    /// <summary>The menu as the player's start joins it, after the tutorial, with the carousel that Play opens.</summary>
     TowerSelect StartMenu()
     {
         StartGame();
         PersistData.Instance.Set(TutorialManager.tutorialDoneKey, 1);
         Assert.True(GoTo(Scenes.Menu));
+        Assert.Null(GameObject.Find("Menu/Towers"));
+        Commands.Click("Menu/Play");
         return UnityEngine.Object.FindObjectOfType<TowerSelect>();
     }
 
@@ -133,11 +135,7 @@ public class AreaGTests : GameTest
         Engine.Run(0.3f);
         Assert.Equal(0.002f, Time.timeScale, 3);
 
-        var at = sight(piece);
-        Input.SetMouse(at, true);
-        Engine.Step(2);
-        Input.SetMouse(at, false);
-        Engine.Step(1);
+        Commands.Tap(sight(piece));
         Assert.True(piece == null);
         Assert.Equal(1, destroy.getCount());
         Assert.True(level.gesturator.gameObject.activeSelf);
@@ -209,7 +207,6 @@ public class AreaGTests : GameTest
     public void Job14_AnUpgradeCostsCoinsAndRaisesTheLevel_RefusedWhenShort_Kept()
     {
         StartMenu();
-        Commands.Click("Menu/Play");
         const string path = "Menu/Towers/Bonuses/Upgrade shield";
         var shield = GameObject.Find(path).GetComponent<UIBonusButton>();
         MoneyManager.SetForceMoney(120);
@@ -238,7 +235,6 @@ public class AreaGTests : GameTest
     public void Job19_TheCarouselPages_TheChoiceIsKept_PlayLoadsThatTower()
     {
         var select = StartMenu();
-        Commands.Click("Menu/Play");
         Assert.Equal("Tety", select.towerName.text);
         Assert.Equal(new[] { true, false, false }, select.towers.Select(t => t.root.activeSelf));
 
@@ -249,12 +245,16 @@ public class AreaGTests : GameTest
         Assert.Equal(select.towers[1].bonusPoisitions[0], select.bonuses[0].GetComponent<GuiSceneObjectFollow>().objectToFollow);
         Commands.Click("Menu/Towers/Go");
         Assert.Equal(Scenes.NightTower, PlayerPrefs.GetString(TowerSelect.actualTowerKey));
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.NightTower));
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.NightTower && !LevelLoader.Instance.black.IsActive()));
 
-        // Back in the menu the kept tower shows; a tower not yet open snaps back to it.
-        GoTo(Scenes.Menu);
-        select = UnityEngine.Object.FindObjectOfType<TowerSelect>();
+        // Back in the menu a click does not pass the loader's overlay while the menu fades in; then the kept tower
+        // shows, and a tower not yet open snaps back to it.
+        LevelLoader.Instance.loadLevel(Scenes.Menu);
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Menu));
+        Assert.Throws<InvalidOperationException>(() => Commands.Click("Menu/Play"));
+        Assert.True(GoTo(Scenes.Menu));
         Commands.Click("Menu/Play");
+        select = UnityEngine.Object.FindObjectOfType<TowerSelect>();
         Assert.Equal("Night", select.towerName.text);
         Commands.Click("Menu/Towers/Next");
         Assert.True(Engine.RunUntil(() => select.towerName.text == "Coming soon"));

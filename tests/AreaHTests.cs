@@ -133,7 +133,7 @@ public class AreaHTests : GameTest
     {
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1,\"challengeId\":3}");
         StartGame();
-        Assert.True(Engine.RunUntil(() => Active == Scenes.Menu));
+        Assert.True(Settled(Scenes.Menu));
         var tree = GameObject.Find("Menu").GetComponentInChildren<SkillVisualiser.UISkillVisualiser>(true);
         Commands.Click("TricksButton");
         Assert.True(Engine.RunUntil(() => tree.parts != null && tree.parts.Length > 0));

@@ -27,9 +27,15 @@ namespace TMPro
 
     public class TMP_InputField : Selectable
     {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+
         [SerializeField] string m_Text = string.Empty;
+        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
+        // Raised by the host when the typing ends (the keyboard closes), with the text.
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
     }
 
     public class TMP_Dropdown : Selectable

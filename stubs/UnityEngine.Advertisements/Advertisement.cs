@@ -1,5 +1,6 @@
-// Stand-in for the legacy Unity Ads API (written from the game's calls): not ready before Initialize, and a shown ad
-// finishes only when a test or the host calls FinishShowForTests.
+// Stand-in for the legacy Unity Ads API (written from the game's calls): not ready before Initialize; nobody watches a
+// shown ad, so it ends at once as skipped (no reward), unless a test holds it: then it ends only on the test's own
+// FinishShowForTests.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -21,6 +22,7 @@ namespace UnityEngine.Advertisements
         public static bool isShowing { get; private set; }
         public static string pendingPlacement { get; private set; }
         static ShowOptions pendingOptions;
+        public static bool HoldShowForTests { get; set; }
 
         public static void Initialize(string gameId, bool testMode)
         {
@@ -40,9 +42,10 @@ namespace UnityEngine.Advertisements
             isShowing = true;
             pendingPlacement = placementId;
             pendingOptions = showOptions;
+            if (!HoldShowForTests) FinishShowForTests(ShowResult.Skipped);
         }
 
-        // Test and host side: ends the ad being shown with the given result and reports it to its callback.
+        // Test side: ends the ad being shown with the given result and reports it to its callback.
         public static void FinishShowForTests(ShowResult result)
         {
             ShowOptions options = pendingOptions;
@@ -55,6 +58,7 @@ namespace UnityEngine.Advertisements
         // Test and host side: back to the state before Initialize.
         public static void ResetForTests()
         {
+            HoldShowForTests = false;
             isInitialized = false;
             gameId = null;
             testMode = false;
