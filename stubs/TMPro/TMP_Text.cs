@@ -35,7 +35,7 @@ namespace TMPro
 
         public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
         // Raised by the host when the typing ends (the keyboard closes), with the text.
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
     }
 
     public class TMP_Dropdown : Selectable
