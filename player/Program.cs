@@ -18,7 +18,12 @@ namespace Player
             Scenes.TesterTool = args.Contains("--tester");
             int i = Array.IndexOf(args, "--data");
             string data = i >= 0 && i + 1 < args.Length ? args[i + 1] : Path.Combine(Directory.GetCurrentDirectory(), "player-data");
-            // --coupon CODE=ITEM (repeatable) puts a code in the coupon catalogue of the game server, which lives in this process.
+            // --server DIR keeps the game server's data between runs (by default beside the data folder); --device ID is the device's id.
+            int server = Array.IndexOf(args, "--server");
+            PlayFab.PlayFabServer.KeepIn(server >= 0 && server + 1 < args.Length ? args[server + 1] : data.TrimEnd('/', '\\') + "-server");
+            int device = Array.IndexOf(args, "--device");
+            if (device >= 0 && device + 1 < args.Length) SystemInfo.deviceUniqueIdentifier = args[device + 1];
+            // --coupon CODE=ITEM (repeatable) puts a code in the coupon catalogue of the game server.
             for (int c = 0; c + 1 < args.Length; c++)
             {
                 var coupon = args[c + 1].Split('=');

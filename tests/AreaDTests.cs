@@ -149,6 +149,27 @@ public class AreaDTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void TheUserIsKeptOnTheDeviceAndWhatChangedOfflineGoesAtTheNextSignIn()
+    {
+        StartInMenu();
+        Assert.Equal(2, Beldera.Tetrun.Info.GetLevel());
+        Assert.True(Beldera.Money.MoneyManager.buy(450));
+        GameserverManager.LocalUser.UpdateUserData("skill", 40);
+
+        // A new player gets level 2 and 500 coins; after a restart the player is not new.
+        Restart();
+        Assert.True(Engine.RunUntil(() => Active == Scenes.Menu && GameObject.Find("Menu/Server") != null));
+        Assert.Equal(2001, GameserverManager.LocalUser.GetStatistic("TOTAL_SCORE"));
+        Assert.Equal(50, Beldera.Money.MoneyManager.GetMoneyAmount());
+        Assert.True(GameserverManager.LocalUser.IsAchieved("LEVEL_2"));
+        var me = SignInAsGuest();
+        Assert.True(Engine.RunUntil(() => me.Data.ContainsKey("skill") && me.Statistics.ContainsKey("1")));
+        Assert.Equal("40", me.Data["skill"]);
+        Assert.Equal(2001, me.Statistics["1"]);
+        Assert.Equal(1f, ServerAchievements(me)["LEVEL_2"]);
+    }
+
+    [Fact]
     public void BoardsRankTheServersStatisticsAndShowAPlayersProfile()
     {
         var ann = PlayFabServer.AddPlayer("Ann");

@@ -33,6 +33,7 @@ namespace PlayFab
                     throw new Failure(PlayFabErrorCode.ServiceUnavailable, "Cannot resolve destination host");
                 if (needsLogin && session == null) throw new Failure(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
                 result = work();
+                PlayFabServer.Save();
             }
             catch (Failure f) { error = new PlayFabError { Error = f.code, ErrorMessage = f.Message, HttpCode = f.code == PlayFabErrorCode.ServiceUnavailable ? 503 : 400 }; }
             Engine.RunOnMainThread(() =>

@@ -1,8 +1,11 @@
 // Stand-in for the PlayFab title's server side: the players it holds (accounts, user data, statistics, friends,
-// inventory, events, pushes) and its coupon catalogue, in memory. Tests seed it through these calls.
+// inventory, events, pushes) and its coupon catalogue, in memory; kept in a folder between runs when the host names
+// one (KeepIn). Tests seed it through these calls.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using PlayFab.ClientModels;
 
 namespace PlayFab
@@ -40,16 +43,39 @@ namespace PlayFab
         internal static readonly List<Player> players = new List<Player>();
         static readonly Dictionary<string, ItemInstance> coupons = new Dictionary<string, ItemInstance>();
         static int nextId;
+        static string file;
+
+        class Stored { public List<Player> players; public Dictionary<string, ItemInstance> coupons; public int nextId; }
 
         public static IReadOnlyList<Player> Players { get { return players; } }
 
-        // Forgets every player, coupon and session.
+        // Forgets every player, coupon and session, and the folder.
         public static void Reset()
         {
             players.Clear();
             coupons.Clear();
             nextId = 0;
+            file = null;
             PlayFabClientAPI.ForgetAllCredentials();
+        }
+
+        // Takes up what the title held in the folder at its last run; every change is written back there.
+        public static void KeepIn(string folder)
+        {
+            Reset();
+            file = Path.Combine(folder, "playfab-title.json");
+            if (!File.Exists(file)) return;
+            var stored = JsonConvert.DeserializeObject<Stored>(File.ReadAllText(file));
+            players.AddRange(stored.players);
+            foreach (var c in stored.coupons) coupons.Add(c.Key, c.Value);
+            nextId = stored.nextId;
+        }
+
+        internal static void Save()
+        {
+            if (file == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, JsonConvert.SerializeObject(new Stored { players = players, coupons = coupons, nextId = nextId }, Formatting.Indented));
         }
 
         // A player the title already holds, with the accounts linked to it.
@@ -62,7 +88,7 @@ namespace PlayFab
         public static Player Find(string id) { return players.FirstOrDefault(p => p.Id == id); }
         public static void AddFriend(Player player, Player friend) { if (!player.Friends.Contains(friend.Id)) player.Friends.Add(friend.Id); }
         // A code of the catalogue: redeeming it once grants the item.
-        public static void AddCoupon(string code, string itemId, string displayName) { coupons[code] = new ItemInstance { ItemId = itemId, DisplayName = displayName }; }
+        public static void AddCoupon(string code, string itemId, string displayName) { coupons[code] = new ItemInstance { ItemId = itemId, DisplayName = displayName }; Save(); }
 
         // Statistics keep their highest value, as the title's leaderboards are set up (aggregation "Max").
         internal static void UpdateStatistic(Player p, string name, int value)

@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 namespace Beldera.Gameserver
 {
     // Who is signed in to the game server and on which platform. LocalUser is the player's user, also while offline;
-    // each start of the game (a new engine run) begins signed out.
+    // each start of the game (a new engine run) begins signed out, with the user the device kept.
     public static class GameserverManager
     {
         static GameObject run;
@@ -55,7 +55,7 @@ namespace Beldera.Gameserver
             run = new GameObject("~gameserver") { hideFlags = HideFlags.HideAndDontSave };
             Object.DontDestroyOnLoad(run);
             PlayFabClientAPI.ForgetAllCredentials();
-            localUser = new LocalUser();
+            localUser = LocalUser.Load();
             authenticated = false;
             signedIn = null;
             signedOut = null;

@@ -1,17 +1,33 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using Beldera.Gameserver.Model;
 using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Beldera.Gameserver
 {
-    // The player's own user. A change applies here at once and goes to the server while signed in; what changed
-    // offline goes at the next sign-in. Statistics and achievements only grow, as on the server.
+    // The player's own user. A change applies here at once, is kept on the device (PlayerPrefs) for the next start and
+    // goes to the server while signed in; what changed offline goes at the next sign-in. Statistics and achievements
+    // only grow, as on the server.
     public class LocalUser : User
     {
         const string achievementsKey = "achievements";
+        const string prefsKey = "gameserver.user";
+        [JsonProperty]
         readonly HashSet<string> unsentData = new HashSet<string>();
+
+        // The user this device kept at its last change; User's own deserialising rebuilds its data and achievements.
+        internal static LocalUser Load()
+        {
+            return JsonConvert.DeserializeObject<LocalUser>(PlayerPrefs.GetString(prefsKey, "{}"));
+        }
+
+        void Save()
+        {
+            OnBeforeSerialize(default(StreamingContext));
+            PlayerPrefs.SetString(prefsKey, JsonConvert.SerializeObject(new { id, name, icon, data, statistic, unsentData }));
+        }
 
         public void UpdateAchievement(string key, float progress)
         {
@@ -38,6 +54,7 @@ namespace Beldera.Gameserver
                     raised[key] = item.Value;
             }
             SetStatistic(raised);
+            Save();
             if (raised.Count > 0 && GameserverManager.IsAuthenticated)
                 API.UpdateStatistics(raised);
         }
@@ -49,6 +66,7 @@ namespace Beldera.Gameserver
                 API.SetData(new Dictionary<string, string> { { key, value } }, null);
             else
                 unsentData.Add(key);
+            Save();
         }
 
         // Takes the server's user and sends what this device holds beyond it.
@@ -77,6 +95,7 @@ namespace Beldera.Gameserver
                 SetData(item.Key, item.Value);
             foreach (var item in offlineAchievements)
                 UpdateAchievement(item.Key, item.Value);
+            Save();
         }
     }
 }
