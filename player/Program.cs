@@ -23,6 +23,9 @@ namespace Player
             PlayFab.PlayFabServer.KeepIn(server >= 0 && server + 1 < args.Length ? args[server + 1] : data.TrimEnd('/', '\\') + "-server");
             int device = Array.IndexOf(args, "--device");
             if (device >= 0 && device + 1 < args.Length) SystemInfo.deviceUniqueIdentifier = args[device + 1];
+            // --facebook USER: that Facebook user is signed in on the device (the Facebook app's session).
+            int facebook = Array.IndexOf(args, "--facebook");
+            if (facebook >= 0 && facebook + 1 < args.Length) Facebook.Unity.FB.SignInForTest(args[facebook + 1]);
             // --coupon CODE=ITEM (repeatable) puts a code in the coupon catalogue of the game server.
             for (int c = 0; c + 1 < args.Length; c++)
             {

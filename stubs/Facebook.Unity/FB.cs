@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK for Unity (written from the game's calls): no one is signed in until a test's own
-// call signs a user in; a share needs a signed-in user and is recorded.
+// call (or the player's --facebook) signs a user in; a share needs a signed-in user and is recorded.
 using System;
 using System.Collections.Generic;
 
@@ -72,7 +72,7 @@ namespace Facebook.Unity
             callback?.Invoke(result);
         }
 
-        // A test's own call: the given Facebook user signs in on the device.
+        // A test's own call, or the player's --facebook: the given Facebook user signs in on the device.
         public static void SignInForTest(string userId)
         {
             var token = "EAAB" + Guid.NewGuid().ToString("N");
