@@ -159,7 +159,7 @@ public class AreaDTests : GameTest, IDisposable
 
         // A new player gets level 2 and 500 coins; after a restart the player is not new.
         Restart();
-        Assert.True(Engine.RunUntil(() => Active == Scenes.Menu && GameObject.Find("Menu/Server") != null));
+        Assert.True(Settled(Scenes.Menu));
         Assert.Equal(2001, GameserverManager.LocalUser.GetStatistic("TOTAL_SCORE"));
         Assert.Equal(50, Beldera.Money.MoneyManager.GetMoneyAmount());
         Assert.True(GameserverManager.LocalUser.IsAchieved("LEVEL_2"));
