@@ -118,6 +118,7 @@ namespace Player
             AddMenuD(root.transform);
             AddMenuG(root.transform);
             AddMenuH(root.transform);
+            AddGuideActionsC(root.transform);
         }
 
         static void BuildTower()

@@ -50,11 +50,27 @@ namespace Player
             wearable.root = go.transform;
             wearable.materialToOverwrite = new Material(Shader.Find("Standard"));
             wearable.processingMaterial = new Material(Shader.Find("Hidden/ClothLayer"));
-            // A button per item: it puts the item on and keeps the choice.
+            // "Dressed up": something on each layer.
+            var checker = go.AddComponent<ClothAchievementChecker>();
+            checker.wearableComponentToCheck = wearable;
+            checker.setup = ScriptableObject.CreateInstance<Beldera.Gameserver.ClothAchievementSetup>();
+            checker.setup.achievementsToCheck = new[] { new ClothAchievementChecker.ClothAch { key = "OUTFIT", categoryContains = new[]
+            {
+                new ClothAchievementChecker.ClothAch.Category { name = "head", oneOf = new[] { 201, 202 } },
+                new ClothAchievementChecker.ClothAch.Category { name = "body", oneOf = new[] { 203 } },
+                new ClothAchievementChecker.ClothAch.Category { name = "stamps", oneOf = new[] { 204 } },
+            } } };
+            // A button per item: it puts the item on (unless it is worn), keeps the choice and checks the outfit.
             foreach (var item in cloth.items)
             {
                 int id = item.id;
-                UiButton(item.name, go.transform, () => { wearable.setItem(id); wearable.SaveCloths(); }).GetComponentInChildren<TMP_Text>(true).text = item.name;
+                UiButton(item.name, go.transform, () =>
+                {
+                    if (System.Array.IndexOf(wearable.wearedIds, id) >= 0) return;
+                    wearable.setItem(id);
+                    wearable.SaveCloths();
+                    checker.Check();
+                }).GetComponentInChildren<TMP_Text>(true).text = item.name;
             }
             go.SetActive(true);
             return wearable;
@@ -78,6 +94,15 @@ namespace Player
             };
             go.SetActive(true);
             return guide;
+        }
+
+        // The actions the steps name end them: Play ends the welcome, buying a trick ends its step (menu scene, once its
+        // buttons are there).
+        public static void AddGuideActionsC(Transform root)
+        {
+            var operations = root.Find("Guide").gameObject.AddComponent<GuideOperations>();
+            root.Find("Play").GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(() => operations.PerformStep("welcome"));
+            root.Find("Tricks/BuyArea/Buy").GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(() => operations.PerformStep("buy_trick"));
         }
 
         static GuideStep MakeGuideStep(string name, GuideCondition waitFor, Transform parent, string text)

@@ -72,7 +72,6 @@ namespace Player
             Ui("TutorialAnimator", panel.transform, typeof(ValAnimator)).GetComponent<ValAnimator>().id = "tutorial";
             var tree = Ui("Tree", panel.transform, typeof(ValAnimator), typeof(ValAnimationSet));
             var visualiser = tree.gameObject.AddComponent<UISkillVisualiser>();
-            visualiser.loadOnStart = true;
             visualiser.inAppPurchasePrefixName = "gesture.unlock.";
             visualiser.leafParent = tree;
             visualiser.template = LeafTemplateH(tree);
@@ -114,7 +113,11 @@ namespace Player
             {
                 p.AddComponent<RectTransform>();
                 foreach (var name in new[] { "UnlockGesture", "UnlockAll" })
-                    UiButton(name, p.transform, null).gameObject.AddComponent<ProductConnector>().productId = name == "UnlockAll" ? Beldera.Tetrun.Info.UNLOCK_ALL_GESTURES_ID : "";
+                {
+                    var product = UiButton(name, p.transform, null).gameObject.AddComponent<ProductConnector>();
+                    product.productId = name == "UnlockAll" ? Beldera.Tetrun.Info.UNLOCK_ALL_GESTURES_ID : "";
+                    product.priceText = Label("price", product.transform);
+                }
             });
 
             var fingerObject = Ui("Finger", panel.transform, typeof(SVGImage));
@@ -146,7 +149,10 @@ namespace Player
                 operations.Add(home);
             menu.operations = operations.ToArray();
 
-            var buttons = Ui("TrickButtons", root);
+            // The tree is built when the menu starts (not when the panel first opens), so its marks are there on a first opening.
+            var buttons = MakeInactive("TrickButtons", root).AddComponent<RectTransform>();
+            buttons.gameObject.AddComponent<Beldera.EnableDisableActions>().onEnable.AddPersistentListener(visualiser.InitAsync);
+            buttons.gameObject.SetActive(true);
             LabelH(UiButton("TricksButton", buttons, () => menu.InvokeOperation(MenuOperation.TricksShow)), "Tricks");
             var anywhere = Make("PreviewTrickFromAnywhere", buttons, typeof(PreviewTrickFromAnywhere)).GetComponent<PreviewTrickFromAnywhere>();
             anywhere.visualiser = visualiser;

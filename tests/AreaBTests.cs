@@ -88,62 +88,46 @@ public class AreaBTests : GameTest
         Assert.Equal("no bought ", log);
     }
 
-    // A list screen as a prefab: a viewer over a content rect, with an inactive row template of three texts,
-    // one coloured graphic and one button.
-    static GameObject ListPrefab(string path)
+    // The menu with its server buttons, on a device whose tutorial is done.
+    const string ServerButtons = "Menu/Server/ServerButtons/";
+    void StartInMenu()
     {
-        return Engine.CreatePrefab(path, go =>
-        {
-            var viewer = go.AddComponent<UIListViewer>();
-            viewer.content = Scenes.Ui("content", go.transform);
-            var row = Scenes.Ui("row", go.transform, typeof(UIListItem));
-            row.sizeDelta = new Vector2(500f, 80f);
-            row.gameObject.SetActive(false);
-            var item = row.GetComponent<UIListItem>();
-            item.texts = new[] { Scenes.Label("name", row), Scenes.Label("score", row), Scenes.Label("rank", row) };
-            item.colors = new Graphic[] { Scenes.Ui("bg", row, typeof(Image)).GetComponent<Image>() };
-            item.buttons = new[] { row.gameObject.AddComponent<Button>() };
-            viewer.itemTemplate = item;
-        });
+        PlayerPrefs.SetString(Beldera.Persist.DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
+        StartGame();
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Menu && GameObject.Find("Menu/Server") != null));
     }
 
     [Fact]
-    public void PopupShowsAListUnderItsHeaderAndGoesBack()
+    public void PopupShowsAListUnderItsHeaderAndGoesBackOnEscape()
     {
-        StartGame();
+        StartInMenu();
         var popup = PopupWindow.instance;
-        var detail = Engine.CreatePrefab("ui/detail", go => Scenes.Label("text", go.transform));
-        UIListViewer list = null;
-        popup.ShowPopup(ListPrefab("ui/friends"), "Friends", true, copy =>
-        {
-            list = copy.GetComponent<UIListViewer>();
-            list.Add("Anna", "12000", () => popup.ShowPopup(detail, "Anna", true), "1", Color.red);
-            list.Add("Bob", "9000", () => { }, "2", Color.blue);
-            list.AutoResize();
-        }, true, false, 650);
+        Commands.Click(ServerButtons + "Profile");
         Engine.Run(0.5f);
         Assert.True(PopupWindow.isActive);
         Assert.False(PopupWindow.isAnimating);
-        Assert.Equal("Friends", popup.headerText.text);
-        Assert.Equal(650f, popup.window.sizeDelta.x);
-        var anna = list.GetItemContains("Ann", 0);
-        Assert.Equal(new[] { "Anna", "12000", "1" }, anna.texts.Select(t => t.text));
-        Assert.Equal(Color.red, anna.colors[0].color);
-        Assert.Equal(160f, list.content.sizeDelta.y);
-        Assert.Null(list.GetItemContains("Carl", 0));
-
-        anna.buttons[0].onClick.Invoke();
-        Assert.Equal("Anna", popup.headerText.text);
-        Assert.False(list.gameObject.activeSelf);
-        Commands.Click("PermanentContainer/PopupWindow/window/back");
-        Assert.Equal("Friends", popup.headerText.text);
-        Assert.True(list.gameObject.activeSelf);
-
+        var profile = Object.FindObjectOfType<UIStatsWindow>();
+        string header = popup.headerText.text;
+        Commands.Click(ServerButtons + "Achievements");
+        Assert.Equal("Achievements", popup.headerText.text);
+        Assert.True(popup.backButton.gameObject.activeSelf);
+        Assert.False(profile.gameObject.activeSelf);
+        var list = Object.FindObjectOfType<Beldera.Gameserver.AchievementsViewer>().viewer;
+        var dressed = list.GetItemContains("Dressed", 0);
+        Assert.Equal(new[] { "Dressed up", "Wear a full outfit" }, dressed.texts.Select(t => t.text));
+        Assert.Equal(Color.gray, dressed.colors[0].color);
+        list.AutoResize();
+        Assert.Equal(480f, list.content.sizeDelta.y);
         list.Empty();
         list.AutoResize();
         Assert.Equal(0f, list.content.sizeDelta.y);
-        Assert.Null(list.GetItemContains("Anna", 0));
-        popup.Hide();
+        Assert.Null(list.GetItemContains("Dressed", 0));
+
+        // Escape goes back while the popup is shown, then closes it.
+        Commands.Run(new[] { "key", "Escape" });
+        Assert.Equal(header, popup.headerText.text);
+        Assert.True(profile.gameObject.activeSelf);
+        Commands.Run(new[] { "key", "Escape" });
         Engine.Run(0.5f);
         Assert.False(PopupWindow.isActive);
         Assert.False(popup.window.gameObject.activeSelf);
@@ -231,20 +215,21 @@ public class AreaBTests : GameTest
     [Fact]
     public void PopupStackKeepsChainedWindowsAndAFreshPopupClearsThem()
     {
-        StartGame();
+        StartInMenu();
         var popup = PopupWindow.instance;
-        var page = Engine.CreatePrefab("ui/page", go => Scenes.Label("text", go.transform));
-        popup.ShowPopup(page, "Categories", true);
-        popup.ShowPopup(page, "Add report to {0}|" + popup.headerText.text, true);
-        Assert.Equal("Add report to Categories", popup.headerText.text);
-        Assert.True(popup.backButton.gameObject.activeSelf);
-        popup.Back();
-        Assert.Equal("Categories", popup.headerText.text);
+        Commands.Click(ServerButtons + "Profile");
+        Commands.Click(ServerButtons + "Achievements");
+        Engine.Step(1);
+        Assert.Equal(2, popup.scrollContent.childCount);
+        Commands.Click("PermanentContainer/PopupWindow/window/back");
         Assert.False(popup.backButton.gameObject.activeSelf);
 
-        popup.ShowPopup(page, "Settings", true);
-        popup.ShowPopup(page, "Leaderboards", false);
+        // The profile's boards open without keeping it.
+        Commands.Click(ServerButtons + "Achievements");
+        Commands.Click("PermanentContainer/PopupWindow/window/back");
+        Commands.Click("PermanentContainer/PopupWindow/window/scroll/content/profile(Clone)/leaderboards");
         Engine.Step(1);
+        Assert.Equal("Leaderboards", popup.headerText.text);
         Assert.Equal(1, popup.scrollContent.childCount);
         Assert.False(popup.backButton.gameObject.activeSelf);
         popup.Back();

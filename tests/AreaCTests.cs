@@ -1,10 +1,12 @@
 using System;
 using System.Threading;
+using Beldera.Gameserver;
 using Beldera.Guide;
 using Beldera.InApp;
 using Beldera.JSONBase;
 using Beldera.Money;
 using Beldera.Persist;
+using Beldera.Wearable2;
 using Player;
 using TMPro;
 using UnityEngine;
@@ -41,32 +43,43 @@ public class AreaCTests : GameTest
         Assert.Equal(20, MoneyManager.GetMoneyAmount());
     }
 
-    [Fact]
-    public void WardrobeItemReplacesTheOneOnItsLayerAndIsKept()
+    // The menu, on a device whose tutorial is done.
+    void BootToMenu()
     {
+        PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
         Boot();
-        var wardrobe = Scenes.AddWardrobe(new GameObject("Menu").transform);
-        Engine.Step(1);
-        Assert.Equal(new[] { 201, 203 }, wardrobe.wearedIds);
-        wardrobe.setItem(202);
-        wardrobe.setItem(204);
-        Assert.Equal(new[] { 203, 202, 204 }, wardrobe.wearedIds);
-        Assert.NotNull(wardrobe.materialToOverwrite.mainTexture);
-        wardrobe.SaveCloths();
-        Restart();
-        wardrobe = Scenes.AddWardrobe(new GameObject("Menu").transform);
-        Engine.Step(1);
-        Assert.Equal(new[] { 203, 202, 204 }, wardrobe.wearedIds);
+        Assert.Equal(Scenes.Menu, SceneManager.GetActiveScene().name);
     }
 
     [Fact]
-    public void GuideShowsStepsWhenTheirConditionHoldsAndKeepsTheStep()
+    public void WardrobeItemReplacesTheOneOnItsLayerIsKeptAndCountsForTheOutfit()
     {
-        Boot();
-        var guide = Scenes.AddGuide(new GameObject("Menu").transform);
+        BootToMenu();
+        var wardrobe = UnityEngine.Object.FindObjectOfType<WearableComponent>();
+        Assert.Equal(new[] { 201, 203 }, wardrobe.wearedIds);
+        Engine.Run(1);
+        Commands.Click("Menu/Wardrobe/Helmet");
+        Assert.False(GameserverManager.LocalUser.IsAchieved("OUTFIT"));
+        Commands.Click("Menu/Wardrobe/Star stamp");
+        Commands.Click("Menu/Wardrobe/Star stamp");
+        Assert.Equal(new[] { 203, 202, 204 }, wardrobe.wearedIds);
+        Assert.True(GameserverManager.LocalUser.IsAchieved("OUTFIT"));
+        Assert.NotNull(wardrobe.materialToOverwrite.mainTexture);
+        // Saved when it changes, not only at the next save.
+        Assert.True(WaitFor(() => PlayerPrefs.GetString(DataStoreConnector.key).Contains("[203,202,204]")));
+        Restart();
         Engine.Step(1);
+        Assert.Equal(new[] { 203, 202, 204 }, UnityEngine.Object.FindObjectOfType<WearableComponent>().wearedIds);
+    }
+
+    [Fact]
+    public void GuideStepsShowWhenTheirConditionHoldsEndByTheirActionsAndAreKept()
+    {
+        BootToMenu();
+        MoneyManager.SetForceMoney(0);
+        var guide = UnityEngine.Object.FindObjectOfType<GuideManager>();
         Assert.True(Shown(guide, "welcome"));
-        guide.PerformActual();
+        Commands.Click("Menu/Play");
         Engine.Step(2);
         Assert.False(Shown(guide, "welcome"));
         Assert.False(Shown(guide, "buy_trick"));
@@ -75,17 +88,19 @@ public class AreaCTests : GameTest
         Assert.True(Shown(guide, "buy_trick"));
 
         Restart();
-        guide = Scenes.AddGuide(new GameObject("Menu").transform);
+        guide = UnityEngine.Object.FindObjectOfType<GuideManager>();
         Engine.Step(1);
         Assert.True(Shown(guide, "buy_trick"));
-        guide.PerformStep("welcome");
-        Assert.True(Shown(guide, "buy_trick"));
-        guide.PerformStep("buy_trick");
+        GameserverManager.LocalUser.UpdateStatistics(new System.Collections.Generic.Dictionary<string, int> { { "TOTAL_SCORE", 2000 } });
+        Commands.Click("Menu/TrickButtons/TricksButton");
+        Engine.Run(1);
+        Commands.Click("Menu/Tricks/Tree/skill 8");
+        Commands.Click("Menu/Tricks/Tree/skill 8/childs/skill 87");
+        Commands.Click("Menu/Tricks/TrickList/content/Frontflip");
+        Commands.Click("Menu/Tricks/BuyArea/Buy");
         Engine.Step(1);
         Assert.False(Shown(guide, "buy_trick"));
         Assert.Equal(2, PersistData.Instance.Get<int>("guide_step"));
-        guide.ResetGuide();
-        Assert.Equal(0, PersistData.Instance.Get<int>("guide_step"));
     }
 
     [Fact]
@@ -155,30 +170,21 @@ public class AreaCTests : GameTest
     [Fact]
     public void GuideConditionsFollowCoinsAndBoughtTricks()
     {
-        Boot();
-        var go = Scenes.MakeInactive("Conditions", null);
-        var money = go.AddComponent<MinMoneyCondition>();
-        money.minMoneyToContinue = 300;
-        var bought = go.AddComponent<TrickPurchased>();
-        bought.trickName = "Frontflip";
-        bought.resultIfPurchased = true;
-        var unknown = go.AddComponent<TrickPurchased>();
-        unknown.trickName = "Moonwalk";
-        var all = go.AddComponent<MultiCondition>();
-        all.conditions = new GuideCondition[] { money, bought };
-        go.SetActive(true);
+        BootToMenu();
+        var guide = UnityEngine.Object.FindObjectOfType<GuideManager>();
+        var money = guide.GetComponent<MinMoneyCondition>();
+        var notBought = guide.GetComponent<TrickPurchased>();
+        var both = guide.GetComponent<MultiCondition>();
 
-        MoneyManager.addCoins(299);
+        MoneyManager.SetForceMoney(299);
         Assert.False(money.Result());
         MoneyManager.addCoins(1);
         Assert.True(money.Result());
-        Assert.False(bought.Result());
-        Assert.False(all.Result());
+        Assert.True(notBought.Result());
+        Assert.True(both.Result());
         TrickInfo.GetByName("Frontflip").userData = 1;
-        Assert.True(all.Result());
-        Assert.False(unknown.Result());
-        all.conditions = new GuideCondition[0];
-        Assert.True(all.Result());
+        Assert.False(notBought.Result());
+        Assert.False(both.Result());
         TrickInfo.GetByName("Frontflip").userData = 0;
     }
 }

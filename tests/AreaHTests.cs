@@ -135,9 +135,25 @@ public class AreaHTests : GameTest
         StartGame();
         Assert.True(Engine.RunUntil(() => Active == Scenes.Menu));
         var tree = GameObject.Find("Menu").GetComponentInChildren<SkillVisualiser.UISkillVisualiser>(true);
-        Commands.Click("TricksButton");
-        Assert.True(Engine.RunUntil(() => tree.parts != null && tree.parts.Length > 0));
+        var menu = Object.FindObjectOfType<MenuOperations>();
         Engine.Run(1);
+
+        // The challenge's trick, from anywhere, on a first opening: the tree opens with it marked, and only the
+        // gestures above the level are locked.
+        Commands.Click("ChallengeTrick");
+        Engine.Run(1);
+        Assert.Equal("tricks", menu.viewName);
+        System.Func<string, SkillVisualiser.UIGesture> leaf = name => GameObject.Find(name).GetComponent<SkillVisualiser.UIGesture>();
+        Assert.True(leaf("skill 87").InChallenge);
+        Assert.True(leaf("skill 87").challengeIcon.activeSelf);
+        Assert.False(leaf("skill 83").challengeIcon.activeSelf);
+        Assert.True(leaf("skill 83").@lock.activeSelf);
+        Assert.False(leaf("skill 8").@lock.activeSelf);
+        Commands.Click("skill 8");
+        Commands.Click("skill 87");
+        Assert.True(GameObject.Find("Frontflip").GetComponent<Beldera.UI.UIListItem>().svgImages[0].gameObject.activeSelf);
+        Commands.Run(new[] { "key", "Escape" });
+        Commands.Run(new[] { "key", "Escape" });
         Commands.Click("skill 8");
         Commands.Click("skill 83");
         Commands.Click("Backflip");
@@ -151,11 +167,15 @@ public class AreaHTests : GameTest
         Assert.Contains(Commands.Texts(), t => t.StartsWith("text: You have to reach level 3.\n Need "));
         Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
         Assert.Contains("label: Unlock gesture 83", Commands.Texts());
+        Assert.Contains("price: 0.99 USD", Commands.Texts());
         Commands.Click("UnlockGesture");
         Engine.Run(1);
         Assert.True(Gesturator.Gesture.GetByCode(83).resolveLocked());
         Assert.Equal(0, TrickInfo.GetByName("Backflip").userData);
-        Commands.Click("PermanentContainer/PopupWindow/window/close");
+        // Escape closes the popup and leaves the tree on the list.
+        Commands.Run(new[] { "key", "Escape" });
+        Assert.False(Popup.PopupWindow.isActive);
+        Assert.True(tree.buyArea.gameObject.activeSelf);
 
         // At level 2 with the coins, the dialog sells the Frontflip.
         Beldera.Gameserver.GameserverManager.LocalUser.UpdateStatistics(new System.Collections.Generic.Dictionary<string, int> { { "TOTAL_SCORE", 2000 } });
@@ -176,18 +196,8 @@ public class AreaHTests : GameTest
         Assert.Contains("Percent: 50%", Commands.Texts());
         Commands.Run(new[] { "key", "Escape" });
         Commands.Run(new[] { "key", "Escape" });
-        var menu = Object.FindObjectOfType<MenuOperations>();
         Assert.Equal("home", menu.viewName);
         Assert.Null(GameObject.Find("Tricks"));
-
-        // The challenge's trick, from anywhere: the tree opens with it marked.
-        Commands.Click("ChallengeTrick");
-        Engine.Run(1);
-        Assert.Equal("tricks", menu.viewName);
-        Assert.True(GameObject.Find("skill 87").GetComponent<SkillVisualiser.UIGesture>().InChallenge);
-        Commands.Click("skill 8");
-        Commands.Click("skill 87");
-        Assert.True(GameObject.Find("Frontflip").GetComponent<Beldera.UI.UIListItem>().svgImages[0].gameObject.activeSelf);
 
         // The bought trick is kept.
         Restart();

@@ -61,6 +61,14 @@ namespace Popup
             overlay.gameObject.SetActive(false);
         }
 
+        // Escape goes back while the popup is shown; after Update, so others that leave Escape to an active popup
+        // (UISkillVisualiser) still see it active in this frame.
+        void LateUpdate()
+        {
+            if (isActive && Input.GetKeyDown(KeyCode.Escape))
+                Back();
+        }
+
         /// <summary>
         /// Shows a copy of content and hands it to onCreated. With stack the shown window is kept
         /// for Back, otherwise every kept window is closed. A width of 0 keeps the default width.

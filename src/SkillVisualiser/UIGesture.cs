@@ -5,7 +5,7 @@ namespace SkillVisualiser
 {
   /// <summary>
   /// The leaf of one gesture in the trick tree: its button, lock and challenge marks, and the colour
-  /// of its state, redrawn whenever one of its flags is set.
+  /// of its state, redrawn whenever its gesture or one of its flags is set.
   /// </summary>
   public class UIGesture : MonoBehaviour
   {
@@ -19,10 +19,16 @@ namespace SkillVisualiser
     public Color highlightColor = new Color(1f, 0.8f, 0.2f, 1f);
     public Transform rootForChilds;
     [System.NonSerialized]
-    public SkillGesture gestureLeaf;
+    private SkillGesture leaf;
     public UIGesture[] childs = new UIGesture[0];
 
     private bool _inPath, highlighted, inChallenge;
+
+    public SkillGesture gestureLeaf
+    {
+      get { return leaf; }
+      set { leaf = value; redraw(); }
+    }
 
     public bool inPath
     {

@@ -182,6 +182,7 @@ namespace Beldera.Wearable2 {
                 return;
             }
             PersistData.Instance.Set(wearedIdKey, wearedIds, source: Source.UserChange);
+            PersistData.Instance.Save();
 
             lastSavedIds = new int[wearedIds.Length];
             wearedIds.CopyTo(lastSavedIds, 0);

@@ -372,12 +372,12 @@ namespace UnityEngine
         }
 
         // Instantiate
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original, Transform parent, bool worldPositionStays = false)
         {
-            if (original is GameObject go) return CloneHierarchy(go, null);
+            if (original is GameObject go) return CloneHierarchy(go, parent, worldPositionStays);
             if (original is Component c)
             {
-                var copy = CloneHierarchy(c.go, c);
+                var copy = CloneHierarchy(c.go, parent, worldPositionStays);
                 return copy.components[c.go.components.IndexOf(c)];
             }
             var clone = (Object)Activator.CreateInstance(original.GetType(), true);
@@ -387,7 +387,8 @@ namespace UnityEngine
             return clone;
         }
 
-        static GameObject CloneHierarchy(GameObject original, Component _)
+        // The copy goes under its parent before it is activated, so it wakes there (or not, under an inactive parent).
+        static GameObject CloneHierarchy(GameObject original, Transform parent, bool worldPositionStays)
         {
             var map = new Dictionary<Object, Object>();
             var copyRoot = CreateCopies(original, map);
@@ -410,6 +411,7 @@ namespace UnityEngine
             copyRoot.transform.localRotation = original.transform.rotation;
             bool wanted = original.activeSelf;
             copyRoot.SetActiveRaw(false);
+            if (parent != null) copyRoot.transform.SetParent(parent, worldPositionStays);
             copyRoot.SetActive(wanted);
             return copyRoot;
         }

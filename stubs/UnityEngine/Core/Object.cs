@@ -50,10 +50,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
-            var clone = (T)Engine.Clone(original, null);
-            var tr = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (tr != null) tr.SetParent(parent, worldPositionStays);
-            return clone;
+            return (T)Engine.Clone(original, parent, worldPositionStays);
         }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Instantiate(original, position, rotation, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
