@@ -65,6 +65,7 @@ public class AreaBTests : GameTest
     public void DialogsQueueOneAtATimeAndRunTheirActions()
     {
         StartGame();
+        Assert.True(Settled(Scenes.Tutorial));
         var manager = ConfirmationManager.instance;
         string log = "";
         manager.Confirm("Quit?", "Leave the run?", "No", "Yes", () => log += "yes ", () => log += "no ");
@@ -94,7 +95,7 @@ public class AreaBTests : GameTest
     {
         PlayerPrefs.SetString(Beldera.Persist.DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
         StartGame();
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Menu && GameObject.Find("Menu/Server") != null));
+        Assert.True(Settled(Scenes.Menu));
     }
 
     [Fact]

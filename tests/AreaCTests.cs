@@ -47,8 +47,8 @@ public class AreaCTests : GameTest
     void BootToMenu()
     {
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
-        Boot();
-        Assert.Equal(Scenes.Menu, SceneManager.GetActiveScene().name);
+        StartGame();
+        Assert.True(Settled(Scenes.Menu));
     }
 
     [Fact]
@@ -88,8 +88,8 @@ public class AreaCTests : GameTest
         Assert.True(Shown(guide, "buy_trick"));
 
         Restart();
+        Assert.True(Settled(Scenes.Menu));
         guide = UnityEngine.Object.FindObjectOfType<GuideManager>();
-        Engine.Step(1);
         Assert.True(Shown(guide, "buy_trick"));
         GameserverManager.LocalUser.UpdateStatistics(new System.Collections.Generic.Dictionary<string, int> { { "TOTAL_SCORE", 2000 } });
         Commands.Click("Menu/TrickButtons/TricksButton");

@@ -133,7 +133,7 @@ public class AreaHTests : GameTest
     {
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1,\"challengeId\":3}");
         StartGame();
-        Assert.True(Engine.RunUntil(() => Active == Scenes.Menu));
+        Assert.True(Settled(Scenes.Menu));
         var tree = GameObject.Find("Menu").GetComponentInChildren<SkillVisualiser.UISkillVisualiser>(true);
         var menu = Object.FindObjectOfType<MenuOperations>();
         Engine.Run(1);
