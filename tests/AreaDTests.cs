@@ -155,7 +155,8 @@ public class AreaDTests : GameTest, IDisposable
         StartInMenu();
         Assert.Equal(2, Beldera.Tetrun.Info.GetLevel());
         Assert.True(Beldera.Money.MoneyManager.buy(450));
-        GameserverManager.LocalUser.UpdateUserData("skill", 40);
+        GameserverManager.LocalUser.UpdateUserData("offline", 40);
+        GameserverManager.LocalUser.UpdateAchievement("OUTFIT", 0.5f);
 
         // A new player gets level 2 and 500 coins; after a restart the player is not new.
         Restart();
@@ -164,10 +165,10 @@ public class AreaDTests : GameTest, IDisposable
         Assert.Equal(50, Beldera.Money.MoneyManager.GetMoneyAmount());
         Assert.True(GameserverManager.LocalUser.IsAchieved("LEVEL_2"));
         var me = SignInAsGuest();
-        Assert.True(Engine.RunUntil(() => me.Data.ContainsKey("skill") && me.Statistics.ContainsKey("1")));
-        Assert.Equal("40", me.Data["skill"]);
+        Assert.True(Engine.RunUntil(() => me.Data.ContainsKey("offline") && me.Statistics.ContainsKey("1")));
+        Assert.Equal("40", me.Data["offline"]);
         Assert.Equal(2001, me.Statistics["1"]);
-        Assert.Equal(1f, ServerAchievements(me)["LEVEL_2"]);
+        Assert.Equal(0.5f, ServerAchievements(me)["OUTFIT"]);
     }
 
     [Fact]
