@@ -55,10 +55,12 @@ namespace Player
             return (RectTransform)go.transform;
         }
 
+        /// <summary>A text; one that the scene gives its words (not one the code fills) is translated, as the scene's texts are.</summary>
         public static TMP_Text Label(string name, Transform parent, string text = "")
         {
             var label = Ui(name, parent, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
             label.text = text;
+            if (text != "") label.gameObject.AddComponent<RegisterTranslation>();
             return label;
         }
 
@@ -118,6 +120,7 @@ namespace Player
             AddMenuD(root.transform);
             AddMenuG(root.transform);
             AddMenuH(root.transform);
+            AddMenuMessages(root.transform);
         }
 
         static void BuildTower()

@@ -1,8 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Beldera.Persist;
 using Confirmator;
+using Levels;
 using Popup;
+using Quality;
+using SkillVisualiser;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -21,7 +28,7 @@ namespace Player
             var connector = dialog.AddComponent<ConfirmationConnector>();
             manager.animationSpeed = 10f;
             manager.overlay = Ui("overlay", dialog.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            manager.window = Ui("window", dialog.transform);
+            manager.window = Ui("window", manager.overlay.transform);
             manager.header = Label("header", manager.window);
             manager.text = Label("text", manager.window);
             manager.cofirm = UiButton("confirm", manager.window, connector.Confirm);
@@ -56,6 +63,16 @@ namespace Player
             var musicObject = MakeInactive("BlendingMusic", root);
             var music = musicObject.AddComponent<BlendingMusic>();
             music.setup = tracks;
+            // The mixer's groups of the music and the effects, at the volumes stored by the settings.
+            var mixer = new AudioMixer();
+            music.mixerGroup = new AudioMixerGroup { audioMixer = mixer };
+            effects.effectMixerGroup = new AudioMixerGroup { audioMixer = mixer };
+            foreach (var key in new[] { "musicVolume", "soundVolume" })
+            {
+                var volume = musicObject.AddComponent<DataStoreFloatValueSetter>();
+                volume.value = key;
+                volume.onValueChanged.AddPersistentListener(v => mixer.SetFloat(key, v));
+            }
             music.firstAudioClip = Resources.Load<AudioClip>(tracks.resourcePaths[0]);
             music.blendDuration = 1f;
             music.pitchChangeDuration = 1f;
@@ -70,8 +87,10 @@ namespace Player
         }
 
         /// <summary>
-        /// Area B's part of the menu scene, under its root: the settings panel with the language choice and the size of
-        /// the gesture pad (stored under the key the tower's GesturatorScaler reads).
+        /// Area B's part of the menu scene, under its root: the settings panel with the language choice, the size of the
+        /// gesture pad (stored under the key the tower's GesturatorScaler reads), the volumes of the music and the
+        /// effects (dB, 0 is full; the permanent scene's mixer follows them), the screen's resolution (kept by its slider,
+        /// applied by its button) with the size it shows, the graphics quality, and the button that stops syncing the progress with the server.
         /// </summary>
         public static void AddMenuB(Transform root)
         {
@@ -80,14 +99,61 @@ namespace Player
             var language = Ui("Language", panel, typeof(TMP_Dropdown)).gameObject.AddComponent<LanguageManagerSelectConnector>();
             language.languages = new[] { new LanguageManagerSelectConnector.LangSetup { name = "English", code = "en" }, new LanguageManagerSelectConnector.LangSetup { name = "Czech", code = "cs" } };
             language.dropdown = language.GetComponent<TMP_Dropdown>();
+            language.dropdown.AddOptions(language.languages.Select(l => l.name).ToList());
             language.dropdown.onValueChanged.AddPersistentListener(language.setLanguage);
-            var size = Ui("PadSize", panel, typeof(Slider)).GetComponent<Slider>();
-            size.minValue = 0.5f;
-            size.maxValue = 2f;
-            var connector = size.gameObject.AddComponent<DataStoreSliderConnector>();
-            connector.value = Gesturator.GesturatorScaler.GesutatorSizeKey;
-            size.onValueChanged.AddPersistentListener(connector.SetValue);
+            StoredSliderB("PadSize", panel, Gesturator.GesturatorScaler.GesutatorSizeKey, 0.5f, 2f);
+            StoredSliderB("MusicVolume", panel, "musicVolume", -80f, 0f);
+            StoredSliderB("SoundVolume", panel, "soundVolume", -80f, 0f);
+
+            var resolution = Ui("Resolution", panel, typeof(Slider)).gameObject.AddComponent<ResolutionSetter>();
+            resolution.targetDPI = 360f;
+            resolution.slider = resolution.GetComponent<Slider>();
+            resolution.slider.maxValue = 1080f;
+            resolution.slider.minValue = resolution.minResolution;
+            resolution.slider.value = 1080f;
+            resolution.slider.onValueChanged.AddPersistentListener(resolution.SaveResolution);
+            resolution.resolutionViewer = Label("ResolutionViewer", panel);
+            UiButton("ApplyResolution", panel, resolution.UpdateBySave, "Apply");
+
+            var quality = Ui("Quality", panel, typeof(TMP_Dropdown)).GetComponent<TMP_Dropdown>();
+            quality.AddOptions(new List<string> { "Low", "Medium", "High" });
+            quality.value = QualityManager.Quality - QualityManager.Mode.LOW;
+            quality.onValueChanged.AddPersistentListener(i => QualityManager.Quality = QualityManager.Mode.LOW + i);
+
+            var sync = UiButton("StopSync", panel, null, "Stop syncing progress");
+            var disabler = sync.gameObject.AddComponent<PlayFabConnectorDisabler>();
+            sync.GetComponent<Button>().onClick.AddPersistentListener(() => disabler.SetPlayFabConnectorActive(false));
             panel.gameObject.SetActive(true);
+        }
+
+        // A slider whose value is stored under the key.
+        static void StoredSliderB(string name, Transform panel, string key, float min, float max)
+        {
+            var slider = Ui(name, panel, typeof(Slider)).GetComponent<Slider>();
+            slider.minValue = min;
+            slider.maxValue = max;
+            var connector = slider.gameObject.AddComponent<DataStoreSliderConnector>();
+            connector.value = key;
+            slider.onValueChanged.AddPersistentListener(connector.SetValue);
+        }
+
+        /// <summary>
+        /// Menu scene, after its other parts: the receiver of the hints a run leaves for the menu. A new gesture or an
+        /// affordable trick is highlighted in the trick tree; a bonus that can be upgraded opens the towers with their
+        /// upgrade buttons.
+        /// </summary>
+        public static LevelMessageProccessor AddMenuMessages(Transform root)
+        {
+            var go = MakeInactive("LevelMessages", root);
+            var tree = root.GetComponentInChildren<UISkillVisualiser>(true);
+            var menu = root.GetComponentInChildren<MenuOperations>(true);
+            var processor = go.AddComponent<LevelMessageProccessor>();
+            processor.proccesses = new[] { "GESTURE_UNLOCKED", "TRICK_AVAILABLE", "BONUS_UPDATE" }.Select(m => new MessageProccess { message = m }).ToArray();
+            processor.proccesses[0].onReceived.AddPersistentListener(tree.HighlightGesture);
+            processor.proccesses[1].onReceived.AddPersistentListener(tree.HighlightGesture);
+            processor.proccesses[2].onReceived.AddPersistentListener(v => menu.InvokeOperation(MenuOperation.TowerShow));
+            go.SetActive(true);
+            return processor;
         }
 
         /// <summary>A blank clip of the given length.</summary>

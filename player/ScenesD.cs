@@ -49,11 +49,10 @@ namespace Player
             window.animationSpeed = 10f;
             window.overlay = Ui("overlay", login.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
             window.window = Ui("window", window.overlay.transform);
-            window.spinner = Label("spinner", window.window).gameObject;
-            window.spinner.GetComponent<TMP_Text>().text = "Signing in...";
+            window.spinner = Label("spinner", window.window, "Signing in...").gameObject;
             var content = Ui("content", window.window);
             window.content = content.gameObject;
-            Label("header", content).text = "Sign in to keep your progress and see your friends";
+            Label("header", content, "Sign in to keep your progress and see your friends");
             form.buttons = new[] { Platform.Facebook, Platform.Android }.Select(p => new GameserverConnector.PlatformButton
             {
                 platform = p,
@@ -133,8 +132,7 @@ namespace Player
             UiButton("Website", buttons, () => links.openUrl("https://www.beldera.com"), "Website");
             var connect = UiButton("ConnectFacebook", buttons, () => LoginWindowManager.loginInstance.GetComponent<GameserverConnector>().SignIn(Platform.Facebook), "Connect Facebook");
             connect.gameObject.AddComponent<PlatformStatusEnabler>().showIfSigned = false;
-            var connected = Label("FacebookConnected", buttons);
-            connected.text = "Facebook connected";
+            var connected = Label("FacebookConnected", buttons, "Facebook connected");
             connected.gameObject.AddComponent<PlatformStatusEnabler>();
 
             var share = server.AddComponent<FacebookShare>();
@@ -269,10 +267,8 @@ namespace Player
             board.viewer = ListD("list", p.transform, 3, 1, true, false);
             board.content = board.viewer.content;
             board.spinner = Label("loading", p.transform).rectTransform;
-            board.error = Label("error", p.transform).rectTransform;
-            board.error.GetComponent<TMP_Text>().text = "No connection to the server";
-            board.noResultsSlide = Label("empty", p.transform).rectTransform;
-            board.noResultsSlide.GetComponent<TMP_Text>().text = "Nobody here yet";
+            board.error = Label("error", p.transform, "No connection to the server").rectTransform;
+            board.noResultsSlide = Label("empty", p.transform, "Nobody here yet").rectTransform;
             var divider = Ui("divider", p.transform, typeof(UIListItem));
             divider.sizeDelta = new Vector2(600f, 20f);
             divider.gameObject.SetActive(false);

@@ -71,7 +71,7 @@ namespace Player
 
             var end = t.hud.GetComponentInChildren<EndGameController>();
             var hint = Ui("BONUS_UPDATE", end.endMenu);
-            Label("Text", hint).text = "Upgrade your bonuses in the menu";
+            Label("Text", hint, "Upgrade your bonuses in the menu");
             hint.gameObject.SetActive(false);
             end.variants = end.variants.Concat(new[] { new Variant { name = "BONUS_UPDATE", enable = hint.gameObject } }).ToArray();
 

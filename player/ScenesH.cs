@@ -103,13 +103,12 @@ namespace Player
 
             visualiser.buyArea = Ui("BuyArea", panel.transform);
             var buy = UiButton("Buy", visualiser.buyArea, visualiser.buyActualTrick);
-            visualiser.buyText = Label("BuyText", buy).gameObject;
-            visualiser.buyText.GetComponent<TMP_Text>().text = "Buy";
+            visualiser.buyText = Label("BuyText", buy, "Buy").gameObject;
             visualiser.lockImage = Ui("Locked", buy, typeof(Image)).gameObject;
             visualiser.actualPrice = Label("Price", visualiser.buyArea);
             visualiser.buyArea.gameObject.SetActive(false);
             visualiser.percent = Label("Percent", panel.transform);
-            LabelH(UiButton("Back", panel.transform, visualiser.backButton), "Back");
+            UiButton("Back", panel.transform, visualiser.backButton, "Back");
             visualiser.inAppList = Engine.CreatePrefab("ui/unlockGesture", p =>
             {
                 p.AddComponent<RectTransform>();
@@ -147,11 +146,11 @@ namespace Player
             menu.operations = operations.ToArray();
 
             var buttons = Ui("TrickButtons", root);
-            LabelH(UiButton("TricksButton", buttons, () => menu.InvokeOperation(MenuOperation.TricksShow)), "Tricks");
+            UiButton("TricksButton", buttons, () => menu.InvokeOperation(MenuOperation.TricksShow), "Tricks");
             var anywhere = Make("PreviewTrickFromAnywhere", buttons, typeof(PreviewTrickFromAnywhere)).GetComponent<PreviewTrickFromAnywhere>();
             anywhere.visualiser = visualiser;
             anywhere.menuOperations = menu;
-            LabelH(UiButton("ChallengeTrick", buttons, anywhere.Show), "Challenge trick");
+            UiButton("ChallengeTrick", buttons, anywhere.Show, "Challenge trick");
             return visualiser;
         }
 
@@ -185,11 +184,6 @@ namespace Player
             item.buttons = new[] { row.GetComponent<Button>() };
             row.gameObject.AddComponent<TrickRowHover>().visualiser = visualiser;
             return item;
-        }
-
-        static void LabelH(Transform button, string text)
-        {
-            button.GetComponentInChildren<TMP_Text>(true).text = text;
         }
 
         static ValAnimation AnimationH(string name, Transform target, Vector3 scale, UnityAction callback)

@@ -1,7 +1,9 @@
 using System.Linq;
+using Beldera.Persist;
 using Beldera.UI;
 using Confirmator;
 using Gesturator;
+using Levels;
 using Player;
 using Popup;
 using Quality;
@@ -13,52 +15,47 @@ using Xunit;
 
 public class AreaBTests : GameTest
 {
-    // The settings screen as a scene holds it: the pad first, then the size slider, a volume slider and its setter.
-    static (Slider size, Slider volume, Transform pad, AudioSource music) BuildSettings()
-    {
-        var panel = Scenes.MakeInactive("Settings", null);
-        var pad = Scenes.Make("pad", panel.transform, typeof(GesturatorScaler)).transform;
-        pad.GetComponent<GesturatorScaler>().liveUpdate = true;
-        var size = Slider(panel.transform, GesturatorScaler.GesutatorSizeKey, 0.5f, 2f);
-        var volume = Slider(panel.transform, "soundVolume", 0f, 1f);
-        var music = panel.AddComponent<AudioSource>();
-        var setter = panel.AddComponent<DataStoreFloatValueSetter>();
-        setter.value = "soundVolume";
-        setter.onValueChanged.AddListener(v => music.volume = v);
-        panel.SetActive(true);
-        return (size, volume, pad, music);
-    }
-
-    static Slider Slider(Transform parent, string key, float min, float max)
-    {
-        var slider = Scenes.Ui(key, parent, typeof(Slider)).GetComponent<Slider>();
-        slider.minValue = min;
-        slider.maxValue = max;
-        var connector = slider.gameObject.AddComponent<DataStoreSliderConnector>();
-        connector.value = key;
-        slider.onValueChanged.AddListener(connector.SetValue);
-        return slider;
-    }
+    static Slider SliderAt(string path) { return GameObject.Find(path).GetComponent<Slider>(); }
 
     [Fact]
     public void SettingsAreStoredAppliedAndKeptAfterRestart()
     {
+        int width = Screen.width, height = Screen.height;
         StartGame();
-        var s = BuildSettings();
-        Assert.Equal(1.2f, s.pad.localScale.x, 3);
-        s.size.value = 1.5f;
-        s.volume.value = 0.4f;
-        QualityManager.Quality = QualityManager.Mode.LOW;
-        Engine.Run(0.5f);
-        Assert.Equal(1.5f, s.pad.localScale.x, 3);
-        Assert.Equal(0.4f, s.music.volume, 3);
-
-        StartGame();
-        s = BuildSettings();
-        Assert.Equal(1.5f, s.size.value, 3);
-        Assert.Equal(1.5f, s.pad.localScale.x, 3);
-        Assert.Equal(0.4f, s.music.volume, 3);
+        PersistData.Instance.Set(TutorialManager.tutorialDoneKey, 1);
+        Restart();
+        Commands.Set("Menu/Settings/PadSize", "1.5");
+        Commands.Set("Menu/Settings/MusicVolume", "-20");
+        Commands.Set("Menu/Settings/Quality", "0");
+        Commands.Set("Menu/Settings/Resolution", "720");
+        Commands.Click("Menu/Settings/ApplyResolution");
+        Commands.Click("Menu/Settings/StopSync");
+        Engine.Run(1f);
+        float volume;
+        Assert.True(BlendingMusic.Instance.mixerGroup.audioMixer.GetFloat("musicVolume", out volume));
+        Assert.Equal(-20f, volume, 3);
         Assert.Equal(QualityManager.Mode.LOW, QualityManager.Quality);
+        Assert.Equal(720, Screen.width);
+        Assert.Equal("720x" + Screen.height, GameObject.Find("Menu/Settings/ResolutionViewer").GetComponent<TMPro.TMP_Text>().text);
+        Assert.False(PersistData.Instance.GetComponent<PlayFabConnector>().enableSyncing);
+
+        // The next start is on the device's own resolution until the menu sets the kept one.
+        Screen.SetResolution(width, height, true);
+        Restart();
+        Assert.Equal(Scenes.Menu, SceneManager.GetActiveScene().name);
+        Assert.Equal(1.5f, SliderAt("Menu/Settings/PadSize").value, 3);
+        Assert.Equal(-20f, SliderAt("Menu/Settings/MusicVolume").value, 3);
+        Assert.True(BlendingMusic.Instance.mixerGroup.audioMixer.GetFloat("musicVolume", out volume));
+        Assert.Equal(-20f, volume, 3);
+        Assert.Equal(0, GameObject.Find("Menu/Settings/Quality").GetComponent<TMPro.TMP_Dropdown>().value);
+        Assert.Equal(720, Screen.width);
+        Screen.SetResolution(width, height, true);
+        Assert.True(PersistData.Instance.GetComponent<PlayFabConnector>().enableSyncing);
+        Assert.True(Engine.RunUntil(() => !LevelLoader.Instance.black.IsActive()));
+        LevelLoader.Instance.loadLevel(Scenes.Tutorial);
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial));
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<GesturatorScaler>());
+        Assert.Equal(1.5f, UnityEngine.Object.FindObjectOfType<GesturatorScaler>().transform.localScale.x, 3);
     }
 
     [Fact]
@@ -78,14 +75,17 @@ public class AreaBTests : GameTest
         Assert.Equal("Quit?", manager.header.text);
         Assert.True(manager.cancel.gameObject.activeSelf);
 
-        Commands.Click("PermanentContainer/ConfirmationManager/window/cancel");
-        Assert.True(Engine.RunUntil(() => manager.header.text == "Saved"));
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/cancel");
+        Assert.True(Engine.RunUntil(() => manager.header.text == "Saved" && manager.overlay.gameObject.activeSelf));
         Assert.False(manager.cancel.gameObject.activeSelf);
-        Commands.Click("PermanentContainer/ConfirmationManager/window/ok");
-        Assert.True(Engine.RunUntil(() => manager.header.text == "Buy?"));
-        Commands.Click("PermanentContainer/ConfirmationManager/window/ok");
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok");
+        Assert.True(Engine.RunUntil(() => manager.header.text == "Buy?" && manager.overlay.gameObject.activeSelf));
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok");
         Assert.True(Engine.RunUntil(() => !manager.isActive));
         Assert.Equal("no bought ", log);
+        // Closed, the dialog is neither shown nor pressed.
+        Assert.DoesNotContain("header: Buy?", Commands.Texts());
+        Assert.Throws<System.InvalidOperationException>(() => Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok"));
     }
 
     // A list screen as a prefab: a viewer over a content rect, with an inactive row template of three texts,

@@ -94,7 +94,7 @@ public class AreaDTests : GameTest, IDisposable
         Assert.True(Engine.RunUntil(() => Dialog.isActive && Dialog.header.text == "Progress not synchronised"));
         Assert.Equal(25, Persist.Get<int>("gameCount"));
         // The save and the load each may ask first; their dialogs put "Restore server version" on different buttons.
-        Commands.Click("PermanentContainer/ConfirmationManager/window/" + (Dialog.confirmText.text == "Restore server version" ? "confirm" : "cancel"));
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/" + (Dialog.confirmText.text == "Restore server version" ? "confirm" : "cancel"));
         Assert.True(WaitFor(() => Persist.Get<int>("gameCount") == 30));
         Assert.Equal(9, PlayerPrefs.GetInt(PlayFabConnector.localVersionKey));
     }
@@ -230,7 +230,7 @@ public class AreaDTests : GameTest, IDisposable
             Assert.True(Engine.RunUntil(() => Dialog.isActive && window.button.interactable));
             Assert.Equal(i == 0 ? "Success" : "Error", Dialog.header.text);
             Assert.Contains(i == 0 ? "500 coins" : "Coupon code not found", Dialog.text.text);
-            Commands.Click("PermanentContainer/ConfirmationManager/window/ok");
+            Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok");
             Engine.Run(1f);
         }
         Assert.Equal("coins_500", me.Inventory.Single().ItemId);
@@ -274,8 +274,8 @@ public class AreaDTests : GameTest, IDisposable
         PlayerPrefs.SetInt("periodic_rate", 1);
         rating.Check();
         Shown<RateWindow>().transform.Find("5stars").GetComponent<Button>().onClick.Invoke();
-        Assert.True(Engine.RunUntil(() => Dialog.isActive && Dialog.header.text == "Thank you for rate!"));
-        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
+        Assert.True(Engine.RunUntil(() => Dialog.overlay.gameObject.activeSelf && Dialog.header.text == "Thank you for rate!"));
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/confirm");
         Assert.Contains("market://details?id=", Application.OpenedUrls.Last());
         Assert.Equal(5, Persist.Get<int>("userRate"));
         Engine.Run(1f);
@@ -284,8 +284,8 @@ public class AreaDTests : GameTest, IDisposable
         Assert.False(Popup.PopupWindow.isActive);
 
         UnityEngine.Object.FindObjectOfType<CheckForUpdate>().RemoteVersion = 101;
-        Assert.True(Engine.RunUntil(() => Dialog.isActive && Dialog.header.text == "Update available"));
-        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
+        Assert.True(Engine.RunUntil(() => Dialog.overlay.gameObject.activeSelf && Dialog.header.text == "Update available"));
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/confirm");
         Assert.Equal(2, Application.OpenedUrls.Count(u => u.StartsWith("market://")));
 
         Commands.Click(Buttons + "Website");

@@ -310,11 +310,8 @@ public class AreaFTests : GameTest
         Assert.False(frontflip.resolveLocked());
         LevelLoader.Instance.loadLevel(Player.Scenes.Menu);
         Engine.RunUntil(() => SceneManager.GetActiveScene().name == Player.Scenes.Menu);
-        var hints = new List<MessageForLevel>();
-        LevelLoader.Instance.AddReceiver(m => hints.Add(m));
-        var hint = Assert.Single(hints);
-        Assert.Equal("GESTURE_UNLOCKED", hint.action);
-        Assert.Equal(87, hint.parameter);
+        // The menu's trick tree highlights the new gesture.
+        Assert.Equal(87, GameObject.Find("Menu").GetComponentInChildren<SkillVisualiser.UISkillVisualiser>(true).gestureToHighlight);
         NoErrors();
     }
 

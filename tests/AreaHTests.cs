@@ -149,7 +149,7 @@ public class AreaHTests : GameTest
         // Its gesture is locked: the dialog tells what is missing and offers the purchase, which stays unpaid.
         Commands.Click("Buy");
         Assert.Contains(Commands.Texts(), t => t.StartsWith("text: You have to reach level 3.\n Need "));
-        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/confirm");
         Assert.Contains("label: Unlock gesture 83", Commands.Texts());
         Commands.Click("UnlockGesture");
         Engine.Run(1);
@@ -165,7 +165,7 @@ public class AreaHTests : GameTest
         Commands.Click("Frontflip");
         Commands.Click("Buy");
         Assert.Contains("text: Are you sure to buy Frontflip?", Commands.Texts());
-        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/confirm");
         Assert.Equal(50, MoneyManager.GetMoneyAmount());
         Assert.Equal(1, TrickInfo.GetByName("Frontflip").userData);
         Engine.Run(1);

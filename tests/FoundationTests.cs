@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Beldera.Persist;
+using Confirmator;
 using Levels;
 using PridaVia;
+using SkillVisualiser;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -62,47 +64,49 @@ public class FoundationTests : GameTest
         StartGame();
         Engine.RunUntil(() => Shown(Player.Scenes.Tutorial));
         var loader = Singleton<LevelLoader, DontDestroyOnLoad>.Instance;
-        loader.AddMessage(Player.Scenes.Menu, "BONUS_UPDATE", 1, "hint", 4);
-        loader.AddMessage(Player.Scenes.Menu, "TRICK_AVAILABLE", 2, "hint", 3);
-        loader.AddMessage(Player.Scenes.Menu, "GESTURE_UNLOCKED", 3, "hint", 5);
-        loader.AddMessage(Player.Scenes.Menu, "OTHER", 4);
-        var received = new List<string>();
-        Action<Transform> receiver = root =>
-        {
-            var go = Player.Scenes.MakeInactive("messages", root);
-            var processor = go.AddComponent<LevelMessageProccessor>();
-            processor.proccesses = new[] { "BONUS_UPDATE", "TRICK_AVAILABLE", "GESTURE_UNLOCKED", "OTHER" }
-                .Select(m => { var p = new MessageProccess { message = m }; p.onReceived.AddListener(v => received.Add(m + v)); return p; }).ToArray();
-            go.SetActive(true);
-        };
-        receiver(null);
-        Assert.Empty(received);
-
+        // The menu's receiver: a bonus to upgrade opens the towers, a new gesture or trick is highlighted in the tree.
+        loader.AddMessage(Player.Scenes.Menu, "BONUS_UPDATE", -1, "hint", 4);
+        loader.AddMessage(Player.Scenes.Menu, "TRICK_AVAILABLE", 87, "hint", 3);
         GoTo(Player.Scenes.Menu);
-        receiver(null);
-        Assert.Equal(new[] { "GESTURE_UNLOCKED3", "OTHER4" }, received);
+        Assert.Equal("tower", UnityEngine.Object.FindObjectOfType<MenuOperations>().viewName);
+        Assert.Equal(0, GameObject.Find("Menu").GetComponentInChildren<UISkillVisualiser>(true).gestureToHighlight);
+
+        GoTo(Player.Scenes.Tutorial);
+        loader.AddMessage(Player.Scenes.Menu, "TRICK_AVAILABLE", 87, "hint", 3);
+        loader.AddMessage(Player.Scenes.Menu, "GESTURE_UNLOCKED", 83, "hint", 5);
+        GoTo(Player.Scenes.Menu);
+        Assert.Equal("home", UnityEngine.Object.FindObjectOfType<MenuOperations>().viewName);
+        Assert.Equal(83, GameObject.Find("Menu").GetComponentInChildren<UISkillVisualiser>(true).gestureToHighlight);
 
         GoTo(Player.Scenes.Tutorial);
         GoTo(Player.Scenes.Menu);
-        receiver(null);
-        Assert.Equal(2, received.Count);
+        Assert.Equal(0, GameObject.Find("Menu").GetComponentInChildren<UISkillVisualiser>(true).gestureToHighlight);
     }
 
     [Fact]
     public void TextsShowInTheChosenLanguageAndTheChoiceIsKept()
     {
         StartGame();
-        var text = new GameObject("label").AddComponent<TextMeshProUGUI>();
-        LanguageManager.SetText(text, "Unlock gesture {0}|42");
-        var english = text.text;
+        Engine.RunUntil(() => Shown(Player.Scenes.Tutorial));
+        Persist.Set("tutorialDoneKey", 1);
+        GoTo(Player.Scenes.Menu);
+        const string friends = "Menu/Server/ServerButtons/Friends/label";
+        Assert.Equal("Friends", GameObject.Find(friends).GetComponent<TMP_Text>().text);
+        ConfirmationManager.instance.Info("Unlock gesture {0}|42", "", "Ok");
+        var header = ConfirmationManager.instance.header;
+        var english = header.text;
         Assert.Contains("42", english);
-        LanguageManager.SetLangCode("cs");
-        Engine.Step(1);
-        Assert.Contains("42", text.text);
-        Assert.NotEqual(english, text.text);
 
-        StartGame();
+        // An index past the dropdown's options is held at its last one, Czech.
+        Player.Commands.Set("Menu/Settings/Language", "5");
+        Assert.Equal("Přátelé", GameObject.Find(friends).GetComponent<TMP_Text>().text);
+        Assert.Contains("42", header.text);
+        Assert.NotEqual(english, header.text);
+
+        Restart();
         Assert.Equal("cs", LanguageManager.langCode);
+        Engine.Step(1);
+        Assert.Equal("Přátelé", GameObject.Find(friends).GetComponent<TMP_Text>().text);
     }
 
     [Fact]

@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
         Engine.Reset();
         PlayFab.PlayFabServer.Reset();
         Facebook.Unity.FB.ResetForTest();
+        // The device's own resolution, which the game reads once a process.
+        ResolutionSetter.nativeResolution = default(Resolution);
         Application.persistentDataPath = DataFolder;
         PlayerPrefs.Reload();
         Application.logMessageReceived += OnLog;

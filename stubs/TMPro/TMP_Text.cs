@@ -1,5 +1,6 @@
 // Stand-in for TextMesh Pro's text components and settings (written from the game's calls; a property bag, nothing is drawn).
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -37,14 +38,29 @@ namespace TMPro
         [Serializable]
         public class DropdownEvent : UnityEvent<int> { }
 
+        [Serializable]
+        public class OptionData
+        {
+            public string text;
+            public OptionData(string text) { this.text = text; }
+        }
+
+        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public void AddOptions(List<string> options) { foreach (var o in options) m_Options.Add(new OptionData(o)); }
+        // As the real one: with no options the value stays; otherwise it is held within the options and announced.
         public int value
         {
             get { return m_Value; }
-            set { if (value == m_Value) return; m_Value = value; m_OnValueChanged.Invoke(value); }
+            set
+            {
+                if (value == m_Value || m_Options.Count == 0) return;
+                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+                m_OnValueChanged.Invoke(m_Value);
+            }
         }
     }
 }

@@ -66,9 +66,10 @@ namespace UnityEngine.SceneManagement
                 Engine.UnloadAllBut(Engine.DontDestroyScene);
             }
             loaded.Add(sceneName);
-            Engine.BuildScene(sceneName);
+            // A scene loaded in single mode is the active one while its objects wake.
             var old = active;
             if (mode == LoadSceneMode.Single || string.IsNullOrEmpty(active)) active = sceneName;
+            Engine.BuildScene(sceneName);
             Time.LevelLoaded();
             sceneLoaded?.Invoke(new Scene(sceneName), mode);
             if (old != active) activeSceneChanged?.Invoke(new Scene(old), new Scene(active));
