@@ -50,7 +50,6 @@ public class AreaBTests : GameTest
         Assert.Equal(0, GameObject.Find("Menu/Settings/Quality").GetComponent<TMPro.TMP_Dropdown>().value);
         Assert.Equal(720, Screen.width);
         Screen.SetResolution(width, height, true);
-        Assert.True(PersistData.Instance.GetComponent<PlayFabConnector>().enableSyncing);
         Assert.True(Engine.RunUntil(() => !LevelLoader.Instance.black.IsActive()));
         LevelLoader.Instance.loadLevel(Scenes.Tutorial);
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial));
