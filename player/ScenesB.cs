@@ -18,8 +18,9 @@ namespace Player
     public static partial class Scenes
     {
         /// <summary>
-        /// Area B's part of the permanent scene, under its root: the dialog window, the popup, the sound effects and
-        /// the music, with blank clips standing in for the sounds.
+        /// Area B's part of the permanent scene, under its root: the dialog window (under the overlay that hides it), the
+        /// popup, the sound effects and the music through a mixer at the stored volumes, with blank clips standing in
+        /// for the sounds.
         /// </summary>
         public static void BuildPermanentB(Transform root)
         {
