@@ -80,6 +80,7 @@ namespace Player
             init.firstLoadScene = Tutorial;
             init.normalScene = Menu;
             go.AddComponent<PermanentLoader>().sceneName = Permanent;
+            go.AddComponent<UnityAdsInitializer>();
             go.SetActive(true);
         }
 

@@ -24,6 +24,7 @@ public class AreaBTests : GameTest
         StartGame();
         PersistData.Instance.Set(TutorialManager.tutorialDoneKey, 1);
         Restart();
+        Assert.True(Engine.RunUntil(() => !LevelLoader.Instance.black.IsActive()));
         Commands.Set("Menu/Settings/PadSize", "1.5");
         Commands.Set("Menu/Settings/MusicVolume", "-20");
         Commands.Set("Menu/Settings/Quality", "0");
@@ -61,6 +62,7 @@ public class AreaBTests : GameTest
     public void DialogsQueueOneAtATimeAndRunTheirActions()
     {
         StartGame();
+        Assert.True(Settled(Scenes.Tutorial));
         var manager = ConfirmationManager.instance;
         string log = "";
         manager.Confirm("Quit?", "Leave the run?", "No", "Yes", () => log += "yes ", () => log += "no ");
@@ -110,6 +112,7 @@ public class AreaBTests : GameTest
     public void PopupShowsAListUnderItsHeaderAndGoesBack()
     {
         StartGame();
+        Assert.True(Settled(Scenes.Tutorial));
         var popup = PopupWindow.instance;
         var detail = Engine.CreatePrefab("ui/detail", go => Scenes.Label("text", go.transform));
         UIListViewer list = null;
