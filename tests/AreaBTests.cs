@@ -30,7 +30,6 @@ public class AreaBTests : GameTest
         Commands.Set("Menu/Settings/Quality", "0");
         Commands.Set("Menu/Settings/Resolution", "720");
         Commands.Click("Menu/Settings/ApplyResolution");
-        Commands.Click("Menu/Settings/StopSync");
         Engine.Run(1f);
         float volume;
         Assert.True(BlendingMusic.Instance.mixerGroup.audioMixer.GetFloat("musicVolume", out volume));
@@ -38,7 +37,6 @@ public class AreaBTests : GameTest
         Assert.Equal(QualityManager.Mode.LOW, QualityManager.Quality);
         Assert.Equal(720, Screen.width);
         Assert.Equal("720x" + Screen.height, GameObject.Find("Menu/Settings/ResolutionViewer").GetComponent<TMPro.TMP_Text>().text);
-        Assert.False(PersistData.Instance.GetComponent<PlayFabConnector>().enableSyncing);
 
         // The next start is on the device's own resolution until the menu sets the kept one.
         Screen.SetResolution(width, height, true);

@@ -115,7 +115,7 @@ public class AreaDTests : GameTest, IDisposable
         // Another device saved version 9; this one changes its progress with syncing switched off.
         account.Data["serverVersion"] = "9";
         account.Data["device"] = "99";
-        new GameObject("switch").AddComponent<PlayFabConnectorDisabler>().SetPlayFabConnectorActive(false);
+        Commands.Click("Menu/Settings/StopSync");
         Persist.Set("gameCount", 25);
         Engine.SendApplicationMessage("OnApplicationFocus", false);
         Assert.True(WaitFor(() => account.Data["serverVersion"] == "7"));
