@@ -18,9 +18,9 @@ namespace Player
     public static partial class Scenes
     {
         /// <summary>
-        /// Area B's part of the permanent scene, under its root: the dialog window (under the overlay that hides it), the
-        /// popup, the sound effects and the music through a mixer at the stored volumes, with blank clips standing in
-        /// for the sounds.
+        /// Area B's part of the permanent scene, under its root: the dialog window (under the overlay that hides it),
+        /// the popup, the sound effects and the music through a mixer at the stored volumes, with blank clips standing
+        /// in for the sounds.
         /// </summary>
         public static void BuildPermanentB(Transform root)
         {
@@ -90,8 +90,9 @@ namespace Player
         /// <summary>
         /// Area B's part of the menu scene, under its root: the settings panel with the language choice, the size of the
         /// gesture pad (stored under the key the tower's GesturatorScaler reads), the volumes of the music and the
-        /// effects (dB, 0 is full; the permanent scene's mixer follows them), the screen's resolution (kept by its slider,
-        /// applied by its button) with the size it shows, the graphics quality, and the button that stops syncing the progress with the server.
+        /// effects (dB, 0 is full; the permanent scene's mixer follows them), the screen's resolution (kept by its
+        /// slider, applied by its button) with the size it shows, the graphics quality, and the button that stops
+        /// syncing the progress with the server.
         /// </summary>
         public static void AddMenuB(Transform root)
         {
