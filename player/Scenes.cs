@@ -121,6 +121,7 @@ namespace Player
             AddMenuD(root.transform);
             AddMenuG(root.transform);
             AddMenuH(root.transform);
+            AddGuideActionsC(root.transform);
             AddMenuMessages(root.transform);
         }
 
