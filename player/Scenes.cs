@@ -55,10 +55,12 @@ namespace Player
             return (RectTransform)go.transform;
         }
 
+        /// <summary>A text; one that the scene gives its words (not one the code fills) is translated, as the scene's texts are.</summary>
         public static TMP_Text Label(string name, Transform parent, string text = "")
         {
             var label = Ui(name, parent, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
             label.text = text;
+            if (text != "") label.gameObject.AddComponent<RegisterTranslation>();
             return label;
         }
 
@@ -120,6 +122,7 @@ namespace Player
             AddMenuG(root.transform);
             AddMenuH(root.transform);
             AddGuideActionsC(root.transform);
+            AddMenuMessages(root.transform);
         }
 
         static void BuildTower()

@@ -102,13 +102,12 @@ namespace Player
 
             visualiser.buyArea = Ui("BuyArea", panel.transform);
             var buy = UiButton("Buy", visualiser.buyArea, visualiser.buyActualTrick);
-            visualiser.buyText = Label("BuyText", buy).gameObject;
-            visualiser.buyText.GetComponent<TMP_Text>().text = "Buy";
+            visualiser.buyText = Label("BuyText", buy, "Buy").gameObject;
             visualiser.lockImage = Ui("Locked", buy, typeof(Image)).gameObject;
             visualiser.actualPrice = Label("Price", visualiser.buyArea);
             visualiser.buyArea.gameObject.SetActive(false);
             visualiser.percent = Label("Percent", panel.transform);
-            LabelH(UiButton("Back", panel.transform, visualiser.backButton), "Back");
+            UiButton("Back", panel.transform, visualiser.backButton, "Back");
             visualiser.inAppList = Engine.CreatePrefab("ui/unlockGesture", p =>
             {
                 p.AddComponent<RectTransform>();
@@ -153,11 +152,11 @@ namespace Player
             var buttons = MakeInactive("TrickButtons", root).AddComponent<RectTransform>();
             buttons.gameObject.AddComponent<Beldera.EnableDisableActions>().onEnable.AddPersistentListener(visualiser.InitAsync);
             buttons.gameObject.SetActive(true);
-            LabelH(UiButton("TricksButton", buttons, () => menu.InvokeOperation(MenuOperation.TricksShow)), "Tricks");
+            UiButton("TricksButton", buttons, () => menu.InvokeOperation(MenuOperation.TricksShow), "Tricks");
             var anywhere = Make("PreviewTrickFromAnywhere", buttons, typeof(PreviewTrickFromAnywhere)).GetComponent<PreviewTrickFromAnywhere>();
             anywhere.visualiser = visualiser;
             anywhere.menuOperations = menu;
-            LabelH(UiButton("ChallengeTrick", buttons, anywhere.Show), "Challenge trick");
+            UiButton("ChallengeTrick", buttons, anywhere.Show, "Challenge trick");
             return visualiser;
         }
 
@@ -191,11 +190,6 @@ namespace Player
             item.buttons = new[] { row.GetComponent<Button>() };
             row.gameObject.AddComponent<TrickRowHover>().visualiser = visualiser;
             return item;
-        }
-
-        static void LabelH(Transform button, string text)
-        {
-            button.GetComponentInChildren<TMP_Text>(true).text = text;
         }
 
         static ValAnimation AnimationH(string name, Transform target, Vector3 scale, UnityAction callback)
