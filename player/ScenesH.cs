@@ -72,7 +72,6 @@ namespace Player
             Ui("TutorialAnimator", panel.transform, typeof(ValAnimator)).GetComponent<ValAnimator>().id = "tutorial";
             var tree = Ui("Tree", panel.transform, typeof(ValAnimator), typeof(ValAnimationSet));
             var visualiser = tree.gameObject.AddComponent<UISkillVisualiser>();
-            visualiser.loadOnStart = true;
             visualiser.inAppPurchasePrefixName = "gesture.unlock.";
             visualiser.leafParent = tree;
             visualiser.template = LeafTemplateH(tree);
@@ -103,18 +102,21 @@ namespace Player
 
             visualiser.buyArea = Ui("BuyArea", panel.transform);
             var buy = UiButton("Buy", visualiser.buyArea, visualiser.buyActualTrick);
-            visualiser.buyText = Label("BuyText", buy).gameObject;
-            visualiser.buyText.GetComponent<TMP_Text>().text = "Buy";
+            visualiser.buyText = Label("BuyText", buy, "Buy").gameObject;
             visualiser.lockImage = Ui("Locked", buy, typeof(Image)).gameObject;
             visualiser.actualPrice = Label("Price", visualiser.buyArea);
             visualiser.buyArea.gameObject.SetActive(false);
             visualiser.percent = Label("Percent", panel.transform);
-            LabelH(UiButton("Back", panel.transform, visualiser.backButton), "Back");
+            UiButton("Back", panel.transform, visualiser.backButton, "Back");
             visualiser.inAppList = Engine.CreatePrefab("ui/unlockGesture", p =>
             {
                 p.AddComponent<RectTransform>();
                 foreach (var name in new[] { "UnlockGesture", "UnlockAll" })
-                    UiButton(name, p.transform, null).gameObject.AddComponent<ProductConnector>().productId = name == "UnlockAll" ? Beldera.Tetrun.Info.UNLOCK_ALL_GESTURES_ID : "";
+                {
+                    var product = UiButton(name, p.transform, null).gameObject.AddComponent<ProductConnector>();
+                    product.productId = name == "UnlockAll" ? Beldera.Tetrun.Info.UNLOCK_ALL_GESTURES_ID : "";
+                    product.priceText = Label("price", product.transform);
+                }
             });
 
             var fingerObject = Ui("Finger", panel.transform, typeof(SVGImage));
@@ -146,12 +148,15 @@ namespace Player
                 operations.Add(home);
             menu.operations = operations.ToArray();
 
-            var buttons = Ui("TrickButtons", root);
-            LabelH(UiButton("TricksButton", buttons, () => menu.InvokeOperation(MenuOperation.TricksShow)), "Tricks");
+            // The tree is built when the menu starts (not when the panel first opens), so its marks are there on a first opening.
+            var buttons = MakeInactive("TrickButtons", root).AddComponent<RectTransform>();
+            buttons.gameObject.AddComponent<Beldera.EnableDisableActions>().onEnable.AddPersistentListener(visualiser.InitAsync);
+            buttons.gameObject.SetActive(true);
+            UiButton("TricksButton", buttons, () => menu.InvokeOperation(MenuOperation.TricksShow), "Tricks");
             var anywhere = Make("PreviewTrickFromAnywhere", buttons, typeof(PreviewTrickFromAnywhere)).GetComponent<PreviewTrickFromAnywhere>();
             anywhere.visualiser = visualiser;
             anywhere.menuOperations = menu;
-            LabelH(UiButton("ChallengeTrick", buttons, anywhere.Show), "Challenge trick");
+            UiButton("ChallengeTrick", buttons, anywhere.Show, "Challenge trick");
             return visualiser;
         }
 
@@ -185,11 +190,6 @@ namespace Player
             item.buttons = new[] { row.GetComponent<Button>() };
             row.gameObject.AddComponent<TrickRowHover>().visualiser = visualiser;
             return item;
-        }
-
-        static void LabelH(Transform button, string text)
-        {
-            button.GetComponentInChildren<TMP_Text>(true).text = text;
         }
 
         static ValAnimation AnimationH(string name, Transform target, Vector3 scale, UnityAction callback)

@@ -66,7 +66,7 @@ namespace UnityEngine.SceneManagement
                 Engine.UnloadAllBut(Engine.DontDestroyScene);
             }
             loaded.Add(sceneName);
-            // A single scene is the active one while its objects wake; an added one becomes active only as the first.
+            // A scene loaded in single mode is the active one while its objects wake.
             var old = active;
             if (mode == LoadSceneMode.Single || string.IsNullOrEmpty(active)) active = sceneName;
             Engine.BuildScene(sceneName);
