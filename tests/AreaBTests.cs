@@ -163,6 +163,7 @@ public class AreaBTests : GameTest
             Levels.LevelLoader.Instance.loadLevel(Scenes.Menu);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Menu));
             Assert.Contains("[audio] music/menu\n", printed.ToString().Substring(left));
+            Assert.True(Engine.RunUntil(() => BlendingMusic.Instance == null, 2f));
             Assert.True(Engine.RunUntil(() => !Levels.LevelLoader.Instance.black.IsActive()));
             Levels.LevelLoader.Instance.loadLevel(Scenes.Tutorial);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial && Level.Exists));
