@@ -1,7 +1,9 @@
 using System;
+using Confirmator;
 using Levels;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using ValueAnimator;
 
@@ -26,8 +28,8 @@ namespace Player
 
         /// <summary>
         /// The tower scene: the level with its settings, the runner, the terrain, the camera and the HUD (score, floor,
-        /// time, message, pause menu). Everything is set up inactive and woken in the order the game's Awake code needs:
-        /// the level, the runner, the camera, the HUD.
+        /// time, message, pause menu, trick labels, hints). Everything is set up inactive and woken in the order the
+        /// game's Awake code needs: the level, the runner, the camera, the HUD.
         /// </summary>
         public static TowerParts BuildTowerScene()
         {
@@ -65,8 +67,13 @@ namespace Player
             sceneSet.transparentMaterial = new Material(Shader.Find("CubesTransparent"));
 
             t.terrain = level.terrain = Make("Terrain", t.levelObject.transform, typeof(TerrainGenerator)).GetComponent<TerrainGenerator>();
-            // A block holds its collider on a child, so the piece root is two parents above a hit collider.
-            level.cube = Engine.CreatePrefab("Block", go => Make("collider", go.transform, typeof(BoxCollider)));
+            // A block holds its collider on a child, so the piece root is two parents above a hit collider; the block's
+            // kinematic body makes the block the hit transform, one below the piece root.
+            level.cube = Engine.CreatePrefab("Block", go =>
+            {
+                go.AddComponent<Rigidbody>().isKinematic = true;
+                Make("collider", go.transform, typeof(BoxCollider));
+            });
 
             t.player = BuildRunner(level);
             t.mc = t.player.GetComponent<MotionControl>();
@@ -98,6 +105,8 @@ namespace Player
 
             BuildTowerF(t);
             BuildLeaderboardMarks(t);
+            BuildTrickLabels(t);
+            BuildHints(t);
 
             t.levelObject.SetActive(true);
             t.player.SetActive(true);
@@ -163,7 +172,8 @@ namespace Player
 
         /// <summary>
         /// The HUD: an overlay canvas the size of the screen with the run's score, floor and time, the message text, the
-        /// pause button and the pause menu (resume, restart, exit), wired as the scene wires them.
+        /// pause button (also the device's back key) and the pause menu (resume, restart, exit after a dialog), wired as
+        /// the scene wires them.
         /// </summary>
         static Transform BuildHud(Level level, LevelOperationsHelper helper, GameObject player)
         {
@@ -187,26 +197,112 @@ namespace Player
                 helper.pauseStart();
                 TimeScaler.Instance.setTime(0);
                 pauseMenu.SetActive(true);
-            }).GetComponent<Button>();
+            }, "Pause").GetComponent<Button>();
+            // The device's back button presses the pause button.
+            var back = level.pauseButton.gameObject.AddComponent<KeyAction>();
+            back.key = KeyCode.Escape;
+            back.action.AddPersistentListener(level.pauseButton.gameObject.AddComponent<ButtonExternalInvoker>().Invoke);
             UiButton("Resume", pauseMenu.transform, () =>
             {
                 pauseMenu.SetActive(false);
                 TimeScaler.resetToGameTime();
                 helper.pauseEnd();
-            }).GetComponent<Button>();
+            }, "Resume").GetComponent<Button>();
             UiButton("Restart", pauseMenu.transform, () =>
             {
                 TimeScaler.resetToGameTime();
                 helper.restart();
-                Singleton<LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(Tutorial);
-            }).GetComponent<Button>();
-            UiButton("Exit", pauseMenu.transform, () =>
+                Singleton<LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(SceneManager.GetActiveScene().name);
+            }, "Restart").GetComponent<Button>();
+            // Exit asks first: the dialog stands in for the pause menu, and cancelling brings the menu back.
+            var exit = UiButton("Exit", pauseMenu.transform, null, "Exit").gameObject.AddComponent<Confirm>();
+            exit.header = "Exit";
+            exit.text = "Leave the run?";
+            exit.cancelText = "Cancel";
+            exit.confirmText = "Exit";
+            exit.successCallback.AddPersistentListener(() =>
             {
                 TimeScaler.resetToGameTime();
                 helper.exit();
                 Singleton<LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(Menu);
-            }).GetComponent<Button>();
+            });
+            exit.cancelCallback.AddPersistentListener(() => pauseMenu.SetActive(true));
+            exit.GetComponent<Button>().onClick.AddPersistentListener(() => pauseMenu.SetActive(false));
+            exit.GetComponent<Button>().onClick.AddPersistentListener(exit.Show);
             return hud.transform;
+        }
+
+        // A persistent call of GameObject.SetActive with its argument, as a scene file stores it: a copy of the object
+        // calls its own copy.
+        public class SetActiveCall : MonoBehaviour
+        {
+            public GameObject target;
+            public bool value;
+
+            public void Call()
+            {
+                target.SetActive(value);
+            }
+        }
+
+        /// <summary>
+        /// A label per trick (its name and points) from a pool on the HUD; while one shows, so does the combo. A label
+        /// shows for 1.5 s of game time.
+        /// </summary>
+        static void BuildTrickLabels(TowerParts t)
+        {
+            var pool = Ui("TrickLabels", t.hud);
+            var template = Ui("TrickLabel", pool);
+            template.gameObject.SetActive(false);
+            var label = template.gameObject.AddComponent<TrickLabel>();
+            label.trick = Label("Trick", template);
+            label.score = Label("Points", template);
+            var shown = template.gameObject.AddComponent<Beldera.EnableDisableActions>();
+            shown.onEnable.AddPersistentListener(label.show);
+            shown.onDisable.AddPersistentListener(label.hide);
+            var off = template.gameObject.AddComponent<SetActiveCall>();
+            off.target = template.gameObject;
+            var timer = template.gameObject.AddComponent<Beldera.EnableDisableActions>();
+            timer.time = TimeType.GameTime;
+            timer.delay = 1.5f;
+            timer.onEnable.AddPersistentListener(off.Call);
+            var labels = pool.gameObject.AddComponent<TrickLabelManager>();
+            labels.prefab = template.gameObject;
+            labels.count = 3;
+            labels.disableAfterInit = true;
+            t.player.GetComponent<TrickManager>().labels = labels;
+
+            var combo = Ui("Combo", t.hud);
+            Label("Label", combo, "Combo");
+            combo.gameObject.SetActive(false);
+            pool.gameObject.AddComponent<GuiComboHandler>().comboGui = combo.gameObject;
+        }
+
+        /// <summary>
+        /// The hints: a tip of the hint table at the start, and a finger over a falling piece ahead that a touch would
+        /// drop (time stops until it is touched). A touch on the screen tries the pieces under the finger.
+        /// </summary>
+        static void BuildHints(TowerParts t)
+        {
+            AddHintBulb(t.hud);
+
+            var hintObject = Ui("CubeTouchHint", t.hud).gameObject;
+            hintObject.SetActive(false);
+            var hint = hintObject.AddComponent<CubeTouchHint>();
+            var finger = Ui("Finger", hintObject.transform, typeof(CanvasGroup), typeof(Image), typeof(GuiSceneObjectFollow));
+            finger.gameObject.SetActive(false);
+            hint.finger = finger.GetComponent<CanvasGroup>();
+            hint.followedObject = finger.GetComponent<GuiSceneObjectFollow>().objectToFollow = Make("FingerPoint", t.levelObject.transform).transform;
+            hint.text = Label("Hint", finger, "Tap the piece to drop it").gameObject;
+            // A piece one to four blocks above where it lands, one to four columns ahead.
+            hint.heightLimitsByDistance = new[] { Vector2.zero, new Vector2(1, 4), new Vector2(1, 4), new Vector2(1, 4), new Vector2(1, 4) };
+            hintObject.SetActive(true);
+
+            var touching = t.levelObject.AddComponent<EnviromentTouching>();
+            touching.layer = t.level.settings.fallingCubeLayer;
+            var press = t.levelObject.AddComponent<KeyAction>();
+            press.key = KeyCode.Mouse0;
+            press.action.AddPersistentListener(touching.touch);
         }
 
         /// <summary>

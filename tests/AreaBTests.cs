@@ -65,15 +65,15 @@ public class AreaBTests : GameTest
     public void DialogsQueueOneAtATimeAndRunTheirActions()
     {
         StartGame();
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial && Level.Exists));
+        Engine.Run(1.5f);
         var manager = ConfirmationManager.instance;
         string log = "";
         manager.Confirm("Quit?", "Leave the run?", "No", "Yes", () => log += "yes ", () => log += "no ");
         manager.Info("Saved", "Progress saved", "OK");
-        var ask = Scenes.Make("ask", null, typeof(Confirm)).GetComponent<Confirm>();
-        ask.header = "Buy?";
-        ask.confirmText = "Buy";
-        ask.successCallback.AddListener(() => log += "bought ");
-        ask.Show();
+        // The tower's pause menu asks through its Confirm before leaving the run.
+        Commands.Click("Pause");
+        Commands.Click("Exit");
         Engine.Run(0.5f);
         Assert.Equal("Quit?", manager.header.text);
         Assert.True(manager.cancel.gameObject.activeSelf);
@@ -82,10 +82,11 @@ public class AreaBTests : GameTest
         Assert.True(Engine.RunUntil(() => manager.header.text == "Saved"));
         Assert.False(manager.cancel.gameObject.activeSelf);
         Commands.Click("PermanentContainer/ConfirmationManager/window/ok");
-        Assert.True(Engine.RunUntil(() => manager.header.text == "Buy?"));
-        Commands.Click("PermanentContainer/ConfirmationManager/window/ok");
-        Assert.True(Engine.RunUntil(() => !manager.isActive));
-        Assert.Equal("no bought ", log);
+        Assert.True(Engine.RunUntil(() => manager.header.text == "Exit"));
+        Assert.True(manager.cancel.gameObject.activeSelf);
+        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
+        Assert.True(Engine.RunUntil(() => !manager.isActive && SceneManager.GetActiveScene().name == Scenes.Menu));
+        Assert.Equal("no ", log);
     }
 
     // A list screen as a prefab: a viewer over a content rect, with an inactive row template of three texts,

@@ -92,14 +92,16 @@ public class AreaCTests : GameTest
     public void HintBulbShowsTheNextTipEachLevelAndHidesItself()
     {
         Boot();
-        var first = Scenes.AddHintBulb(new GameObject("Canvas").transform);
-        var second = Scenes.AddHintBulb(new GameObject("Canvas").transform);
+        var first = GameObject.Find("HUD/HintBulb").GetComponent<HintBulb>();
         Engine.Step(1);
         var hints = JSONBaseManager.getDatabase<Hint>().ToArray();
         Assert.Equal(hints[0].text, first.text.text);
-        Assert.Equal(hints[1].text, second.text.text);
         Engine.Run(first.autoHideAfter + 2);
         Assert.False(first.gameObject.activeSelf);
+        Levels.LevelLoader.Instance.loadLevel(Scenes.Tutorial);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("HUD/HintBulb") != null && GameObject.Find("HUD/HintBulb") != first.gameObject));
+        Engine.Step(1);
+        Assert.Equal(hints[1].text, GameObject.Find("HUD/HintBulb").GetComponent<HintBulb>().text.text);
     }
 
     [Fact]

@@ -18,7 +18,7 @@ public class AreaETests : GameTest
     static TerrainGenerator Terrain { get { return Level.Instance.terrain; } }
 
     // The first start goes to the tower; with the tutorial already done the pieces come at random, which a test may stop.
-    Level StartTower(bool tutorialDone = true, bool randomPieces = false)
+    Level StartTower(bool tutorialDone = true, bool randomPieces = false, string tower = Scenes.Tutorial)
     {
         if (tutorialDone)
             PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
@@ -27,9 +27,9 @@ public class AreaETests : GameTest
         {
             Assert.True(Engine.RunUntil(() => Active == Scenes.Menu));
             Engine.Run(2);
-            Singleton<Levels.LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(Scenes.Tutorial);
+            Singleton<Levels.LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(tower);
         }
-        Assert.True(Engine.RunUntil(() => Active == Scenes.Tutorial && Level.Exists));
+        Assert.True(Engine.RunUntil(() => Active == tower && Level.Exists));
         Terrain.generate = !tutorialDone || randomPieces;
         // The loader's fade from black ends before anything is pressed.
         Engine.Run(1.5f);
@@ -44,6 +44,8 @@ public class AreaETests : GameTest
     [Fact]
     public void TheRunnerClimbsTheFallenPiecesAndTheRunCountsFloorsScoreAndTime()
     {
+        // A piece touched lately: no hint stops the run.
+        CubeTouchHint.LastTimeHint = System.DateTime.Now;
         var level = StartTower(tutorialDone: false);
         Swipe.Run("3");
         Assert.True(Engine.RunUntil(() => LevelStats.Instance.maxfloor == 2, 8));
@@ -92,10 +94,12 @@ public class AreaETests : GameTest
     [Fact]
     public void PauseStopsTheClockAndThePiecesResumeGoesOnRestartAndExitLeave()
     {
-        var level = StartTower();
+        var level = StartTower(tower: Scenes.NightTower);
         var piece = Drop(1, 10);
         Engine.Run(0.2f);
-        Commands.Click("Pause");
+        // The device's back button opens the pause menu, as its Pause button does.
+        Commands.Run(new[] { "key", "Escape" });
+        Assert.Contains("label: Resume", Commands.Texts());
         float time = LevelStats.Instance.time, y = piece.transform.position.y;
         Engine.Run(1);
         Assert.Equal(time, LevelStats.Instance.time);
@@ -104,15 +108,25 @@ public class AreaETests : GameTest
         Engine.Run(0.5f);
         Assert.True(LevelStats.Instance.time > time && piece.transform.position.y < y);
 
-        // Losing the focus during play presses the pause button.
+        // Losing the focus during play presses the pause button; Restart loads the tower being played again.
         Engine.SendApplicationMessage("OnApplicationFocus", false);
         Assert.Equal(0, Time.timeScale);
         Commands.Click("Restart");
-        Assert.True(Engine.RunUntil(() => Level.Exists && Level.Instance != level && Active == Scenes.Tutorial));
+        Assert.True(Engine.RunUntil(() => Level.Exists && Level.Instance != level && Active == Scenes.NightTower));
         Assert.Equal(1, Time.timeScale);
         Engine.Run(1.5f);
+
+        // Exit asks first; cancelling goes back to the pause menu, confirming leaves for the menu.
         Commands.Click("Pause");
         Commands.Click("Exit");
+        Engine.Run(0.5f);
+        Assert.Contains("text: Leave the run?", Commands.Texts());
+        Commands.Click("PermanentContainer/ConfirmationManager/window/cancel");
+        Engine.Run(1);
+        Assert.Equal(Scenes.NightTower, Active);
+        Commands.Click("Exit");
+        Engine.Run(0.5f);
+        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
         Assert.True(Engine.RunUntil(() => Active == Scenes.Menu));
     }
 
@@ -133,25 +147,20 @@ public class AreaETests : GameTest
     }
 
     [Fact]
-    public void TheCubeHintStopsTimeOverAFallingPieceAheadUntilItIsTouched()
+    public void TheCubeHintStopsTimeOverAPieceAboutToLandAheadUntilATapTouchesIt()
     {
         StartTower();
-        var hintObject = Scenes.MakeInactive("CubeTouchHint", null);
-        var hint = hintObject.AddComponent<CubeTouchHint>();
-        var finger = new GameObject("Finger", typeof(RectTransform), typeof(CanvasGroup), typeof(GuiSceneObjectFollow));
-        finger.SetActive(false);
-        hint.finger = finger.GetComponent<CanvasGroup>();
-        hint.followedObject = finger.GetComponent<GuiSceneObjectFollow>().objectToFollow = new GameObject("FingerPoint").transform;
-        hint.heightLimitsByDistance = Enumerable.Repeat(new Vector2(2, 20), 5).ToArray();
-        hintObject.SetActive(true);
-
+        var finger = GameObject.Find("HUD/CubeTouchHint").GetComponent<CubeTouchHint>().finger.gameObject;
         var piece = Drop(2, Runner.stepCorrected + 3);
         Assert.True(Engine.RunUntil(() => finger.activeSelf, 2));
+        Assert.Contains("Hint: Tap the piece to drop it", Commands.Texts());
         Engine.Run(1);
         Assert.Equal(0, Time.timeScale);
         float y = piece.transform.position.y;
 
-        piece.touch();
+        // A finger on the screen where the hint points touches the piece: it drops fast and time goes on.
+        Commands.Tap(finger.transform.position);
+        Assert.True(piece.touched);
         Assert.False(finger.activeSelf);
         Engine.Run(1);
         Assert.Equal(1, Time.timeScale);
@@ -161,6 +170,7 @@ public class AreaETests : GameTest
     [Fact]
     public void PassingAFriendsBestFloorTellsTheFriend()
     {
+        CubeTouchHint.LastTimeHint = System.DateTime.Now;
         PlayFabServer.Reset();
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
         StartGame();

@@ -22,6 +22,8 @@ public class AreaFTests : GameTest
     /// <summary>A run on the tower after the tutorial: the first start, the tutorial marked done, the tower loaded again.</summary>
     MotionControl StartRun()
     {
+        // A piece touched lately: no hint stops the run.
+        CubeTouchHint.LastTimeHint = DateTime.Now;
         StartGame();
         Engine.RunUntil(() => GesturatorRoot.userGesturator != null && !LevelLoader.Instance.black.IsActive());
         PersistData.Instance.Set(TutorialManager.tutorialDoneKey, 1);
@@ -73,11 +75,16 @@ public class AreaFTests : GameTest
         Assert.True(InState(mc, "jump"));
         Assert.Equal(1, tricks.comboCount);
         Assert.Equal(200, LevelStats.Instance.score);
+        Assert.Subset(new HashSet<string>(Player.Commands.Texts()), new HashSet<string> { "Trick: Jump", "Points: +200", "Label: Combo" });
         Engine.Run(0.7f);
         Player.Swipe.Run("8");
         Assert.Equal(new[] { 3, 8, 8 }, newGestures);
         Assert.Equal(2, tricks.comboCount);
         Assert.Equal(200 + 400, LevelStats.Instance.score);
+        Assert.Contains("Points: +400", Player.Commands.Texts());
+        // A label shows for 1.5 s, and the combo with it.
+        Engine.Run(1.6f);
+        Assert.DoesNotContain(Player.Commands.Texts(), t => t.StartsWith("Trick: ") || t == "Label: Combo");
         NoErrors();
     }
 

@@ -21,6 +21,8 @@ public abstract class GameTest : IDisposable
         Facebook.Unity.FB.ResetForTest();
         Application.persistentDataPath = DataFolder;
         PlayerPrefs.Reload();
+        // A new player has touched no piece: the hint's cache of the last touch outlives a test, as statics do.
+        CubeTouchHint.LastTimeHint = DateTime.FromFileTime(0);
         Application.logMessageReceived += OnLog;
     }
 

@@ -78,7 +78,8 @@ namespace UnityEngine
         public Vector3 point;
         public float distance;
         public Collider collider;
-        public Transform transform => collider != null ? collider.transform : null;
+        // The transform of the body the collider belongs to, else of the collider.
+        public Transform transform => collider == null ? null : collider.GetComponentInParent<Rigidbody>() != null ? collider.GetComponentInParent<Rigidbody>().transform : collider.transform;
     }
 
     public static class Physics

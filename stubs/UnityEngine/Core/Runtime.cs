@@ -154,7 +154,7 @@ namespace UnityEngine
         public TouchPhase phase;
         public int tapCount;
     }
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
+    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323 }
 
     public static class Input
     {
@@ -175,6 +175,8 @@ namespace UnityEngine
         public static void ReleaseKey(KeyCode key) { held.Remove(key); }
         public static void SetMouse(Vector3 position, bool pressed)
         {
+            // The left button going down is also the key Mouse0 going down.
+            if (pressed && !mouse[0]) down.Add(KeyCode.Mouse0);
             mouse[0] = pressed;
             mousePosition = position;
         }
