@@ -78,6 +78,7 @@ namespace Player
             init.firstLoadScene = Tutorial;
             init.normalScene = Menu;
             go.AddComponent<PermanentLoader>().sceneName = Permanent;
+            go.AddComponent<UnityAdsInitializer>();
             go.SetActive(true);
         }
 
@@ -118,6 +119,7 @@ namespace Player
             AddMenuD(root.transform);
             AddMenuG(root.transform);
             AddMenuH(root.transform);
+            AddGuideActionsC(root.transform);
         }
 
         static void BuildTower()
