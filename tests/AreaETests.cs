@@ -121,12 +121,12 @@ public class AreaETests : GameTest
         Commands.Click("Exit");
         Engine.Run(0.5f);
         Assert.Contains("text: Leave the run?", Commands.Texts());
-        Commands.Click("PermanentContainer/ConfirmationManager/window/cancel");
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/cancel");
         Engine.Run(1);
         Assert.Equal(Scenes.NightTower, Active);
         Commands.Click("Exit");
         Engine.Run(0.5f);
-        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/confirm");
         Assert.True(Engine.RunUntil(() => Active == Scenes.Menu));
     }
 
