@@ -170,6 +170,7 @@ public class AreaETests : GameTest
     [Fact]
     public void PassingAFriendsBestFloorTellsTheFriend()
     {
+        // A piece touched lately: no hint stops the run.
         CubeTouchHint.LastTimeHint = System.DateTime.Now;
         PlayFabServer.Reset();
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
