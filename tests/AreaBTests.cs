@@ -65,11 +65,9 @@ public class AreaBTests : GameTest
         string log = "";
         manager.Confirm("Quit?", "Leave the run?", "No", "Yes", () => log += "yes ", () => log += "no ");
         manager.Info("Saved", "Progress saved", "OK");
-        var ask = Scenes.Make("ask", null, typeof(Confirm)).GetComponent<Confirm>();
-        ask.header = "Buy?";
-        ask.confirmText = "Buy";
-        ask.successCallback.AddListener(() => log += "bought ");
-        ask.Show();
+        // The tower's pause menu asks through its Confirm before leaving the run.
+        Commands.Click("Pause");
+        Commands.Click("Exit");
         Engine.Run(0.5f);
         Assert.Equal("Quit?", manager.header.text);
         Assert.True(manager.cancel.gameObject.activeSelf);
@@ -78,12 +76,13 @@ public class AreaBTests : GameTest
         Assert.True(Engine.RunUntil(() => manager.header.text == "Saved" && manager.overlay.gameObject.activeSelf));
         Assert.False(manager.cancel.gameObject.activeSelf);
         Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok");
-        Assert.True(Engine.RunUntil(() => manager.header.text == "Buy?" && manager.overlay.gameObject.activeSelf));
-        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok");
-        Assert.True(Engine.RunUntil(() => !manager.isActive));
-        Assert.Equal("no bought ", log);
+        Assert.True(Engine.RunUntil(() => manager.header.text == "Exit" && manager.overlay.gameObject.activeSelf));
+        Assert.True(manager.cancel.gameObject.activeSelf);
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/confirm");
+        Assert.True(Engine.RunUntil(() => !manager.isActive && SceneManager.GetActiveScene().name == Scenes.Menu));
+        Assert.Equal("no ", log);
         // Closed, the dialog is neither shown nor pressed.
-        Assert.DoesNotContain("header: Buy?", Commands.Texts());
+        Assert.DoesNotContain("header: Exit", Commands.Texts());
         Assert.Throws<System.InvalidOperationException>(() => Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok"));
     }
 
@@ -140,6 +139,8 @@ public class AreaBTests : GameTest
         System.Console.SetOut(printed);
         try
         {
+            // A piece touched lately: no hint stops the run (and the beat with it) once the tutorial is done.
+            CubeTouchHint.LastTimeHint = System.DateTime.Now;
             StartGame();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial && Level.Exists));
             Assert.Contains("[audio] music/tower\n", printed.ToString());

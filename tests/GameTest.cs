@@ -23,6 +23,8 @@ public abstract class GameTest : IDisposable
         ResolutionSetter.nativeResolution = default(Resolution);
         Application.persistentDataPath = DataFolder;
         PlayerPrefs.Reload();
+        // A new player has touched no piece: the hint's cache of the last touch outlives a test, as statics do.
+        CubeTouchHint.LastTimeHint = DateTime.FromFileTime(0);
         Application.logMessageReceived += OnLog;
     }
 
