@@ -129,9 +129,9 @@ namespace Player
 
         /// <summary>
         /// Area B's part of the tower scene: the music, whose first track is the first scene set's and whose list holds
-        /// one track per scene set (it keeps playing through a restart of the tower and fades out on leaving it); its beat
-        /// for the synced effects; the runner's steps (its clips' animation events) and the mark
-        /// that rises with each completed floor.
+        /// one track per scene set (it keeps playing through a restart of the tower and fades out on leaving it); its
+        /// beat for the synced effects; the runner's steps (its clips' animation events) and the mark that rises with
+        /// each completed floor.
         /// </summary>
         public static void AddTowerB(TowerParts t)
         {
