@@ -62,6 +62,15 @@ public class DieBonus : BonusHandler
     private void DieDelayled()
     {
         lc.die();
+        // A runner that could not die (time frozen) gets up and the slow motion ends.
+        if (!lc.dead)
+        {
+            if (ragdoll != null)
+            {
+                ragdoll.enableRagdoll(false);
+            }
+            TimeScaler.resetToGameTime(this.slowTimeTransitionDuration, false);
+        }
     }
 
     /// <summary>

@@ -16,9 +16,13 @@ public class GuiCountdown : MonoBehaviour {
 	Action onEnd;
 
 	/// <summary>
-	/// A countdown started while another runs replaces it; the replaced one never calls back.
+	/// A countdown started while another runs replaces it; the replaced one calls back first, unless
+	/// the same one starts again.
 	/// </summary>
 	public void startCountdown(int sec, string label, Action onEnd) {
+		if (this.onEnd != null && this.onEnd != onEnd) {
+			this.onEnd();
+		}
 		remaining = sec;
 		running = true;
 		this.onEnd = onEnd;

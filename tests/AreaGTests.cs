@@ -88,6 +88,34 @@ public class AreaGTests : GameTest
     }
 
     [Fact]
+    public void Job13_ABonusStartedOverAnotherEndsIt_AndADieThatCannotKillEndsItsSlowMotion()
+    {
+        var level = StartTower();
+        var life = level.Mc.GetComponent<LifeControl>();
+        Commands.Click("HUD/BonusButtons/DestroyPiece");
+        Engine.Run(0.5f);
+        Commands.Click("HUD/BonusButtons/TimeFreeze");
+        Assert.True(level.gesturator.gameObject.activeSelf);
+        Assert.Equal(1, BonusNamed("destroyPiece").getCount());
+        Engine.Run(0.5f);
+        Assert.Equal(1f, Time.timeScale);
+
+        // While time is frozen the runner cannot die.
+        PickUp("die");
+        Engine.Run(1f);
+        Assert.False(life.dead);
+        Assert.True(level.Mc.enabled);
+        Assert.Equal(1f, Time.timeScale);
+
+        Commands.Click("HUD/BonusButtons/FallingPause");
+        Assert.Equal(1f, TimeScaler.Instance.terrainTimeScale);
+        Assert.True(life.enabled);
+        Engine.Run(5.2f);
+        Assert.True(level.terrain.generate);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void PickedUpPointsRunTheirBonusFreeOfStock()
     {
         var level = StartTower();
