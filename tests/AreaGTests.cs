@@ -249,6 +249,7 @@ public class AreaGTests : GameTest
         Commands.Click(path);
         Assert.Equal(20, MoneyManager.GetMoneyAmount());
         Assert.Equal(5, shield.bonus.GetLimit());
+        Assert.Equal(5, shield.bonus.Product.storedCount);
         Assert.Equal(0.5f, shield.bonus.GetProgress());
         Assert.Equal("^ 300", shield.price.text);
         Assert.Equal("5 now, +3 with the upgrade", shield.longText.text);

@@ -86,7 +86,10 @@ namespace Bonusator
         public void Upgrade()
         {
             if (Increasable())
+            {
                 PersistData.Instance.Set(Key("level"), level + 1);
+                Reset();
+            }
         }
 
         /// <summary>

@@ -42,20 +42,21 @@ namespace Gesturator
     private void ResolveNewGestures()
     {
       Task task;
-      this.StartCoroutineAsync(ResolveNewGesturesAsync(), out task);
+      // The total is read here, on the main thread, before EndGameController.End adds this run to it.
+      this.StartCoroutineAsync(ResolveNewGesturesAsync(Info.GetTotalScore()), out task);
     }
 
-    private System.Collections.IEnumerator ResolveNewGesturesAsync()
+    private System.Collections.IEnumerator ResolveNewGesturesAsync(int totalScore)
     {
 
       int levelBefore = 0;
       int levelAfter = 0;
       if (!menuMode)
       {
-        levelBefore = Info.GetLevel();
+        levelBefore = Info.CalculateLevel(totalScore);
         // Projects the level after this run's score, so the gestures crossed between levelBefore
         // and levelAfter count as new.
-        levelAfter = Info.CalculateLevel(Info.GetTotalScore() + LevelStats.Instance.GetTotal());
+        levelAfter = Info.CalculateLevel(totalScore + LevelStats.Instance.GetTotal());
       }
       Dictionary<int, Gesture> gestureMapper = new Dictionary<int, Gesture>();
       var gestureList = JSONBaseManager.getDatabase<Gesture>();
