@@ -203,12 +203,13 @@ public class AreaDTests : GameTest, IDisposable
         GameserverManager.LocalUser.UpdateStatistics(new Dictionary<string, int> { { "TOTAL_SCORE", 40000 } });
         GameserverManager.LocalUser.UpdateUserData("skill", 60);
         UnityEngine.Object.FindObjectOfType<LevelAchievements>().Check();
+        GameserverManager.LocalUser.UpdateAchievement("REACH_FLOOR_3", 1); // as the tower's SceneSet awards it
 
         Commands.Click(Buttons + "Achievements");
         var viewer = Shown<AchievementsViewer>();
-        Assert.Equal(new[] { "Newcomer", "Climber", "Trickster", "Master", "Dressed up", "Among friends" }, Rows(viewer.viewer, 0));
-        Assert.Equal(new[] { "Achieved", "Achieved", "Achieved", "Learn every trick", "Wear a full outfit", "Sign in with Facebook" }, Rows(viewer.viewer, 1));
-        Assert.True(Engine.RunUntil(() => me.Data.ContainsKey("achievements") && ServerAchievements(me).Count == 4));
+        Assert.Equal(new[] { "Newcomer", "Climber", "Trickster", "Going up", "Master", "Dressed up", "Among friends", "High rise" }, Rows(viewer.viewer, 0));
+        Assert.Equal(new[] { "Achieved", "Achieved", "Achieved", "Achieved", "Learn every trick", "Wear a full outfit", "Sign in with Facebook", "Reach floor 9" }, Rows(viewer.viewer, 1));
+        Assert.True(Engine.RunUntil(() => me.Data.ContainsKey("achievements") && ServerAchievements(me).Count == 5));
         Assert.Equal(0.5f, ServerAchievements(me)["OUTFIT"]);
         Assert.Equal(1f, ServerAchievements(me)["SKILL_50"]);
         Assert.Equal("60", me.Data["skill"]);
