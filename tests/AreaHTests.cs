@@ -129,6 +129,21 @@ public class AreaHTests : GameTest
     }
 
     [Fact]
+    public void Job15_AJumpUnderAPieceThatThenLandsOnTheRunnerIsNoNearMiss()
+    {
+        var manager = StartTower();
+        Force(8);
+        Level.Instance.terrain.generatePart(Parts.Instance.getPart(1), 0, Level.Instance.Mc.stepCorrected);
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<NearMiss>().IsMissing(), 5));
+        EnterState("jump");
+        EnterState("Idle");
+        Assert.True(Engine.RunUntil(() => Level.Instance.Mc.GetComponent<LifeControl>().dead, 5));
+        Engine.Run(0.5f);
+        Assert.Equal(8, ChallengeManager.ActualChallengeId);
+        Assert.Equal(0, Record(8).userData);
+    }
+
+    [Fact]
     public void TheTrickTreeNavigatesPreviewsSellsATrickAndOffersALockedGesture()
     {
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1,\"challengeId\":3}");
