@@ -55,10 +55,12 @@ namespace Player
             return (RectTransform)go.transform;
         }
 
+        /// <summary>A text; one that the scene gives its words (not one the code fills) is translated, as the scene's texts are.</summary>
         public static TMP_Text Label(string name, Transform parent, string text = "")
         {
             var label = Ui(name, parent, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
             label.text = text;
+            if (text != "") label.gameObject.AddComponent<RegisterTranslation>();
             return label;
         }
 
@@ -78,6 +80,7 @@ namespace Player
             init.firstLoadScene = Tutorial;
             init.normalScene = Menu;
             go.AddComponent<PermanentLoader>().sceneName = Permanent;
+            go.AddComponent<UnityAdsInitializer>();
             go.SetActive(true);
         }
 
@@ -118,6 +121,8 @@ namespace Player
             AddMenuD(root.transform);
             AddMenuG(root.transform);
             AddMenuH(root.transform);
+            AddGuideActionsC(root.transform);
+            AddMenuMessages(root.transform);
         }
 
         static void BuildTower()

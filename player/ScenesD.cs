@@ -20,6 +20,8 @@ namespace Player
     {
         // Set by the player's --tester option.
         public static bool TesterTool;
+        // Set by the player's --remote-version option: the newest version, as the remote settings hand it to the menu.
+        public static int? RemoteVersion;
 
         // A button's persistent call as a scene file stores it: a target and its method. The target is re-pointed
         // when the object is copied (a popup shows a copy of its content), so a copy calls its own parts.
@@ -49,11 +51,10 @@ namespace Player
             window.animationSpeed = 10f;
             window.overlay = Ui("overlay", login.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
             window.window = Ui("window", window.overlay.transform);
-            window.spinner = Label("spinner", window.window).gameObject;
-            window.spinner.GetComponent<TMP_Text>().text = "Signing in...";
+            window.spinner = Label("spinner", window.window, "Signing in...").gameObject;
             var content = Ui("content", window.window);
             window.content = content.gameObject;
-            Label("header", content).text = "Sign in to keep your progress and see your friends";
+            Label("header", content, "Sign in to keep your progress and see your friends");
             form.buttons = new[] { Platform.Facebook, Platform.Android }.Select(p => new GameserverConnector.PlatformButton
             {
                 platform = p,
@@ -133,8 +134,7 @@ namespace Player
             UiButton("Website", buttons, () => links.openUrl("https://www.beldera.com"), "Website");
             var connect = UiButton("ConnectFacebook", buttons, () => LoginWindowManager.loginInstance.GetComponent<GameserverConnector>().SignIn(Platform.Facebook), "Connect Facebook");
             connect.gameObject.AddComponent<PlatformStatusEnabler>().showIfSigned = false;
-            var connected = Label("FacebookConnected", buttons);
-            connected.text = "Facebook connected";
+            var connected = Label("FacebookConnected", buttons, "Facebook connected");
             connected.gameObject.AddComponent<PlatformStatusEnabler>();
 
             var share = server.AddComponent<FacebookShare>();
@@ -149,6 +149,8 @@ namespace Player
             share.onError.AddPersistentListener(() => shareResult.text = "Sharing failed");
             UiButton("Share", buttons, share.Share, "Share");
             server.SetActive(true);
+            if (RemoteVersion.HasValue)
+                update.RemoteVersion = RemoteVersion.Value;
         }
 
         // The tester tool: the Debugger, the screenshot buttons and the report windows it opens in the popup.
@@ -269,10 +271,8 @@ namespace Player
             board.viewer = ListD("list", p.transform, 3, 1, true, false);
             board.content = board.viewer.content;
             board.spinner = Label("loading", p.transform).rectTransform;
-            board.error = Label("error", p.transform).rectTransform;
-            board.error.GetComponent<TMP_Text>().text = "No connection to the server";
-            board.noResultsSlide = Label("empty", p.transform).rectTransform;
-            board.noResultsSlide.GetComponent<TMP_Text>().text = "Nobody here yet";
+            board.error = Label("error", p.transform, "No connection to the server").rectTransform;
+            board.noResultsSlide = Label("empty", p.transform, "Nobody here yet").rectTransform;
             var divider = Ui("divider", p.transform, typeof(UIListItem));
             divider.sizeDelta = new Vector2(600f, 20f);
             divider.gameObject.SetActive(false);
@@ -292,6 +292,11 @@ namespace Player
         {
             var window = p.AddComponent<PromoCodeWindow>();
             window.input = Ui("code", p.transform, typeof(TMP_InputField)).GetComponent<TMP_InputField>();
+            // Each code typed goes to the server as an event.
+            var sender = p.AddComponent<GameserverEventSender>();
+            sender.eventName = "promo_code_entered";
+            sender.eventBodyKey = "code";
+            window.input.onEndEdit.AddPersistentListener(sender.SentCustomEvent);
             window.loader = Label("sending", p.transform).gameObject;
             window.loader.SetActive(false);
             window.button = CallD(UiButton("send", p.transform, null, "Redeem"), window, "Send");

@@ -1,7 +1,9 @@
 using System.Linq;
+using Beldera.Persist;
 using Beldera.UI;
 using Confirmator;
 using Gesturator;
+using Levels;
 using Player;
 using Popup;
 using Quality;
@@ -13,58 +15,52 @@ using Xunit;
 
 public class AreaBTests : GameTest
 {
-    // The settings screen as a scene holds it: the pad first, then the size slider, a volume slider and its setter.
-    static (Slider size, Slider volume, Transform pad, AudioSource music) BuildSettings()
-    {
-        var panel = Scenes.MakeInactive("Settings", null);
-        var pad = Scenes.Make("pad", panel.transform, typeof(GesturatorScaler)).transform;
-        pad.GetComponent<GesturatorScaler>().liveUpdate = true;
-        var size = Slider(panel.transform, GesturatorScaler.GesutatorSizeKey, 0.5f, 2f);
-        var volume = Slider(panel.transform, "soundVolume", 0f, 1f);
-        var music = panel.AddComponent<AudioSource>();
-        var setter = panel.AddComponent<DataStoreFloatValueSetter>();
-        setter.value = "soundVolume";
-        setter.onValueChanged.AddListener(v => music.volume = v);
-        panel.SetActive(true);
-        return (size, volume, pad, music);
-    }
-
-    static Slider Slider(Transform parent, string key, float min, float max)
-    {
-        var slider = Scenes.Ui(key, parent, typeof(Slider)).GetComponent<Slider>();
-        slider.minValue = min;
-        slider.maxValue = max;
-        var connector = slider.gameObject.AddComponent<DataStoreSliderConnector>();
-        connector.value = key;
-        slider.onValueChanged.AddListener(connector.SetValue);
-        return slider;
-    }
+    static Slider SliderAt(string path) { return GameObject.Find(path).GetComponent<Slider>(); }
 
     [Fact]
     public void SettingsAreStoredAppliedAndKeptAfterRestart()
     {
+        int width = Screen.width, height = Screen.height;
         StartGame();
-        var s = BuildSettings();
-        Assert.Equal(1.2f, s.pad.localScale.x, 3);
-        s.size.value = 1.5f;
-        s.volume.value = 0.4f;
-        QualityManager.Quality = QualityManager.Mode.LOW;
-        Engine.Run(0.5f);
-        Assert.Equal(1.5f, s.pad.localScale.x, 3);
-        Assert.Equal(0.4f, s.music.volume, 3);
-
-        StartGame();
-        s = BuildSettings();
-        Assert.Equal(1.5f, s.size.value, 3);
-        Assert.Equal(1.5f, s.pad.localScale.x, 3);
-        Assert.Equal(0.4f, s.music.volume, 3);
+        PersistData.Instance.Set(TutorialManager.tutorialDoneKey, 1);
+        Restart();
+        Assert.True(Engine.RunUntil(() => !LevelLoader.Instance.black.IsActive()));
+        Commands.Set("Menu/Settings/PadSize", "1.5");
+        Commands.Set("Menu/Settings/MusicVolume", "-20");
+        Commands.Set("Menu/Settings/Quality", "0");
+        Commands.Set("Menu/Settings/Resolution", "720");
+        Commands.Click("Menu/Settings/ApplyResolution");
+        Engine.Run(1f);
+        float volume;
+        Assert.True(BlendingMusic.Instance.mixerGroup.audioMixer.GetFloat("musicVolume", out volume));
+        Assert.Equal(-20f, volume, 3);
         Assert.Equal(QualityManager.Mode.LOW, QualityManager.Quality);
+        Assert.Equal(720, Screen.width);
+        Assert.Equal("720x" + Screen.height, GameObject.Find("Menu/Settings/ResolutionViewer").GetComponent<TMPro.TMP_Text>().text);
+
+        // The next start is on the device's own resolution until the menu sets the kept one.
+        Screen.SetResolution(width, height, true);
+        Restart();
+        Assert.Equal(Scenes.Menu, SceneManager.GetActiveScene().name);
+        Assert.Equal(1.5f, SliderAt("Menu/Settings/PadSize").value, 3);
+        Assert.Equal(-20f, SliderAt("Menu/Settings/MusicVolume").value, 3);
+        Assert.True(BlendingMusic.Instance.mixerGroup.audioMixer.GetFloat("musicVolume", out volume));
+        Assert.Equal(-20f, volume, 3);
+        Assert.Equal(0, GameObject.Find("Menu/Settings/Quality").GetComponent<TMPro.TMP_Dropdown>().value);
+        Assert.Equal(720, Screen.width);
+        Screen.SetResolution(width, height, true);
+        Assert.True(Engine.RunUntil(() => !LevelLoader.Instance.black.IsActive()));
+        LevelLoader.Instance.loadLevel(Scenes.Tutorial);
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial));
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<GesturatorScaler>());
+        Assert.Equal(1.5f, UnityEngine.Object.FindObjectOfType<GesturatorScaler>().transform.localScale.x, 3);
     }
 
     [Fact]
     public void DialogsQueueOneAtATimeAndRunTheirActions()
     {
         StartGame();
+        Assert.True(Settled(Scenes.Tutorial));
         var manager = ConfirmationManager.instance;
         string log = "";
         manager.Confirm("Quit?", "Leave the run?", "No", "Yes", () => log += "yes ", () => log += "no ");
@@ -78,72 +74,59 @@ public class AreaBTests : GameTest
         Assert.Equal("Quit?", manager.header.text);
         Assert.True(manager.cancel.gameObject.activeSelf);
 
-        Commands.Click("PermanentContainer/ConfirmationManager/window/cancel");
-        Assert.True(Engine.RunUntil(() => manager.header.text == "Saved"));
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/cancel");
+        Assert.True(Engine.RunUntil(() => manager.header.text == "Saved" && manager.overlay.gameObject.activeSelf));
         Assert.False(manager.cancel.gameObject.activeSelf);
-        Commands.Click("PermanentContainer/ConfirmationManager/window/ok");
-        Assert.True(Engine.RunUntil(() => manager.header.text == "Buy?"));
-        Commands.Click("PermanentContainer/ConfirmationManager/window/ok");
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok");
+        Assert.True(Engine.RunUntil(() => manager.header.text == "Buy?" && manager.overlay.gameObject.activeSelf));
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok");
         Assert.True(Engine.RunUntil(() => !manager.isActive));
         Assert.Equal("no bought ", log);
+        // Closed, the dialog is neither shown nor pressed.
+        Assert.DoesNotContain("header: Buy?", Commands.Texts());
+        Assert.Throws<System.InvalidOperationException>(() => Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok"));
     }
 
-    // A list screen as a prefab: a viewer over a content rect, with an inactive row template of three texts,
-    // one coloured graphic and one button.
-    static GameObject ListPrefab(string path)
+    // The menu with its server buttons, on a device whose tutorial is done.
+    const string ServerButtons = "Menu/Server/ServerButtons/";
+    void StartInMenu()
     {
-        return Engine.CreatePrefab(path, go =>
-        {
-            var viewer = go.AddComponent<UIListViewer>();
-            viewer.content = Scenes.Ui("content", go.transform);
-            var row = Scenes.Ui("row", go.transform, typeof(UIListItem));
-            row.sizeDelta = new Vector2(500f, 80f);
-            row.gameObject.SetActive(false);
-            var item = row.GetComponent<UIListItem>();
-            item.texts = new[] { Scenes.Label("name", row), Scenes.Label("score", row), Scenes.Label("rank", row) };
-            item.colors = new Graphic[] { Scenes.Ui("bg", row, typeof(Image)).GetComponent<Image>() };
-            item.buttons = new[] { row.gameObject.AddComponent<Button>() };
-            viewer.itemTemplate = item;
-        });
+        PlayerPrefs.SetString(Beldera.Persist.DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
+        StartGame();
+        Assert.True(Settled(Scenes.Menu));
     }
 
     [Fact]
-    public void PopupShowsAListUnderItsHeaderAndGoesBack()
+    public void PopupShowsAListUnderItsHeaderAndGoesBackOnEscape()
     {
-        StartGame();
+        StartInMenu();
         var popup = PopupWindow.instance;
-        var detail = Engine.CreatePrefab("ui/detail", go => Scenes.Label("text", go.transform));
-        UIListViewer list = null;
-        popup.ShowPopup(ListPrefab("ui/friends"), "Friends", true, copy =>
-        {
-            list = copy.GetComponent<UIListViewer>();
-            list.Add("Anna", "12000", () => popup.ShowPopup(detail, "Anna", true), "1", Color.red);
-            list.Add("Bob", "9000", () => { }, "2", Color.blue);
-            list.AutoResize();
-        }, true, false, 650);
+        Commands.Click(ServerButtons + "Profile");
         Engine.Run(0.5f);
         Assert.True(PopupWindow.isActive);
         Assert.False(PopupWindow.isAnimating);
-        Assert.Equal("Friends", popup.headerText.text);
-        Assert.Equal(650f, popup.window.sizeDelta.x);
-        var anna = list.GetItemContains("Ann", 0);
-        Assert.Equal(new[] { "Anna", "12000", "1" }, anna.texts.Select(t => t.text));
-        Assert.Equal(Color.red, anna.colors[0].color);
-        Assert.Equal(160f, list.content.sizeDelta.y);
-        Assert.Null(list.GetItemContains("Carl", 0));
-
-        anna.buttons[0].onClick.Invoke();
-        Assert.Equal("Anna", popup.headerText.text);
-        Assert.False(list.gameObject.activeSelf);
-        Commands.Click("PermanentContainer/PopupWindow/window/back");
-        Assert.Equal("Friends", popup.headerText.text);
-        Assert.True(list.gameObject.activeSelf);
-
+        var profile = Object.FindObjectOfType<UIStatsWindow>();
+        string header = popup.headerText.text;
+        Commands.Click(ServerButtons + "Achievements");
+        Assert.Equal("Achievements", popup.headerText.text);
+        Assert.True(popup.backButton.gameObject.activeSelf);
+        Assert.False(profile.gameObject.activeSelf);
+        var list = Object.FindObjectOfType<Beldera.Gameserver.AchievementsViewer>().viewer;
+        var dressed = list.GetItemContains("Dressed", 0);
+        Assert.Equal(new[] { "Dressed up", "Wear a full outfit" }, dressed.texts.Select(t => t.text));
+        Assert.Equal(Color.gray, dressed.colors[0].color);
+        list.AutoResize();
+        Assert.Equal(480f, list.content.sizeDelta.y);
         list.Empty();
         list.AutoResize();
         Assert.Equal(0f, list.content.sizeDelta.y);
-        Assert.Null(list.GetItemContains("Anna", 0));
-        popup.Hide();
+        Assert.Null(list.GetItemContains("Dressed", 0));
+
+        // Escape goes back while the popup is shown, then closes it.
+        Commands.Run(new[] { "key", "Escape" });
+        Assert.Equal(header, popup.headerText.text);
+        Assert.True(profile.gameObject.activeSelf);
+        Commands.Run(new[] { "key", "Escape" });
         Engine.Run(0.5f);
         Assert.False(PopupWindow.isActive);
         Assert.False(popup.window.gameObject.activeSelf);
@@ -231,20 +214,21 @@ public class AreaBTests : GameTest
     [Fact]
     public void PopupStackKeepsChainedWindowsAndAFreshPopupClearsThem()
     {
-        StartGame();
+        StartInMenu();
         var popup = PopupWindow.instance;
-        var page = Engine.CreatePrefab("ui/page", go => Scenes.Label("text", go.transform));
-        popup.ShowPopup(page, "Categories", true);
-        popup.ShowPopup(page, "Add report to {0}|" + popup.headerText.text, true);
-        Assert.Equal("Add report to Categories", popup.headerText.text);
-        Assert.True(popup.backButton.gameObject.activeSelf);
-        popup.Back();
-        Assert.Equal("Categories", popup.headerText.text);
+        Commands.Click(ServerButtons + "Profile");
+        Commands.Click(ServerButtons + "Achievements");
+        Engine.Step(1);
+        Assert.Equal(2, popup.scrollContent.childCount);
+        Commands.Click("PermanentContainer/PopupWindow/window/back");
         Assert.False(popup.backButton.gameObject.activeSelf);
 
-        popup.ShowPopup(page, "Settings", true);
-        popup.ShowPopup(page, "Leaderboards", false);
+        // The profile's boards open without keeping it.
+        Commands.Click(ServerButtons + "Achievements");
+        Commands.Click("PermanentContainer/PopupWindow/window/back");
+        Commands.Click("PermanentContainer/PopupWindow/window/scroll/content/profile(Clone)/leaderboards");
         Engine.Step(1);
+        Assert.Equal("Leaderboards", popup.headerText.text);
         Assert.Equal(1, popup.scrollContent.childCount);
         Assert.False(popup.backButton.gameObject.activeSelf);
         popup.Back();

@@ -38,6 +38,7 @@ public class AreaDTests : GameTest, IDisposable
     {
         PlayFabServer.Reset();
         FB.ResetForTest();
+        Scenes.RemoteVersion = null;
         SystemInfo.deviceUniqueIdentifier = "device-0001";
         Dispose();
     }
@@ -56,7 +57,7 @@ public class AreaDTests : GameTest, IDisposable
     {
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1" + progress + "}");
         StartGame();
-        Assert.True(Engine.RunUntil(() => Active == Scenes.Menu && GameObject.Find("Menu/Server") != null));
+        Assert.True(Settled(Scenes.Menu));
     }
 
     static PlayFabServer.Player SignInAsGuest()
@@ -94,7 +95,7 @@ public class AreaDTests : GameTest, IDisposable
         Assert.True(Engine.RunUntil(() => Dialog.isActive && Dialog.header.text == "Progress not synchronised"));
         Assert.Equal(25, Persist.Get<int>("gameCount"));
         // The save and the load each may ask first; their dialogs put "Restore server version" on different buttons.
-        Commands.Click("PermanentContainer/ConfirmationManager/window/" + (Dialog.confirmText.text == "Restore server version" ? "confirm" : "cancel"));
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/" + (Dialog.confirmText.text == "Restore server version" ? "confirm" : "cancel"));
         Assert.True(WaitFor(() => Persist.Get<int>("gameCount") == 30));
         Assert.Equal(9, PlayerPrefs.GetInt(PlayFabConnector.localVersionKey));
     }
@@ -114,7 +115,7 @@ public class AreaDTests : GameTest, IDisposable
         // Another device saved version 9; this one changes its progress with syncing switched off.
         account.Data["serverVersion"] = "9";
         account.Data["device"] = "99";
-        new GameObject("switch").AddComponent<PlayFabConnectorDisabler>().SetPlayFabConnectorActive(false);
+        Commands.Click("Menu/Settings/StopSync");
         Persist.Set("gameCount", 25);
         Engine.SendApplicationMessage("OnApplicationFocus", false);
         Assert.True(WaitFor(() => account.Data["serverVersion"] == "7"));
@@ -146,6 +147,28 @@ public class AreaDTests : GameTest, IDisposable
         Assert.True(Engine.RunUntil(() => GameserverManager.IsAuthenticated));
         Assert.Equal(facebook.Id, GameserverManager.LocalUser.id);
         Assert.Equal("fb-7", GameserverManager.LocalUser.platformData[Platform.Facebook].id);
+    }
+
+    [Fact]
+    public void TheUserIsKeptOnTheDeviceAndWhatChangedOfflineGoesAtTheNextSignIn()
+    {
+        StartInMenu();
+        Assert.Equal(2, Beldera.Tetrun.Info.GetLevel());
+        Assert.True(Beldera.Money.MoneyManager.buy(450));
+        GameserverManager.LocalUser.UpdateUserData("offline", 40);
+        GameserverManager.LocalUser.UpdateAchievement("OUTFIT", 0.5f);
+
+        // A new player gets level 2 and 500 coins; after a restart the player is not new.
+        Restart();
+        Assert.True(Settled(Scenes.Menu));
+        Assert.Equal(2001, GameserverManager.LocalUser.GetStatistic("TOTAL_SCORE"));
+        Assert.Equal(50, Beldera.Money.MoneyManager.GetMoneyAmount());
+        Assert.True(GameserverManager.LocalUser.IsAchieved("LEVEL_2"));
+        var me = SignInAsGuest();
+        Assert.True(Engine.RunUntil(() => me.Data.ContainsKey("offline") && me.Statistics.ContainsKey("1")));
+        Assert.Equal("40", me.Data["offline"]);
+        Assert.Equal(2001, me.Statistics["1"]);
+        Assert.Equal(0.5f, ServerAchievements(me)["OUTFIT"]);
     }
 
     [Fact]
@@ -231,7 +254,7 @@ public class AreaDTests : GameTest, IDisposable
             Assert.True(Engine.RunUntil(() => Dialog.isActive && window.button.interactable));
             Assert.Equal(i == 0 ? "Success" : "Error", Dialog.header.text);
             Assert.Contains(i == 0 ? "500 coins" : "Coupon code not found", Dialog.text.text);
-            Commands.Click("PermanentContainer/ConfirmationManager/window/ok");
+            Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/ok");
             Engine.Run(1f);
         }
         Assert.Equal("coins_500", me.Inventory.Single().ItemId);
@@ -248,16 +271,16 @@ public class AreaDTests : GameTest, IDisposable
         Assert.Equal(3000, me.Statistics["1"]);
 
         GameserverManager.LocalUser.UpdateStatistics(new Dictionary<string, int> { { "best_combo", 12 }, { "TOTAL_SCORE", 2500 } });
-        var sender = new GameObject("sender").AddComponent<GameserverEventSender>();
-        sender.eventName = "tower_selected";
-        sender.eventBodyKey = "tower";
-        sender.SentCustomEvent("tety");
+        // A code typed into the promo code window goes to the server as an event.
+        Commands.Click(Buttons + "PromoCode");
+        Commands.Set("PermanentContainer/PopupWindow/window/scroll/content/promocode(Clone)/code", "SPRING");
         Engine.Step(2);
         Assert.Equal(12, me.Statistics["3"]);
         Assert.Equal(3000, me.Statistics["1"]);
         Assert.Equal(3000, GameserverManager.LocalUser.GetStatistic("TOTAL_SCORE"));
-        var e = me.Events.Single(x => x.EventName == "tower_selected");
-        Assert.Equal("tety", e.Body["tower"]);
+        var e = me.Events.Single(x => x.EventName == "promo_code_entered");
+        Assert.Equal("SPRING", e.Body["code"]);
+        Commands.Click("PermanentContainer/PopupWindow/window/close");
 
         FB.SignInForTest("fb-3");
         Commands.Click(Buttons + "ConnectFacebook");
@@ -268,26 +291,25 @@ public class AreaDTests : GameTest, IDisposable
     [Fact]
     public void PromptsComeWhenTheirConditionsHoldAndOpenTheStoreTheUrlOrTheShare()
     {
+        Scenes.RemoteVersion = 101;
         StartInMenu(",\"gameCount\":61");
+        Assert.True(Engine.RunUntil(() => Dialog.overlay.gameObject.activeSelf && Dialog.header.text == "Update available"));
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/confirm");
+        Assert.Equal(new[] { "market://details?id=" + Application.identifier }, Application.OpenedUrls);
         var me = SignInAsGuest();
         var rating = UnityEngine.Object.FindObjectOfType<CheckUserRate>();
         rating.minutesAfterStartup = 0;
         PlayerPrefs.SetInt("periodic_rate", 1);
         rating.Check();
         Shown<RateWindow>().transform.Find("5stars").GetComponent<Button>().onClick.Invoke();
-        Assert.True(Engine.RunUntil(() => Dialog.isActive && Dialog.header.text == "Thank you for rate!"));
-        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
+        Assert.True(Engine.RunUntil(() => Dialog.overlay.gameObject.activeSelf && Dialog.header.text == "Thank you for rate!"));
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/confirm");
         Assert.Contains("market://details?id=", Application.OpenedUrls.Last());
         Assert.Equal(5, Persist.Get<int>("userRate"));
         Engine.Run(1f);
         Assert.Equal(new[] { "user_rate", "user_rate_publish" }, me.Events.Select(x => x.EventName));
         rating.Check();
         Assert.False(Popup.PopupWindow.isActive);
-
-        UnityEngine.Object.FindObjectOfType<CheckForUpdate>().RemoteVersion = 101;
-        Assert.True(Engine.RunUntil(() => Dialog.isActive && Dialog.header.text == "Update available"));
-        Commands.Click("PermanentContainer/ConfirmationManager/window/confirm");
-        Assert.Equal(2, Application.OpenedUrls.Count(u => u.StartsWith("market://")));
 
         Commands.Click(Buttons + "Website");
         Assert.Equal("https://www.beldera.com", Application.OpenedUrls.Last());

@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
         Engine.Reset();
         PlayFab.PlayFabServer.Reset();
         Facebook.Unity.FB.ResetForTest();
+        // The device's own resolution, which the game reads once a process.
+        ResolutionSetter.nativeResolution = default(Resolution);
         Application.persistentDataPath = DataFolder;
         PlayerPrefs.Reload();
         Application.logMessageReceived += OnLog;
@@ -47,6 +49,12 @@ public abstract class GameTest : IDisposable
             Engine.Step(1);
         }
         return condition();
+    }
+
+    /// <summary>Steps frames until the scene is active and the loader's black overlay, which takes the clicks, is down.</summary>
+    protected static bool Settled(string scene)
+    {
+        return Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == scene && GameObject.Find("PermanentContainer/LevelLoader/black") == null);
     }
 
     /// <summary>Quits the game as the player's quit does (it waits for the save), and starts again.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for TextMesh Pro's text components and settings (written from the game's calls; a property bag, nothing is drawn).
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -27,9 +28,15 @@ namespace TMPro
 
     public class TMP_InputField : Selectable
     {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+
         [SerializeField] string m_Text = string.Empty;
+        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
+        // Raised by the host when the typing ends (the keyboard closes), with the text.
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
     }
 
     public class TMP_Dropdown : Selectable
@@ -37,14 +44,29 @@ namespace TMPro
         [Serializable]
         public class DropdownEvent : UnityEvent<int> { }
 
+        [Serializable]
+        public class OptionData
+        {
+            public string text;
+            public OptionData(string text) { this.text = text; }
+        }
+
+        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public void AddOptions(List<string> options) { foreach (var o in options) m_Options.Add(new OptionData(o)); }
+        // As the real one: with no options the value stays; otherwise it is held within the options and announced.
         public int value
         {
             get { return m_Value; }
-            set { if (value == m_Value) return; m_Value = value; m_OnValueChanged.Invoke(value); }
+            set
+            {
+                if (value == m_Value || m_Options.Count == 0) return;
+                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+                m_OnValueChanged.Invoke(m_Value);
+            }
         }
     }
 }
