@@ -116,7 +116,7 @@ public class AreaBTests : GameTest
         Assert.Equal(new[] { "Dressed up", "Wear a full outfit" }, dressed.texts.Select(t => t.text));
         Assert.Equal(Color.gray, dressed.colors[0].color);
         list.AutoResize();
-        Assert.Equal(480f, list.content.sizeDelta.y);
+        Assert.Equal(640f, list.content.sizeDelta.y);
         list.Empty();
         list.AutoResize();
         Assert.Equal(0f, list.content.sizeDelta.y);

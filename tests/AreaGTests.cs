@@ -94,6 +94,7 @@ public class AreaGTests : GameTest
     {
         var level = StartTower();
         var life = level.Mc.GetComponent<LifeControl>();
+        Assert.True(Engine.RunUntil(() => !LevelLoader.Instance.black.IsActive()));
         Commands.Click("HUD/BonusButtons/DestroyPiece");
         Engine.Run(0.5f);
         Commands.Click("HUD/BonusButtons/TimeFreeze");
