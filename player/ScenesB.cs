@@ -19,11 +19,13 @@ namespace Player
     {
         /// <summary>The mixer group of the music, an asset the menu's and the towers' music play through.</summary>
         public static AudioMixerGroup MusicGroupB;
+        /// <summary>The sound effects, an asset each scene's effect player plays.</summary>
+        public static SoundEffectList EffectsB;
 
         /// <summary>
         /// Area B's part of the permanent scene, under its root: the dialog window (under the overlay that hides it),
-        /// the popup, the sound effects, and the mixer of the effects and the music at the stored volumes, with blank
-        /// clips standing in for the sounds.
+        /// the popup, the sound effects' list, and the mixer of the effects and the music at the stored volumes, with
+        /// blank clips standing in for the sounds.
         /// </summary>
         public static void BuildPermanentB(Transform root)
         {
@@ -55,18 +57,17 @@ namespace Player
             scroll.content = Ui("content", scroll.transform);
             popup.scrollContent = scroll.content;
 
-            var effects = ScriptableObject.CreateInstance<SoundEffectList>();
-            effects.list = new[] { EffectB("footStep", 0.2f), EffectB("handStep", 0.2f), EffectB("breath", 1f), EffectB("bonus", 0f),
+            EffectsB = ScriptableObject.CreateInstance<SoundEffectList>();
+            EffectsB.list = new[] { EffectB("footStep", 0.2f), EffectB("handStep", 0.2f), EffectB("breath", 1f), EffectB("bonus", 0f),
                 EffectB("touchPart", 0.1f), EffectB("debug", 0f), EffectB("floor", 0f) };
-            effects.list[6].sync = SyncType.anyBeat;
-            var sound = MakeInactive("SoundEffectPlayer", root);
-            sound.AddComponent<SoundEffectPlayer>().setup = effects;
+            EffectsB.list[6].sync = SyncType.anyBeat;
+            var sound = MakeInactive("Volumes", root);
 
             // The mixer's groups of the music (the menu's and the towers') and the effects, at the volumes stored by the
             // settings.
             var mixer = new AudioMixer();
             MusicGroupB = new AudioMixerGroup { audioMixer = mixer };
-            effects.effectMixerGroup = new AudioMixerGroup { audioMixer = mixer };
+            EffectsB.effectMixerGroup = new AudioMixerGroup { audioMixer = mixer };
             foreach (var key in new[] { "musicVolume", "soundVolume" })
             {
                 var volume = sound.AddComponent<DataStoreFloatValueSetter>();
@@ -80,14 +81,15 @@ namespace Player
         }
 
         /// <summary>
-        /// Area B's part of the menu scene, under its root: the settings panel with the language choice, the size of the
-        /// gesture pad (stored under the key the tower's GesturatorScaler reads), the volumes of the music and the
-        /// effects (dB, 0 is full; the permanent scene's mixer follows them), the screen's resolution (kept by its
-        /// slider, applied by its button) with the size it shows, the graphics quality, and the button that stops
-        /// syncing the progress with the server.
+        /// Area B's part of the menu scene, under its root: its effect player, the settings panel with the language
+        /// choice, the size of the gesture pad (stored under the key the tower's GesturatorScaler reads), the volumes of
+        /// the music and the effects (dB, 0 is full; the permanent scene's mixer follows them), the screen's resolution
+        /// (kept by its slider, applied by its button) with the size it shows, the graphics quality, and the button that
+        /// stops syncing the progress with the server.
         /// </summary>
         public static void AddMenuB(Transform root)
         {
+            AddSoundEffectsB(root);
             var panel = Ui("Settings", root);
             panel.gameObject.SetActive(false);
             var language = Ui("Language", panel, typeof(TMP_Dropdown)).gameObject.AddComponent<LanguageManagerSelectConnector>();
@@ -128,10 +130,10 @@ namespace Player
         }
 
         /// <summary>
-        /// Area B's part of the tower scene: the music, whose first track is the first scene set's and whose list holds
-        /// one track per scene set (it keeps playing through a restart of the tower and fades out on leaving it); its
-        /// beat for the synced effects; the runner's steps (its clips' animation events) and the mark that rises with
-        /// each completed floor.
+        /// Area B's part of the tower scene: its effect player; the music, whose first track is the first scene set's
+        /// and whose list holds one track per scene set (it keeps playing through a restart of the tower and fades out
+        /// on leaving it); its beat for the synced effects; the runner's steps (its clips' animation events) and the
+        /// mark that rises with each completed floor.
         /// </summary>
         public static void AddTowerB(TowerParts t)
         {
@@ -151,6 +153,7 @@ namespace Player
             foreach (var source in BlendingMusic.Instance.GetComponents<AudioSource>())
                 Make("BPMDetector", t.levelObject.transform).AddComponent<BPMDetector>().music = source;
 
+            AddSoundEffectsB(t.levelObject.transform);
             t.player.AddComponent<SoundEffectHandler>();
             var animator = t.player.GetComponent<Animator>();
             animator.AddEvent(MotionControl.RunState, 0.25f, "Play", "footStep;1");
@@ -164,6 +167,14 @@ namespace Player
             next.root = t.levelObject.transform;
             next.sound = "floor";
             mark.SetActive(true);
+        }
+
+        // The scene's own effect player: its pauses count from the scene's load, and it starts them afresh.
+        static void AddSoundEffectsB(Transform root)
+        {
+            var sound = MakeInactive("SoundEffectPlayer", root);
+            sound.AddComponent<SoundEffectPlayer>().setup = EffectsB;
+            sound.SetActive(true);
         }
 
         // A slider whose value is stored under the key.

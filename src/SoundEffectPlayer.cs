@@ -43,7 +43,7 @@ public class SoundEffectPlayer : Singleton<SoundEffectPlayer> {
 				(setup.sync == SyncType.specificBeat && setup.syncOnBeat == beat) 
 				) {
 				setup.source.Play();
-				setup.lastPlay = Time.time;
+				setup.lastPlay = Time.timeSinceLevelLoad;
 				waiting.Remove(setup);
 			}
 		}
@@ -79,7 +79,7 @@ public class SoundEffectPlayer : Singleton<SoundEffectPlayer> {
 			return;
 		}
 		// A repeat within minPause seconds of the last play is dropped.
-		if (current.lastPlay + current.minPause < Time.time) {
+		if (current.lastPlay + current.minPause < Time.timeSinceLevelLoad) {
 			if (current.multipleClips.Length > 0) {
 				current.source.clip = current.multipleClips[UnityEngine.Random.Range(0, current.multipleClips.Length)];
 			}
@@ -88,7 +88,7 @@ public class SoundEffectPlayer : Singleton<SoundEffectPlayer> {
 			current.source.pitch = current.pitch;
 			if (current.sync == SyncType.no) {
 				current.source.Play();
-				current.lastPlay = Time.time;
+				current.lastPlay = Time.timeSinceLevelLoad;
 			} else {
 				// Synced effects are played on the next matching beat.
 				waiting.Add(current);
