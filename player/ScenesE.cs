@@ -3,6 +3,7 @@ using Confirmator;
 using Levels;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using ValueAnimator;
@@ -245,6 +246,19 @@ namespace Player
             }
         }
 
+        /// <summary>The scene's call on a key's release, as KeyAction calls on its press.</summary>
+        public class KeyUpAction : MonoBehaviour
+        {
+            public KeyCode key;
+            public UnityEvent action = new UnityEvent();
+
+            void Update()
+            {
+                if (Input.GetKeyUp(key))
+                    action.Invoke();
+            }
+        }
+
         /// <summary>
         /// A label per trick (its name and points) from a pool on the HUD; while one shows, so does the combo. A label
         /// shows for 1.5 s of game time.
@@ -280,7 +294,8 @@ namespace Player
 
         /// <summary>
         /// The hints: a tip of the hint table at the start, and a finger over a falling piece ahead that a touch would
-        /// drop (time stops until it is touched). A touch on the screen tries the pieces under the finger.
+        /// drop (time stops until it is touched). A touch on the screen tries the pieces under the finger; the gesture pad is
+        /// on only while a press that hit no piece holds.
         /// </summary>
         static void BuildHints(TowerParts t)
         {
@@ -303,6 +318,12 @@ namespace Player
             var press = t.levelObject.AddComponent<KeyAction>();
             press.key = KeyCode.Mouse0;
             press.action.AddPersistentListener(touching.touch);
+            var enabler = t.levelObject.AddComponent<GesturatorEnabler>();
+            press.action.AddPersistentListener(enabler.enable);
+            var release = t.levelObject.AddComponent<KeyUpAction>();
+            release.key = KeyCode.Mouse0;
+            release.action.AddPersistentListener(enabler.disable);
+            t.level.gesturator.gestEnabled = false;
         }
 
         /// <summary>

@@ -186,6 +186,7 @@ public class CollisionResolver : MonoBehaviour
     /// Moves a point out of the blocks: up onto a landed block it sank into, down below or sideways
     /// out of a falling one (whichever is nearer, sideways towards the body at direction.angle).
     /// Mode 1 (verticalActive) also snaps a point hovering just above a landed block down onto it.
+    /// The step reported is the column the point was in, so after a push out of a falling part it is that part's column.
     /// </summary>
     public CorrectedData alignPosition2(Vector3 position, CorrectedData last, CorrectionDirection direction, mode mode)
     {
@@ -221,7 +222,6 @@ public class CollisionResolver : MonoBehaviour
             data.correctedPosition.y = ground;
             data.corrected = position.y != ground;
         }
-        data.step = getStep(data.posAngle);
         return data;
     }
 

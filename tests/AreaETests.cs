@@ -158,8 +158,12 @@ public class AreaETests : GameTest
         Assert.Equal(0, Time.timeScale);
         float y = piece.transform.position.y;
 
-        // A finger on the screen where the hint points touches the piece: it drops fast and time goes on.
-        Commands.Tap(finger.transform.position);
+        // A finger on the screen where the hint points touches the piece: it drops fast, time goes on and no gesture begins.
+        Input.SetMouse(finger.transform.position, true);
+        Engine.Step(2);
+        Assert.Equal(Gesturator.GestPhase.END, Level.Instance.gesturator.phase);
+        Input.SetMouse(finger.transform.position, false);
+        Engine.Step(1);
         Assert.True(piece.touched);
         Assert.False(finger.activeSelf);
         Engine.Run(1);
@@ -254,7 +258,7 @@ public class AreaETests : GameTest
         var side = CollisionResolver.toWorldPos(5 * 12 + 1, 3.6f);
         var pushed = col.alignPosition2(side, new CollisionResolver.CorrectedData(), direction, CollisionResolver.mode.all);
         Assert.Equal(CollisionResolver.mode.horizontalActive, pushed.mode);
-        Assert.Equal(4, pushed.step);
+        Assert.Equal(5, pushed.step);
 
         bar.placeAt(0);
         var sunk = col.alignPosition2(CollisionResolver.toWorldPos(CollisionResolver.getPositionAngle(6), 0.8f), new CollisionResolver.CorrectedData(), direction, CollisionResolver.mode.all);

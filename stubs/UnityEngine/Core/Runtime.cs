@@ -158,7 +158,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly bool[] mouse = new bool[3];
         static readonly List<Touch> touches = new List<Touch>();
         public static Vector3 mousePosition { get; set; }
@@ -168,26 +168,29 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { return touches[index]; }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return mouse[button]; }
 
         // What the host's input device says for the coming frame.
         public static void PressKey(KeyCode key) { held.Add(key); down.Add(key); }
-        public static void ReleaseKey(KeyCode key) { held.Remove(key); }
+        public static void ReleaseKey(KeyCode key) { held.Remove(key); up.Add(key); }
         public static void SetMouse(Vector3 position, bool pressed)
         {
-            // The left button going down is also the key Mouse0 going down.
+            // The left button going down or up is also the key Mouse0 going down or up.
             if (pressed && !mouse[0]) down.Add(KeyCode.Mouse0);
+            if (!pressed && mouse[0]) up.Add(KeyCode.Mouse0);
             mouse[0] = pressed;
             mousePosition = position;
         }
         internal static void EndFrame()
         {
             down.Clear();
+            up.Clear();
             inputString = "";
         }
         internal static void ResetState()
         {
-            held.Clear(); down.Clear(); touches.Clear();
+            held.Clear(); down.Clear(); up.Clear(); touches.Clear();
             for (int i = 0; i < 3; i++) mouse[i] = false;
             mousePosition = Vector3.zero; inputString = "";
         }
