@@ -79,7 +79,15 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         // The transform of the body the collider belongs to, else of the collider.
-        public Transform transform => collider == null ? null : collider.GetComponentInParent<Rigidbody>() != null ? collider.GetComponentInParent<Rigidbody>().transform : collider.transform;
+        public Transform transform
+        {
+            get
+            {
+                if (collider == null) return null;
+                var body = collider.GetComponentInParent<Rigidbody>();
+                return body != null ? body.transform : collider.transform;
+            }
+        }
     }
 
     public static class Physics
