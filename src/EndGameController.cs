@@ -103,7 +103,7 @@ public class EndGameController : MonoBehaviour {
 	}
 
 	public void End(){
-		// ended is never reset here, so End runs once per instance.
+		// Runs once per death; resurrect and replay bring the runner back and reset ended.
 		if (ended)
 			return;
 		ended = true;
@@ -142,9 +142,8 @@ public class EndGameController : MonoBehaviour {
 	public void SetVariant(string name){
 		bool activated = false;
 		for (int i = 0; i < variants.Length; i++) {
-			// An already active variant found before the match is restarted and the search stops,
-			// so the requested name is ignored.
-			if (variants [i].Active && !activated) {
+			// The requested variant, when already active, is restarted and the search stops.
+			if (variants [i].Active && !activated && variants [i].name.Equals (name)) {
 				variants [i].SetActive (false);
 				variants [i].SetActive (true);
 				return;
@@ -159,6 +158,7 @@ public class EndGameController : MonoBehaviour {
 
 	public void resurrect(){
 		resurrecting = true;
+		ended = false;
 		if(endMenuAnimator!=null)
 			endMenuAnimator.SetTrigger ("hide");
 		controlAnimator.SetTrigger ("show");
@@ -169,6 +169,7 @@ public class EndGameController : MonoBehaviour {
 
 	public void replay(){
 		resurrecting = true;
+		ended = false;
 		if(endMenuAnimator!=null)
 			endMenuAnimator.SetTrigger ("hide");
 		controlAnimator.SetTrigger ("show");

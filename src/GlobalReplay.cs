@@ -76,6 +76,7 @@ public class GlobalReplay : Singleton<GlobalReplay>
         actualRecord.terrain = TerrainRecorder.record;
         actualRecord.gesturator = Gesturator.GesturatorRecorder.get();
         actualRecord.duration = Time.timeSinceLevelLoad - startTime;
+        state = State.Disabled;
     }
     public void Update()
     {

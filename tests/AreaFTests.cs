@@ -193,6 +193,10 @@ public class AreaFTests : GameTest
         Assert.Equal(stats.CountTotalMoney().ToString(), end.totalMoney.GetComponent<TMPro.TMP_Text>().text);
         Assert.Equal(50 + stats.CountTotalMoney(), MoneyManager.GetMoneyAmount());
         Assert.Equal(1, PersistData.Instance.Get<int>(ContinueController.resurrectCountKey));
+        // A hint asked for after another one shows instead of it.
+        end.SetVariant("GESTURE_UNLOCKED");
+        end.SetVariant("TRICK_AVAILABLE");
+        Assert.Equal(new[] { false, true }, end.variants.Take(2).Select(v => v.enable.activeSelf));
         NoErrors();
     }
 
@@ -340,6 +344,7 @@ public class AreaFTests : GameTest
         var recorded = pieces.ToList();
         int scored = LevelStats.Instance.score;
         var record = replay.getLastRecord();
+        Assert.Equal(GlobalReplay.State.Disabled, replay.state);
         Assert.Equal(new[] { 3, 8 }, record.gesturator.Select(g => g.gesture));
         Assert.NotEmpty(recorded);
         var cam = new CameraSetup { distance = 40 };
@@ -354,6 +359,9 @@ public class AreaFTests : GameTest
         Assert.Equal(recorded, pieces.Skip(pieces.Count - recorded.Count));
         Assert.Equal(2 * scored, LevelStats.Instance.score);
         Assert.Contains(cam, CircleCamera.Instance.setup.camera);
+        // The replayed runner's death ends the run again.
+        Die();
+        Assert.True(Engine.RunUntil(() => EndGameController.instance.endMenu.gameObject.activeSelf, 2));
         NoErrors();
     }
 }
