@@ -94,6 +94,7 @@ public class ActiveColumns {
     /// <param name="step">Position.</param>
     /// <returns>The handler.</returns>
     public PartHandler get(int step) {
+        init();
         // Returns the cached head, which is null for an empty column.
         return activeFallings[step] == null ? null : activeFallings[step].Peek();
     }

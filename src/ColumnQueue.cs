@@ -33,11 +33,12 @@ public class ColumnQueue : Queue<PartHandler> {
                 c = 0;
             }
             PartHandler p = base.Dequeue();
-            // Refreshes the head cache; the recursive Dequeue drops a head whose part is gone.
+            // Refreshes the head cache, dropping the heads whose part is gone.
             peekCache = c == 0 ? null : base.Peek();
-            if (peekCache != null && peekCache.part == null) {
+            while (peekCache != null && peekCache.part == null) {
                 // Skip an invalid head.
-                Dequeue();
+                base.Dequeue();
+                peekCache = --c == 0 ? null : base.Peek();
             }
             if (p.part != null) {
                 return p;

@@ -32,10 +32,11 @@ public class ColumnStack : Stack<PartHandler> {
                 // Guard against a negative count.
                 c = 0;
             }
-            // Refreshes the cache and, through the recursive Pop, drops a top whose part is gone.
+            // Refreshes the cache, dropping the tops whose part is gone.
             peekCache = c == 0 ? null : base.Peek();
-            if (peekCache != null && peekCache.part == null) {
-                Pop();
+            while (peekCache != null && peekCache.part == null) {
+                base.Pop();
+                peekCache = --c == 0 ? null : base.Peek();
             }
             if (p.part != null) {
                 return p;

@@ -22,6 +22,7 @@ public class EnviromentTouching : MonoBehaviour
     /// </summary>
     public void touch()
     {
+        touched = false;
         touch(Input.mousePosition);
         // Vertical offset is a twenty-second of screen height; horizontal uses a thirtieth, also
         // of screen height.

@@ -88,7 +88,7 @@ public class InGameLeaderboard : MonoBehaviour {
     {
         // Adds labels while slots are free; loop ends when entries run out or the next one is too
         // high.
-        while (activeLabelCount <= pool.count)
+        while (activeLabelCount < pool.count)
         {
             if (entries.Count == 0)
             {

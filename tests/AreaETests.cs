@@ -169,6 +169,16 @@ public class AreaETests : GameTest
         Engine.Run(1);
         Assert.Equal(1, Time.timeScale);
         Assert.True(piece.stay && piece.transform.position.y < y);
+
+        // The next finger lands on something that is no piece: it starts a gesture.
+        var cam = Camera.main.transform;
+        var wall = new GameObject("Wall", typeof(BoxCollider));
+        wall.transform.position = cam.position + cam.forward * 2;
+        wall.GetComponent<BoxCollider>().size = Vector3.one * 10;
+        Input.SetMouse(finger.transform.position, true);
+        Engine.Step(1);
+        Assert.True(Level.Instance.gesturator.gestEnabled);
+        Input.SetMouse(finger.transform.position, false);
     }
 
     [Fact]
@@ -186,6 +196,13 @@ public class AreaETests : GameTest
         var bob = PlayFabServer.AddPlayer("Bob");
         bob.Statistics["11"] = 1;
         PlayFabServer.AddFriend(me, bob);
+        // More friends near than the three marks: Bob's mark is kept until he is passed.
+        foreach (var floor in new[] { 2, 3, 4 })
+        {
+            var friend = PlayFabServer.AddPlayer("Friend " + floor);
+            friend.Statistics["11"] = floor;
+            PlayFabServer.AddFriend(me, friend);
+        }
         Engine.Run(2);
         Singleton<Levels.LevelLoader, DontDestroyOnLoad>.Instance.loadLevel(Scenes.Tutorial);
         Assert.True(Engine.RunUntil(() => Active == Scenes.Tutorial && Level.Exists));
@@ -231,6 +248,18 @@ public class AreaETests : GameTest
         Assert.True(low == null && high == null);
         Assert.Null(columns.get(0));
         Assert.Equal(3, Terrain.terrain[0]);
+
+        // Pieces taken away together: the ones below stay known, and the ones queued behind go with the first.
+        var first = Drop(2, 10);
+        var middle = Drop(2, 10);
+        var last = Drop(2, 10);
+        middle.delete();
+        last.delete();
+        Assert.Same(first, columns.lastActiveHandlers[10].Peek());
+        var next = Drop(2, 10);
+        first.delete();
+        Engine.Step(1);
+        Assert.True(next == null);
     }
 
     [Fact]
