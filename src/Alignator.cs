@@ -29,6 +29,7 @@ public class Alignator
         for (int i = 0; i < ikPositions.Length; i++)
             pos += ikPositions[i];
         pos /= ikPositions.Length;
+        this.normalisedTime = normalisedTime;
         init(pos, target, duration, control, initLater);
     }
     public Alignator(Vector3 ikPosition, AvatarTarget target, float duration, MotionControl control, Vector3 positionWeightMask, bool normalisedTime = false, bool initLater = false, bool checkCollision = false)

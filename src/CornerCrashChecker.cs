@@ -251,8 +251,6 @@ public class CornerCrashChecker : MonoBehaviour
             if (perStateSetup == null || force)
             {
                 perStateSetup = Beldera.JSONBase.JSONBaseManager.getDatabase<CornerCrashState>();
-                // Entry 0 must exist; an empty database throws here.
-                defaultSetup = Beldera.JSONBase.JSONBaseManager.getDatabase<CornerCrashState>().data[0].setup;
                 // Removed before adding so repeated inits do not register forceInit twice.
                 perStateSetup.onUpdated.RemoveListener(forceInit);
                 perStateSetup.onUpdated.AddListener(forceInit);
@@ -274,6 +272,8 @@ public class CornerCrashChecker : MonoBehaviour
                 }
             }
 
+            // Entry 0 must exist; an empty database throws here.
+            defaultSetup = perStateSetup.data[0].setup;
             actual = defaultSetup;
             // Unsubscribed first to keep one subscription per event after re-init.
             LevelOperations.Unsubscribe<PlayerStateChange>(changeState);
@@ -467,7 +467,7 @@ public class CornerCrashChecker : MonoBehaviour
                     debugCanInvoke = true;
 
 					//up
-					if (_stepUp != -1) {
+					if (_stepUp != -1 && !actualState.disableUp) {
 						stepUpHeight = mc.terrain.predictedTerrain [_stepUp];
 						// Box bottom is the step height plus checkAreaUp.y; e.g. step 2 and y 0.5
 						// give 2.5.
@@ -496,7 +496,7 @@ public class CornerCrashChecker : MonoBehaviour
 						}
 					}
 					//down
-					if (_stepDown != -1) {
+					if (_stepDown != -1 && !actualState.disableDown) {
                         stepDownHeight = mc.terrain.predictedTerrain [_stepDown];
 						float top = mc.terrain.predictedTerrain [_stepDown] + actual.checkAreaDown.y;
 						if ((actualState.onlyForLevel == null || actualState.onlyForLevel.Length == 0 || Beldera.ArrayUtils.Contains (actualState.onlyForLevel, stepDownHeight-playerLevelOnStart)) && top < boneVector.height && boneVector.height < top + actual.checkAreaDown.height &&

@@ -59,9 +59,6 @@ public class CornerCrashMatcher : StateMachineBehaviour
             // the root.
             mc.overridedDeltaPosition = (((endPos + Vector3.up * boneYOffset) - bone.position).normalized * speed * speedMultiplier * Time.deltaTime) + lastPositionFromRoot - positionFromRoot;
             mc.overrideMove = true;
-            // Timer refilled on every overriding frame, so the override lasts as long as the
-            // transition.
-            actualDuration = transitionDuration;
             lastPositionFromRoot = positionFromRoot;
         }
         else

@@ -27,7 +27,7 @@ public class FollorNearPart : StateMachineBehaviour
             terrain = Level.Instance.terrain;
             ts = mc.terrain;
             controller = mc.controller;
-            animator.GetBoneTransform(target);
+            bone = animator.GetBoneTransform(target);
             inited = true;
         }
         // Column ahead; its falling queue may be empty, leaving the handler null.

@@ -290,7 +290,7 @@ public	int[] localPredictedTerrain;
                 Vector3 pos = new Vector3(0, predictedTerrainOnStateStart[i] - 1 + .05f, 0);
                 Quaternion rot = Quaternion.Euler(0, (i) * 360 / level.circleSteps, 0);
                 Gizmos.color = new Color(1, 1, 0, .2f);
-                if (Mathf.DeltaAngle(i * 360 / level.circleSteps, playerPos * 360/level.circleSteps) < 45)
+                if (Mathf.Abs(Mathf.DeltaAngle(i * 360 / level.circleSteps, playerPos * 360/level.circleSteps)) < 45)
                 {
                   
                         if (updatedAtFrame + 3 > Time.frameCount)

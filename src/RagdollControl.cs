@@ -66,7 +66,9 @@ public class RagdollControl : MonoBehaviour {
         for (int i = 0; i < bones.Length; i++)
         {
             _bones[i] = bones[i].gameObject.transform;
-            // While animated, colliders stay triggers and do not push against the world.
+            // While animated, bodies stay kinematic and colliders stay triggers, not pushing
+            // against the world.
+            bones[i].isKinematic = true;
             bones[i].GetComponent<Collider>().isTrigger = true;
         }
 

@@ -5,7 +5,7 @@ public class WarningControl : MonoBehaviour
 {
     public static PartWarning[] warnings;
     public GameObject warningPrefab;
-    private void OnEnable()
+    private void Awake()
     {
         // One warning per circle step, indexed by step so setWarning can address it directly.
         WarningControl.warnings = new PartWarning[Level.Instance.circleSteps];
@@ -25,7 +25,7 @@ public class WarningControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Position must be within 0..circleSteps-1; calls before OnEnable are ignored.
+    /// Position must be within 0..circleSteps-1; calls before Awake are ignored.
     /// </summary>
     public static void setWarning(int position)
     {

@@ -96,10 +96,10 @@ public class Part
         this.id = id;
         this.meshes = meshes;
 
-        // frontParts sets the outer and inner lengths; rearParts and topParts must be at least as
-        // long in both dimensions.
-        parts = new PartMesh[frontParts.Length];
-        for (int j = 0; j < frontParts.Length; j++)
+        // frontParts sets the outer and inner lengths (none without it); rearParts and topParts must
+        // be at least as long in both dimensions.
+        parts = new PartMesh[frontParts == null ? 0 : frontParts.Length];
+        for (int j = 0; j < parts.Length; j++)
         {
             parts[j] = new PartMesh();
             parts[j].topParts = new MeshArray[frontParts[j].Length];
