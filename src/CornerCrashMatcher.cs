@@ -50,8 +50,8 @@ public class CornerCrashMatcher : StateMachineBehaviour
     public override void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         actualDuration -= Time.deltaTime;
-        // Override only before matching starts and while transitioning; once aligned it stays off
-        // until the next entry.
+        // Override only before matching starts, while transitioning and for at most
+        // transitionDuration; once aligned it stays off until the next entry.
         if (!animator.isMatchingTarget && !aligned && actualDuration > 0 && animator.IsInTransition(0))
         {
             Vector3 positionFromRoot = bone.position - mc.plTrans.position;
