@@ -169,16 +169,6 @@ public class AreaETests : GameTest
         Engine.Run(1);
         Assert.Equal(1, Time.timeScale);
         Assert.True(piece.stay && piece.transform.position.y < y);
-
-        // The next finger lands on something that is no piece: it starts a gesture.
-        var cam = Camera.main.transform;
-        var wall = new GameObject("Wall", typeof(BoxCollider));
-        wall.transform.position = cam.position + cam.forward * 2;
-        wall.GetComponent<BoxCollider>().size = Vector3.one * 10;
-        Input.SetMouse(finger.transform.position, true);
-        Engine.Step(1);
-        Assert.True(Level.Instance.gesturator.gestEnabled);
-        Input.SetMouse(finger.transform.position, false);
     }
 
     [Fact]

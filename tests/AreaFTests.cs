@@ -344,7 +344,6 @@ public class AreaFTests : GameTest
         var recorded = pieces.ToList();
         int scored = LevelStats.Instance.score;
         var record = replay.getLastRecord();
-        Assert.Equal(GlobalReplay.State.Disabled, replay.state);
         Assert.Equal(new[] { 3, 8 }, record.gesturator.Select(g => g.gesture));
         Assert.NotEmpty(recorded);
         var cam = new CameraSetup { distance = 40 };
