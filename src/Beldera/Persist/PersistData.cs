@@ -270,7 +270,7 @@ namespace Beldera.Persist
 
 			if (source == Source.Server)
 			{
-				Save(false);
+				Save(true);
 			}
 		}
 
@@ -326,7 +326,7 @@ namespace Beldera.Persist
 		[Inspect]
 		public void Clear()
 		{
-			lock (dataLock)
+			lock (data)
 			{
 				data.Clear();
 			}
