@@ -90,9 +90,9 @@ namespace Beldera.Gameserver.Debugger {
 
         IEnumerator login()
         {
-            // Query values are added without URL escaping, so a device name with spaces or
-            // ampersands reaches the server unchanged.
-            string address = settings.serverAddress + "/debug/login/?version=" + Application.version + "&deviceId=" + SystemInfo.deviceUniqueIdentifier + "&name=" + SystemInfo.deviceName + "&type=" + SystemInfo.deviceModel;
+            // The device name and model are URL-escaped, so one with spaces or ampersands reaches
+            // the server unchanged.
+            string address = settings.serverAddress + "/debug/login/?version=" + Application.version + "&deviceId=" + SystemInfo.deviceUniqueIdentifier + "&name=" + Uri.EscapeDataString(SystemInfo.deviceName) + "&type=" + Uri.EscapeDataString(SystemInfo.deviceModel);
             CLogger.LogFormat<Debugger>("url: " + address);
             WWW www = new WWW(address);
             yield return www;
@@ -169,10 +169,9 @@ namespace Beldera.Gameserver.Debugger {
             form.AddField("text", text);
             form.AddField("author", author);
             form.AddField("category", category);
-            // Logs are sent and then cleared, so each report carries only the entries since the
-            // previous one; with none the field is empty.
+            // Logs are sent and cleared once the upload succeeded, so each report carries the
+            // entries since the previous report that arrived; with none the field is empty.
             form.AddField("data", logs.Count > 0 ? JsonConvert.SerializeObject(logs) : string.Empty);
-            logs.Clear();
             // report_id 0 means a top-level report; any other value attaches it as a comment to
             // that report.
             form.AddField("report_id", subreport);
@@ -182,6 +181,7 @@ namespace Beldera.Gameserver.Debugger {
             WWW www = new WWW(url, form);
             yield return www;
             if(www.error == null) {
+                logs.Clear();
                 textTodisplay = www.text;
                 CLogger.LogFormat<Debugger>(www.text);
                 Invoke("resetText", 1);
