@@ -65,6 +65,11 @@ public class AreaCTests : GameTest
         Assert.Equal(new[] { 203, 202, 204 }, wardrobe.wearedIds);
         Assert.True(GameserverManager.LocalUser.IsAchieved("OUTFIT"));
         Assert.NotNull(wardrobe.materialToOverwrite.mainTexture);
+        // The stamp turns about its middle; each repaint releases the texture it replaces.
+        Assert.Equal(new Vector4(0.5f, 0.5f, 1, 1), wardrobe.processingMaterial.GetVector("_Center"));
+        var painted = wardrobe.materialToOverwrite.mainTexture;
+        wardrobe.UpdateCloths();
+        Assert.True(painted == null);
         // Saved when it changes, not only at the next save.
         Assert.True(WaitFor(() => PlayerPrefs.GetString(DataStoreConnector.key).Contains("[203,202,204]")));
         Restart();

@@ -144,7 +144,7 @@ namespace Beldera.Wearable2 {
                     Vector4 v4 = new Vector4(item.stampSetup.offset.x, item.stampSetup.offset.x + item.stampSetup.clip.width, item.stampSetup.offset.y, item.stampSetup.offset.y + item.stampSetup.clip.height);
                     // The rotation centre uses the unscaled clip size, so it differs from the
                     // middle of _Area whenever scale is not 1.
-                    processingMaterial.SetVector("_Center", new Vector4((v4.x + v4.z) / 2, (v4.y + v4.w) / 2, 1, 1));
+                    processingMaterial.SetVector("_Center", new Vector4((v4.x + v4.y) / 2, (v4.z + v4.w) / 2, 1, 1));
                     processingMaterial.SetFloat("_Corelation", item.stampSetup.corelation);
                     processingMaterial.SetTexture("_ItemTex", item.stampSetup.texture);
 
@@ -171,6 +171,7 @@ namespace Beldera.Wearable2 {
                 }
             }
 
+            if(TextureHolder.texture != null) DestroyImmediate(TextureHolder.texture);
             materialToOverwrite.mainTexture = UVTex;
 
             TextureHolder.updateTexture(UVTex);
