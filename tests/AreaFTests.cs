@@ -262,6 +262,12 @@ public class AreaFTests : GameTest
         Assert.True(end.doubleCoins.gameObject.activeSelf);
         Assert.Equal(50, MoneyManager.GetMoneyAmount());
         end.doubleCoins.onClick.Invoke();
+        // While the ad shows no other is ready: an ad button enabled now takes no press.
+        var adButton = new GameObject("ad", typeof(UnityEngine.UI.Button), typeof(Beldera.Advertisements.UnityAdsButton));
+        Engine.Step(1);
+        adButton.SetActive(false);
+        adButton.SetActive(true);
+        Assert.False(adButton.GetComponent<UnityEngine.UI.Button>().interactable);
         Advertisement.FinishShowForTests(ShowResult.Finished);
         Engine.Run(1);
         Assert.Equal("100", end.totalMoney.GetComponent<TMPro.TMP_Text>().text);

@@ -30,7 +30,7 @@ namespace Beldera.Advertisements
 		/// Enables the button only while the placement has an ad ready; it does nothing before
 		/// Start sets m_Button.
 		/// </summary>
-		public void onEnable()
+		public void OnEnable()
 		{
 			if (m_Button)
 			{
