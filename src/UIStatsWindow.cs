@@ -138,7 +138,7 @@ public class UIStatsWindow : MonoBehaviour
 			// If the text does not parse, TryParse leaves val at 0, not at the default.
 			if(!valData.Equals(string.Empty))
 			{
-				float.TryParse(valData, out val);
+				float.TryParse(valData, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out val);
 			}
 			wheelData[i].value.SetTranslatedText(wheelData[i].prefix + val + wheelData[i].postfix);
 			// Fill is val over max, e.g. 30 of max 120 gives 0.25.
@@ -180,7 +180,7 @@ public class UIStatsWindow : MonoBehaviour
 	public static string ParseTime(string val)
 	{
 		float t = 0;
-		float.TryParse(val, out t);
+		float.TryParse(val, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out t);
 		TimeSpan s = new TimeSpan(0, 0, (int)t);
 		if (s.TotalMinutes >= 60)
 			return string.Format("{0}:{1:00}:{2:00}", (int)s.TotalHours, s.Minutes, s.Seconds);

@@ -67,7 +67,7 @@ public class AchievementsByUserData : MonoBehaviour
     {
         float val;
         // Nothing is updated when the saved value is missing or not a float.
-        if (float.TryParse(Beldera.Gameserver.GameserverManager.LocalUser.GetUserData(userDataKey), out val))
+        if (float.TryParse(Beldera.Gameserver.GameserverManager.LocalUser.GetUserData(userDataKey), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out val))
         {
             foreach (var item in achievements)
             {
@@ -366,6 +366,9 @@ namespace Beldera.Gameserver
 
             if (spinner != null)
                 spinner.gameObject.SetActive(true);
+
+            if (noResultsSlide != null)
+                noResultsSlide.gameObject.SetActive(false);
 
             API.GetFriends(
                 (PlayFab.ClientModels.GetFriendsListResult list) =>

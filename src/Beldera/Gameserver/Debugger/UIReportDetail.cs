@@ -47,7 +47,7 @@ namespace Beldera.Gameserver.Debugger {
             Debugger.Instance.GetReports((result) => {
                 comments.Empty();
                 foreach(Report comment in result.reports) {
-                    comments.Add("<b>" + comment.author + ": </b>" + comment.text, comment.votes.Length.ToString(), () => {
+                    comments.Add("<b>" + comment.author + ": </b>" + HttpUtility.HtmlDecode(comment.text), comment.votes.Length.ToString(), () => {
                         int voteStatus = comment.votes.Contains(GameserverManager.LocalUser.name) ? 0 : 1;
                         Debugger.Instance.VoteForReport(comment.id, GameserverManager.LocalUser.name, voteStatus);
                         // Reload fetches the report's comments again with the updated votes.
