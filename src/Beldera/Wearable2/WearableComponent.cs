@@ -192,7 +192,7 @@ namespace Beldera.Wearable2 {
         public void SendClothsToAnalytics() {
             Dictionary<string, string> dimensions = new Dictionary<string, string>();
             for(int l = 0; l < toLoad.Length; l++) {
-                dimensions.Add(toLoad[l].layer.name, toLoad[l].name);
+                dimensions[toLoad[l].layer.name] = toLoad[l].name;
             }
         }
 
