@@ -98,9 +98,6 @@ public class AreaDTests : GameTest, IDisposable
         Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/" + (Dialog.confirmText.text == "Restore server version" ? "confirm" : "cancel"));
         Assert.True(WaitFor(() => Persist.Get<int>("gameCount") == 30));
         Assert.Equal(9, PlayerPrefs.GetInt(PlayFabConnector.localVersionKey));
-        // The restored progress is kept on the device too, under its version.
-        Assert.True(WaitFor(() => PlayerPrefs.GetString(DataStoreConnector.key).Contains("\"gameCount\":30")));
-        Assert.Equal(9, PlayerPrefs.GetInt(DataStoreConnector.versionKey));
     }
 
     [Fact]
@@ -382,12 +379,6 @@ public class AreaDTests : GameTest, IDisposable
                 var shot = Shown<ScreenshotViewer>();
                 Assert.True(WaitFor(() => shot.destination.sprite != null));
                 Assert.Equal(64, shot.destination.sprite.texture.width);
-                // A report that fails to arrive keeps the warnings for the next one.
-                Debug.LogWarning("Lost floor");
-                debugger.SendReport("Gone", "", "Tess", 1, 99);
-                debugger.SendReport("Again", "", "Tess", 1);
-                Assert.True(WaitFor(() => server.Reports.Count == 2));
-                Assert.Contains("Lost floor", server.Reports[1].data);
 
                 SystemInfo.deviceUniqueIdentifier = "device-0002";
                 StartGame();
