@@ -153,6 +153,8 @@ namespace Confirmator
         //Buttons callbacks
         public void confirmHitted()
         {
+            // A tap on the fading dialog is ignored, so its callback runs once.
+            if (overlayOpacity == 0) return;
             // Hiding comes before the callback, so a dialog opened from the callback is queued
             // behind the fading one.
             hideConfirm();
@@ -164,6 +166,7 @@ namespace Confirmator
 
         public void cancelHitted()
         {
+            if (overlayOpacity == 0) return;
             hideConfirm();
             if (cancelAction != null)
             {
