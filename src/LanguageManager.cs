@@ -142,6 +142,9 @@ public class LanguageManager : Singleton<LanguageManager>
 	
     public static void SetLangCode(string lang)
     {
+        // As at init, a code with no column in the loaded table falls back to "en".
+        if (!ArrayUtils.Contains(Instance.data.languages, lang))
+            lang = "en";
         langCode = lang;
         PlayerPrefs.SetString("language", lang);
         Instance.updateLanguage();

@@ -127,7 +127,7 @@ public class TranslatedText : Text
             init();
         }
         // An empty key is shown as is, with no lookup.
-        if (originalString == null || originalString.Length == 0 || values == null) {return;}
+        if (originalString == null || originalString.Length == 0 || values == null) {base.text = originalString; return;}
         
         // langCode must exist in values, otherwise this throws.
         base.text = values[LanguageManager.langCode];
