@@ -124,7 +124,7 @@ namespace Levels
 
         IEnumerator LoadScene()
         {
-            if(sceneName == string.Empty) { yield break; }
+            if(sceneName == string.Empty) { isLoading = false; yield break; }
 
             try {
                 async = SceneManager.LoadSceneAsync(sceneName);
