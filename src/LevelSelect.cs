@@ -61,16 +61,16 @@ public class LevelSelect : MonoBehaviour {
             // chasing sub-pixel differences forever.
             if (Mathf.Round(levelContainer.anchoredPosition.x) != containerTargetPosition && !dragging) {
                 // Each frame covers about deltaTime*5 of the remaining distance, e.g. at 60 fps
-                // roughly 8% of the gap.
-                levelContainer.anchoredPosition = new Vector3(Mathf.RoundToInt(Mathf.Lerp(levelContainer.anchoredPosition.x, containerTargetPosition, Time.deltaTime * 5)), 0, 0);
+                // roughly 8% of the gap, but at least a pixel, so the rounding cannot hold it short.
+                levelContainer.anchoredPosition = new Vector3(Mathf.RoundToInt(Mathf.MoveTowards(levelContainer.anchoredPosition.x, containerTargetPosition, Mathf.Max(1, Mathf.Abs(containerTargetPosition - levelContainer.anchoredPosition.x) * Time.deltaTime * 5))), 0, 0);
                 mb.setColor1(levels[selected].background1);
                 mb.setColor2(levels[selected].background2);
             }
 
             if (dragging) {
-                // The normalized scroll position times level count gives a fractional level index;
-                // the colours blend between the two nearest levels by its fraction.
-                float selF = levelScroll.horizontalNormalizedPosition * levels.Length;
+                // The normalized scroll position times the last level index gives a fractional level
+                // index; the colours blend between the two nearest levels by its fraction.
+                float selF = levelScroll.horizontalNormalizedPosition * (levels.Length - 1);
                 // Clamping keeps both indices valid at the ends, where the position can reach 1 or
                 // overshoot.
                 int selL = Mathf.Clamp((int)selF, 0, levels.Length - 1);

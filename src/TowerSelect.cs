@@ -150,9 +150,9 @@ public class TowerSelect : MonoBehaviour
             // it.
             bonusesGui.SetActive(changed);
 
-            // The normalized scroll position times the tower count gives a fractional index, e.g.
-            // 0.5 with 4 towers becomes 2.
-            scrolledObject.localPosition = scrollMultiplier * (scroll.normalizedPosition.x * (float)towers.Length);
+            // The normalized scroll position times the last tower index gives a fractional index,
+            // e.g. 0.5 with 5 towers becomes 2.
+            scrolledObject.localPosition = scrollMultiplier * (scroll.normalizedPosition.x * (float)(towers.Length - 1));
 
             if (!moveStart)
             {
