@@ -52,9 +52,10 @@ namespace ValueAnimator{
                 // so the tween starts from a known state.
                 if(initValue.getValue() != null) {
                     // A duration of zero and a linear curve make this a one-off snap; the animator
-                    // is not involved.
+                    // is not involved. start finds the component the value drives.
                     Data d = new Data(target, initValue.getValue(), 0,null,0f, AnimatorCurve.Linear,TimeType.RealTime);
                     d.progress = 1;
+                    d.data.start(d);
                     d.data.proccess(d);
                 }
 

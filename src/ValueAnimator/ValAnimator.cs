@@ -53,8 +53,8 @@ namespace ValueAnimator{
         Queue<Command> waitngCommands = new Queue<Command>();
 
         void OnDestroy(){
-            // Assumes the registry exists whenever an id is set.
-            if (id != null) {
+            // The registry exists only once an animator with an id was enabled.
+            if (id != null && instances != null) {
                 instances.Remove(id);
             }
         }
@@ -127,9 +127,8 @@ namespace ValueAnimator{
         }
 
         public void addAnimation(Command command) {
-            // A replayed command always runs with a Linear curve and real time; its stored curve
-            // and time type are dropped.
-            addAnimation(command.transform, command.data, command.time, command.action, command.actionTimeNormalised, null, TimeType.RealTime);
+            // A replayed command keeps its stored curve and time type.
+            addAnimation(command.transform, command.data, command.time, command.action, command.actionTimeNormalised, command.curve, command.timeType);
         }
 
         public void addAnimation(Transform transform, Action<Data> function, float time, Action action = null, float actionTimeNormalised = 0, IAnimatorCurve curve = null, TimeType timeType = TimeType.RealTime) {
@@ -171,14 +170,15 @@ namespace ValueAnimator{
         }
 
         public void addAnimation(Transform transform, Value data, float time, Action action = null, float actionTimeNormalised = 0, IAnimatorCurve curve = null, TimeType timeType = TimeType.RealTime) {
-            // Durations are scaled here, so a speedScale of 2 doubles them: 1 s becomes 2 s.
-            time *= speedScale;
             // The dictionary cannot change while Update walks it, so the call is deferred until
             // the loop ends.
             if (inLoop) {
                 waitngCommands.Enqueue(new Command(transform, data,time,action,actionTimeNormalised,curve,timeType));
                 return;
             }
+            // Durations are scaled here, once a deferred call is replayed, so a speedScale of 2
+            // doubles them: 1 s becomes 2 s.
+            time *= speedScale;
 
             // The key is the transform id plus the value-type hash, so one transform runs at most
             // one tween per value type.
