@@ -66,6 +66,8 @@ public class AnimatedTotalScoreUpdate : TextEffect
         }
 
         totalScore = GameserverManager.LocalUser.GetStatistic("TOTAL_SCORE");
+        // A new text ends a count still running.
+        CancelInvoke("UpdateCount");
 
         if (int.TryParse(data, out target))
         {

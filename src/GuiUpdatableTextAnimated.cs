@@ -25,8 +25,8 @@ public class GuiUpdatableTextAnimated : GuiUpdatableText {
 	}
 
 	/// <summary>
-	/// Runs duration seconds after each batch. It starts the next queued batch or marks the
-	/// animation as finished.
+	/// Runs duration seconds after each batch, or once a hide has faded out. It starts the next
+	/// queued batch or marks the animation as finished.
 	/// </summary>
 	private void animEnd() {
 		if (waitingCommnad.Count != 0) {
@@ -66,6 +66,8 @@ public class GuiUpdatableTextAnimated : GuiUpdatableText {
 	}
 	private void deleteText() {
         text.SetTranslatedText(string.Empty);
+        // The hide's own end comes now, not also after its duration.
+        CancelInvoke("animEnd");
         animEnd();
 	}
 	protected override void hideTextVisual() 

@@ -41,7 +41,7 @@ public class LogoAnimation : MonoBehaviour {
             setOptarget();
             // The authored position is the shown position; the piece then starts hidden above it.
             originalTarget = transform.localPosition;
-            transform.localPosition = originalTarget + new Vector3(0, 380, 0);
+            transform.localPosition = target = originalTarget + new Vector3(0, 380, 0);
         }
     }
 

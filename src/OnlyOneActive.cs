@@ -26,7 +26,6 @@ public class OnlyOneActive : MonoBehaviour
                 // Aggressive mode deactivates the current owner, whose OnDisable frees the key
                 // before the Add below runs.
                 activeGroups[groupName].gameObject.SetActive(false);
-                return;
             }    
             else if (activeGroups[groupName] != this)
             {

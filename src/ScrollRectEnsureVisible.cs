@@ -60,19 +60,19 @@ public class ScrollRectEnsureVisible : MonoBehaviour {
             Vector3 contentSize = contentCords[2] - contentCords[0];
             Vector2 newPos = m_ScrollRect.normalizedPosition;
 
-            if (selectedCords[0].x < rectCords[0].x) {
+            if (horizontal && selectedCords[0].x < rectCords[0].x) {
                 // The item edge is converted to a fraction of the content. Example: content from
                 // x=0 to 1000 with the item's left edge at 250 gives 0.25.
                 newPos.x = (selectedCords[0].x - contentCords[0].x) / contentSize.x;
             }
-            if (selectedCords[2].x > rectCords[2].x) 
+            if (horizontal && selectedCords[2].x > rectCords[2].x) 
             {
                 newPos.x = (selectedCords[2].x - contentCords[0].x) / contentSize.x;
             }
-            if (selectedCords[0].y < rectCords[0].y) {
+            if (vertical && selectedCords[0].y < rectCords[0].y) {
                 newPos.y = (selectedCords[0].y - contentCords[0].y) / contentSize.y;
             }
-            if (selectedCords[2].y > rectCords[2].y) {
+            if (vertical && selectedCords[2].y > rectCords[2].y) {
                 newPos.y = (selectedCords[2].y - contentCords[0].y) / contentSize.y;
             }
 

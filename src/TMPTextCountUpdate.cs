@@ -43,6 +43,8 @@ public class TMPTextCountUpdate : TextEffect{
 	{
         // Called here as well, because setText can arrive before Start.
         Init();
+        // A new text ends a count still running.
+        CancelInvoke("UpdateCount");
 
 		if ( int.TryParse(data, out target) ) {
 			// Writes directly and syncs current, so a later count starts from this value.
