@@ -72,6 +72,8 @@ public class AreaBTests : GameTest
         Assert.Equal("Quit?", manager.header.text);
         Assert.True(manager.cancel.gameObject.activeSelf);
 
+        // A second tap on the fading dialog runs nothing more.
+        Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/cancel");
         Commands.Click("PermanentContainer/ConfirmationManager/overlay/window/cancel");
         Assert.True(Engine.RunUntil(() => manager.header.text == "Saved" && manager.overlay.gameObject.activeSelf));
         Assert.False(manager.cancel.gameObject.activeSelf);
@@ -206,6 +208,51 @@ public class AreaBTests : GameTest
         Engine.Step(2);
         Assert.Equal(1, now);
         Assert.Equal(1f, a.localScale.x, 3);
+
+        // A tween added by a running tween's action keeps its curve and is scaled once.
+        animator.speedScale = 2;
+        animator.addAnimation(a, new Scale(Vector3.one * 2), 0.1f, () => animator.addAnimation(b, new LocalPostion(Vector3.zero), 0.5f, null, 0, AnimatorCurve.EaseOut));
+        Engine.Run(0.7f);
+        Assert.InRange(b.localPosition.x, 2.5f, 3.5f);
+
+        // An animation's init value is applied before it runs.
+        var label = new GameObject("label").AddComponent<TMPro.TextMeshProUGUI>();
+        var size = new AnimationValue { attribute = ValueAnimator.Attribute.TMPFontSize, number = 12 };
+        new ValAnimation { target = label.transform, callback = new UnityEngine.Events.UnityEvent(), initValue = size, value = size }.Invoke(animator);
+        Assert.Equal(12f, label.fontSize);
+    }
+
+    [Fact]
+    public void AnimatedTextPlaysItsQueuedChangesOneAtATime_AnAggressiveMemberTakesItsGroup()
+    {
+        var gui = new GameObject("gui");
+        gui.SetActive(false);
+        gui.AddComponent<ValAnimator>().id = "gui";
+        gui.SetActive(true);
+        var label = new GameObject("label");
+        label.AddComponent<TMPro.TextMeshProUGUI>();
+        var shown = label.AddComponent<GuiUpdatableTextAnimated>();
+        Engine.Step(1);
+        shown.showText("A", MessagePriority.Overwrite);
+        shown.hideText(true);
+        shown.showText("B", MessagePriority.Overwrite);
+        // The hide ends as its fade ends; the show after it still runs at its end.
+        Engine.Run(1.1f);
+        Assert.True(shown.animating);
+
+        var older = new GameObject("older");
+        older.SetActive(false);
+        older.AddComponent<OnlyOneActive>().groupName = "offer";
+        var newer = new GameObject("newer");
+        newer.SetActive(false);
+        var taker = newer.AddComponent<OnlyOneActive>();
+        taker.groupName = "offer";
+        taker.agresiveMode = true;
+        older.SetActive(true);
+        newer.SetActive(true);
+        Assert.False(older.activeSelf);
+        Assert.True(OnlyOneActive.IsActive("offer"));
+        newer.SetActive(false);
     }
 
     [Fact]

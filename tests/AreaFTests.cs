@@ -266,6 +266,12 @@ public class AreaFTests : GameTest
         Engine.Run(1);
         Assert.Equal("100", end.totalMoney.GetComponent<TMPro.TMP_Text>().text);
         Assert.False(end.doubleCoins.gameObject.activeSelf);
+        // A text that is no number, set while a count runs, stays.
+        end.totalMoney.setText("200");
+        Engine.Run(0.2f);
+        end.totalMoney.setText("-");
+        Engine.Run(1);
+        Assert.Equal("-", end.totalMoney.GetComponent<TMPro.TMP_Text>().text);
         NoErrors();
     }
 

@@ -272,6 +272,7 @@ public class AreaGTests : GameTest
         Assert.True(Engine.RunUntil(() => select.towerName.text == "Night" && !select.snapScroller.Animated));
         Engine.Step(1);
         Assert.Equal(new[] { false, true, false }, select.towers.Select(t => t.root.activeSelf));
+        Assert.Equal(select.scrollMultiplier.x, select.scrolledObject.localPosition.x, 0);
         Assert.Equal(select.towers[1].bonusPoisitions[0], select.bonuses[0].GetComponent<GuiSceneObjectFollow>().objectToFollow);
         Commands.Click("Menu/Towers/Go");
         Assert.Equal(Scenes.NightTower, PlayerPrefs.GetString(TowerSelect.actualTowerKey));
@@ -344,7 +345,7 @@ public class AreaGTests : GameTest
         strip.OnEndDrag(new PointerEventData { position = new Vector2(Screen.width * 0.2f, 300f) });
         Assert.Equal(1, ls.selected);
         Assert.False(ls.next.interactable);
-        Assert.True(Engine.RunUntil(() => Mathf.Abs(ls.levelContainer.anchoredPosition.x + 400f) < 10f, 5));
+        Assert.True(Engine.RunUntil(() => ls.levelContainer.anchoredPosition.x == -400f, 5));
 
         var bonuses = ls.bonusContainer.GetComponentsInChildren<LevelSelectBonus>();
         var slots = ls.buttonsRoot.GetComponentsInChildren<BonusButtonMenu>();

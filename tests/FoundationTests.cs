@@ -107,6 +107,16 @@ public class FoundationTests : GameTest
         Assert.Equal("cs", LanguageManager.langCode);
         Engine.Step(1);
         Assert.Equal("Přátelé", GameObject.Find(friends).GetComponent<TMP_Text>().text);
+        // A language the table lacks falls back to English, which is kept.
+        GameObject.Find("Menu/Settings/Language").GetComponent<LanguageManagerSelectConnector>().setLanguage("German");
+        Assert.Equal("Friends", GameObject.Find(friends).GetComponent<TMP_Text>().text);
+        Assert.Equal("en", PlayerPrefs.GetString("language"));
+
+        // A translated text set empty shows nothing.
+        var plain = new GameObject("plain").AddComponent<TranslatedText>();
+        plain.text = "Friends";
+        plain.text = string.Empty;
+        Assert.Equal(string.Empty, plain.text);
     }
 
     [Fact]
