@@ -118,7 +118,8 @@ public class BlendingMusic : MonoBehaviour {
 		// Roles are read only after the load finishes, so they reflect any cross-fade that
 		// completed meanwhile.
 		AudioSource currentSource = sources[sourceSwitch];
-		AudioSource nextSource = sources[(sourceSwitch + 1) % sources.Length];
+		int next = (sourceSwitch + 1) % sources.Length;
+		AudioSource nextSource = sources[next];
 		nextSource.clip = request.asset as AudioClip;
 		if (nextSource.clip == null) {
 			Debug.LogErrorFormat("Resource path id {0} ({1}) not refering to audio clip.", id, setup.resourcePaths[id]);
@@ -131,9 +132,10 @@ public class BlendingMusic : MonoBehaviour {
 		animator.addAnimation(transform, (data) => {
 			currentSource.volume = 1 - data.progress;
 			nextSource.volume = data.progress;
-		}, pitchChangeDuration, () => {
+		}, blendDuration, () => {
 			currentSource.enabled = false;
-			sourceSwitch = (sourceSwitch + 1) % sources.Length;
+			// The faded-in source becomes current, also when a second load faded in the same one.
+			sourceSwitch = next;
 		}, 1f);
 	}
 

@@ -33,7 +33,7 @@ public class SoundEffectHandler : MonoBehaviour {
 			if (float.TryParse(parts[1], out value)) {
 				// second part is a number
 				SoundEffectPlayer.Instance.play(parts[0], value);
-				Emit(effect);
+				Emit(parts[0]);
 			} else {
 				// We have to gain the parameter from animator
 				if (animator == null) {
@@ -41,7 +41,7 @@ public class SoundEffectHandler : MonoBehaviour {
 					return;
 				}
 				SoundEffectPlayer.Instance.play(parts[0], animator.GetFloat(parts[1]));
-				Emit(effect);
+				Emit(parts[0]);
 			}
 		}
 	}

@@ -29,7 +29,8 @@ public class SoundInfo : MonoBehaviour {
 				a = s;
 			}
 		}
-		// The value is the log of Epsilon with the peak as the base.
-		return Mathf.Log(Mathf.Epsilon, a);
+		// The value is the log of Epsilon with the peak as the base, as a quotient of natural logs:
+		// silence gives 0 rather than NaN.
+		return Mathf.Log(Mathf.Epsilon) / Mathf.Log(a);
 	}
 }

@@ -69,9 +69,9 @@ public class Spawner : ScenePart {
 	public override void hide() {
 		ending = true;
 		// Fallback after 10 s of game time that forces everything off, unless the spawner is
-		// already inactive.
+		// already inactive or shown again.
 		Invoker.InvokeDelayed(new Invokable(() => {
-			if(!gameObject.activeSelf) {
+			if(!gameObject.activeSelf || !ending) {
 				return;
 			}
 			

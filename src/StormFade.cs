@@ -95,7 +95,7 @@ public class StormFade : MonoBehaviour {
 			partsHandlers[i].color.a = ((time / duration) * count >= i) ? fadeTo : 0f;
 
 			if(hide)
-				partsHandlers[i].color.a = 1 - partsHandlers[i].color.a;
+				partsHandlers[i].color.a = fadeTo - partsHandlers[i].color.a;
 		}
 		
 

@@ -158,6 +158,7 @@ public class AreaBTests : GameTest
                 Engine.Step(1);
                 Assert.False(floor.source.isPlaying);
                 Assert.True(Engine.RunUntil(() => floor.source.isPlaying, 1f));
+                Assert.DoesNotContain(floor, SoundEffectPlayer.Instance.waiting);
             }
 
             int left = printed.ToString().Length;
@@ -179,6 +180,63 @@ public class AreaBTests : GameTest
         {
             System.Console.SetOut(console);
         }
+    }
+
+    [Fact]
+    public void Job30_AKeyWithAStrengthEmitsItsNamesParticles_TheMusicBlendsForTheBlendTime_SilenceMetersZero()
+    {
+        CubeTouchHint.LastTimeHint = System.DateTime.Now;
+        StartGame();
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial && Level.Exists));
+        Engine.Run(1.5f);
+        var handler = Level.Instance.player.GetComponent<SoundEffectHandler>();
+        var particles = Scenes.Make("Dust", null, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        handler.particlesBySound = new[] { new SoundEffectHandler.ParticleLink { particles = particles, amount = 2, sound = "handStep" } };
+        handler.Play("handStep;1");
+        handler.Play("handStep;speed");
+        Assert.Equal(4, particles.emittedCount);
+
+        var music = BlendingMusic.Instance;
+        var sources = music.GetComponents<AudioSource>();
+        music.pitchChangeDuration = 3f;
+        music.SwitchToId(1);
+        Engine.Run(1.5f);
+        Assert.Single(sources, s => s.enabled);
+        // Two switches at once with no blend time: the track they leave fades out at the next switch.
+        music.blendDuration = 0f;
+        music.SwitchToId(2);
+        music.SwitchToId(0);
+        Engine.Step(2);
+        music.blendDuration = 1f;
+        music.SwitchToId(1);
+        Engine.Run(0.5f);
+        Assert.Contains(sources, s => s.enabled && s.clip.name == "music/tower" && s.volume > 0.3f);
+
+        var meter = Scenes.Make("Meter", null, typeof(SoundInfo)).GetComponent<SoundInfo>();
+        Engine.Step(1);
+        Assert.Equal(0f, meter.volume);
+    }
+
+    [Fact]
+    public void AStormFadeOutEndsClear_AndASpawnerShownAgainKeepsRunning()
+    {
+        var strip = Scenes.MakeInactive("Strip", null);
+        strip.AddComponent<StormFadePart>();
+        var fade = Scenes.Make("Storm", null, typeof(StormFade)).GetComponent<StormFade>();
+        fade.part = strip;
+        fade.count = 6;
+        fade.fadeOut = true;
+        Engine.Run(1.5f);
+        Assert.All(fade.GetComponentsInChildren<StormFadePart>(true), p => Assert.Equal(0f, p.color.a));
+
+        var spawner = Scenes.Make("Clouds", null, typeof(Spawner)).GetComponent<Spawner>();
+        spawner.objects = new Transform[0];
+        spawner.rate = 100;
+        spawner.hide();
+        Engine.Step(1);
+        spawner.show();
+        Engine.Run(10.5f);
+        Assert.True(spawner.gameObject.activeSelf);
     }
 
     [Fact]
