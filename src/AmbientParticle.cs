@@ -30,6 +30,7 @@ public class AmbientParticle : MonoBehaviour
         inited = true;
         ps = GetComponent<ParticleSystem>();
         em = ps.emission;
+        activated = ps.gameObject.activeSelf;
 
         gradientColor = ps.colorOverLifetime.color;
         originalAlpha = new GradientAlphaKey[gradientColor.gradient.alphaKeys.Length];

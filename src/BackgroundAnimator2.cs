@@ -51,11 +51,11 @@ public class BackgroundAnimator2 : MonoBehaviour {
 
 	
 	public void OnEnable() {
-        renderedMaterial.shader = animationShader;
+        if (renderedMaterial != null) renderedMaterial.shader = animationShader;
 	}
 
     public void OnDisable() {
-        renderedMaterial.shader = simpleShader;
+        if (renderedMaterial != null) renderedMaterial.shader = simpleShader;
 	}
 
 
@@ -105,6 +105,7 @@ public class BackgroundAnimator2 : MonoBehaviour {
 		
 		if (bgLerp >= 1) {
 			actualBg = targetBg;
+			actualFog = targetFog;
 			bgLerp = 0;
 		}
 		

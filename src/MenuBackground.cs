@@ -56,7 +56,6 @@ public class MenuBackground : MonoBehaviour {
     public void resetBackground() {
         targetColor1 = originalColor1;
         targetColor2 = originalColor2;
-        Debug.Break();
         changed = true;
     }
 }

@@ -235,8 +235,9 @@ public class SceneSet : Singleton<SceneSet, DestroyOnLoad>
     }
 	 void lerp() {
 
-        // Skips work once settled, but always runs on the very first frame after load.
-        if(actualSc == targetSc && Time.timeSinceLevelLoad > 0) return;
+        // Skips work once settled (no blend, and the counter unchanged since the last frame), but
+        // always runs on the very first frame after load.
+        if(actualSc == targetSc && lerpSc == lastLerpSc && Time.timeSinceLevelLoad > 0) return;
 
         actualScene.name = scenes[actualSc].name;
 
