@@ -3,6 +3,7 @@ using UnityEngine;
 
 public class RandomBonus : BonusHandler
 {
+    private bool picking;
 
     public void Awake()
     {
@@ -16,7 +17,9 @@ public class RandomBonus : BonusHandler
     {
         this.info = info;
         BonusSpawner handler = BonusSpawner.Instance;
-        // Stops if no bonus can spawn; otherwise retries until a different point comes up.
+        // Its own point cannot be picked meanwhile, so the pick stops with another point or with
+        // none when no other bonus can spawn.
+        picking = true;
         while(true)
         {
             AbstractBonusPoint point = handler.PickRandomBonus();
@@ -30,12 +33,13 @@ public class RandomBonus : BonusHandler
                 break;
             }
         }
+        picking = false;
         if (consume)
             this.consume(1);
     }
 
     public override bool CanBeSpawned()
     {
-        return true;
+        return !picking;
     }
 }
