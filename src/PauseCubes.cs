@@ -7,14 +7,18 @@ using ValueAnimator;
 public class PauseCubes : Bonusator.BonusHandler
 {
     private float originalTerrainTime;
+    private bool paused;
     public float time = 3f;
     public float smoothTimeStart = 0.2f;
     public float smoothTimeEnd = 0.4f;
 
     public override void action(Bonusator.Bonus info, bool consume = true)
     {
-        // The scale is saved before easing so the same value is restored.
-        this.originalTerrainTime = TimeScaler.Instance.terrainTimeScale;
+        // The scale is saved before easing so the same value is restored; a pause started again
+        // before the last one has eased back keeps the value saved first.
+        if (!this.paused)
+            this.originalTerrainTime = TimeScaler.Instance.terrainTimeScale;
+        this.paused = true;
         ValAnimator.GetDefault().addAnimation(this.transform, delegate(Data context)
         {
             TimeScaler.Instance.terrainTimeScale = Mathf.Lerp(this.originalTerrainTime, 0f, context.progress);
@@ -26,6 +30,6 @@ public class PauseCubes : Bonusator.BonusHandler
         ValAnimator.GetDefault().addAnimation(this.transform, delegate(Data context)
         {
             TimeScaler.Instance.terrainTimeScale = Mathf.Lerp(0f, this.originalTerrainTime, context.progress);
-        }, this.smoothTimeEnd, null, 0f, null, ValueAnimator.TimeType.RealTime);
+        }, this.smoothTimeEnd, () => this.paused = false, 0f, null, ValueAnimator.TimeType.RealTime);
     }
 }

@@ -42,6 +42,8 @@ namespace Bonusator
             if (scaleShowSpeed < 0.01f)
             {
                 transform.localScale = Vector3.one;
+                materialToScale.SetFloat("_ScaleX", sphereSize);
+                materialToScale.SetFloat("_ScaleY", sphereSize);
             }
             else
             {
