@@ -75,9 +75,8 @@ public class CubeTouchHint : MonoBehaviour
 					this.follower == null
 				)
 			);
-            // The rest of OnEnable still runs after deactivation, so the subscription below still
-            // happens.
             this.gameObject.SetActive(false);
+            return;
 		}
 
 		// Hints are only scheduled when the last touch is older than timeFromLastTouch seconds,
@@ -205,8 +204,8 @@ public class CubeTouchHint : MonoBehaviour
 			if (handler != null)
 			{
 				if (this.columns.activeFallings[mc.stepCorrected].Peek() == handler
-					|| this.columns.activeFallings[CollisionResolver.normalizeStep(mc.stepCorrected + 1)].Peek()
-					|| this.columns.activeFallings[CollisionResolver.normalizeStep(mc.stepCorrected - 1)].Peek())
+					|| this.columns.activeFallings[CollisionResolver.normalizeStep(mc.stepCorrected + 1)].Peek() == handler
+					|| this.columns.activeFallings[CollisionResolver.normalizeStep(mc.stepCorrected - 1)].Peek() == handler)
 				{
 					continue;
 				}
