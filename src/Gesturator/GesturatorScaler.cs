@@ -44,10 +44,11 @@ namespace Gesturator
     public void OnEnable()
     {
       tr = transform;
+      DataStore.RemoveListenerUpdated(action);
       action = DataStore.AddListenerUpdated(UpdateScale, new []{GesutatorSizeKey, });
     }
 
-    public void OnDisable()
+    public void OnDestroy()
     {
       DataStore.RemoveListenerUpdated(action);
     }
@@ -80,7 +81,6 @@ namespace Gesturator
       if (Mathf.Approximately(size, 0f))
         size = 1;
       
-      this.size = size;
       scale = size;
       DataStore.Instance.SetFloat(GesutatorSizeKey, size);
       UpdateScale();

@@ -168,6 +168,10 @@ namespace Gesturator
             // takes the offset from the last rule that ran.
             for (int i = 0; i < rules.Length; i++)
             {
+                if (rules[i] == null)
+                {
+                    continue;
+                }
                 // The parent is set before resolve because AutoTerrainCheck reads the parent's
                 // autoRun.
                 rules[i].setParet(this);

@@ -383,9 +383,9 @@ namespace Gesturator
 
         public override bool resolve(GesturatorRoot context, CheckPosition checkPosition)
         {
-            // With no terrain manager there is nothing to test, so the rule fails whatever okIf
-            // says.
-            if (context.tm == null) return false;
+            // With no terrain manager or no terrain selected there is nothing to test, so the rule
+            // fails whatever okIf says.
+            if (context.tm == null || terrain == null) return false;
 
             int height = heightByPlayer ? checkPosition.height : context.tm.refHeight(terrain.parsedTerrain);
             // dir turns the loop bound positive. For example, -3 gives dir -1 and tests offsets 0,
@@ -405,7 +405,8 @@ namespace Gesturator
             }
 
             // Reached only when no step in range matched, so notEqual passes exactly when the
-            // terrain is absent.
+            // terrain is absent, with no offset.
+            offsetToDestinationStep = 0;
             return okIf == TrueFalse.notEqual;
         }
 
