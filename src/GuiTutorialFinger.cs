@@ -76,7 +76,7 @@ public class GuiTutorialFinger : Singleton<GuiTutorialFinger> {
 	public void showGesture(int gestureInt, float time, bool strict = true, float slowTime = 0, bool interuptable = true) {
 		this.interuptable = interuptable;
 
-		if (Level.Exists) {
+		if (Level.Exists && GesturatorRoot.userGesturator != null) {
 			GesturatorRoot.userGesturator.gestBlockedByTutorial = !interuptable;
 		}
 

@@ -14,7 +14,7 @@ public class PreviewTrickFromAnywhere : MonoBehaviour
 
     public bool proccessing = false;
     public string trickToView;
-    MenuOperation lastExitingAction;
+    MenuOperation? lastExitingAction;
 
 
     /// <summary>
@@ -61,7 +61,7 @@ public class PreviewTrickFromAnywhere : MonoBehaviour
                 if (menuOperations.backOperation != lastExitingAction)
                 {    
                     lastExitingAction = menuOperations.backOperation;
-                    menuOperations.InvokeOperation(lastExitingAction);
+                    menuOperations.InvokeOperation(lastExitingAction.Value);
 
                 }
             }
@@ -91,9 +91,8 @@ public class PreviewTrickFromAnywhere : MonoBehaviour
 
 
         trickToView = trickName;
-        // Starting from HomeShow means the first back operation always fires unless it is HomeShow
-        // itself.
-        lastExitingAction = MenuOperation.HomeShow;
+        // No back operation has run yet, so the first one always fires.
+        lastExitingAction = null;
         proccessing = true;
         onClick.Invoke();
     }
