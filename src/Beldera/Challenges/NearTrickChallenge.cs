@@ -20,8 +20,8 @@ namespace Beldera.Challenges
         public override string GetName()
         {
             if (Parent == null) return "wait for connect";
-            // Displays userData + 1 although NearTrickChecker always needs a single trick.
-            return this.name + "|" + (Parent.userData + 1);
+            // NearTrickChecker always needs a single trick.
+            return this.name + "|" + 1;
         }
 
         public override bool CanBeDone()

@@ -27,11 +27,11 @@ public class NearTrickChecker : ChallengeChecker
 
     public void OnEnable()
     {
-        // All three events are subscribed here, but OnDisable removes only PlayerStateChange.
         Singleton<LevelOperations, DestroyOnLoad>.Instance.subscribe<PlayerStateChange>(CheckState);
         Singleton<LevelOperations, DestroyOnLoad>.Instance.subscribe<NearMissStart>(MissStart);
         Singleton<LevelOperations, DestroyOnLoad>.Instance.subscribe<NearMissEnd>(MissEnd);
         trickStarted = false;
+        trickEnd = false;
     }
 
     void MissStart(NearMissStart e)
@@ -61,6 +61,8 @@ public class NearTrickChecker : ChallengeChecker
     public void OnDisable()
     {
         LevelOperations.Unsubscribe<PlayerStateChange>(CheckState);
+        LevelOperations.Unsubscribe<NearMissStart>(MissStart);
+        LevelOperations.Unsubscribe<NearMissEnd>(MissEnd);
     }
 
     public override void Check(Challenge chal)

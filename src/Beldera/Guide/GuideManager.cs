@@ -11,7 +11,7 @@ namespace Beldera.Guide {
     {
         /// <summary>
         /// Every manager registers here in Awake so GuideOperations can forward actions to all of
-        /// them; nothing in OnDestroy removes one.
+        /// them; OnDestroy removes it.
         /// </summary>
         public static readonly List<GuideManager> instances = new List<GuideManager>();
 
@@ -68,6 +68,8 @@ namespace Beldera.Guide {
 
         public void OnDestroy()
         {
+            instances.Remove(this);
+            PersistData.Unsubscribe(guidePrefix + "step", DisableIfLogged);
         }
 
         public void DisableIfLogged(Persist.Source source)
@@ -121,7 +123,7 @@ namespace Beldera.Guide {
 
         public void PerfowmActualBackward()
         {
-            PerformActual(Step - 1);
+            PerformActual(Mathf.Max(Step - 1, 0));
         }
 
         public void PerformActual(int toStep)
