@@ -54,6 +54,14 @@ public class AreaBTests : GameTest
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Tutorial));
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GesturatorScaler>());
         Assert.Equal(1.5f, UnityEngine.Object.FindObjectOfType<GesturatorScaler>().transform.localScale.x, 3);
+        // Past its first frame the pad still follows the stored size, and a size set on it resizes the pad's points.
+        Engine.Step(2);
+        var scaler = UnityEngine.Object.FindObjectOfType<GesturatorScaler>();
+        var pad = Level.Instance.gesturator;
+        SyleMex.DataStore.Instance.SetFloat(GesturatorScaler.GesutatorSizeKey, 2f);
+        Assert.Equal(2f, scaler.transform.localScale.x, 3);
+        scaler.SetSize(1f);
+        Assert.Equal(pad.pointSize * pad.gesturatorSize, pad.bigPointRadius, 3);
     }
 
     [Fact]

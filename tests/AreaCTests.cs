@@ -101,6 +101,10 @@ public class AreaCTests : GameTest
         Engine.Step(1);
         Assert.False(Shown(guide, "buy_trick"));
         Assert.Equal(2, PersistData.Instance.Get<int>("guide_step"));
+        // A menu left for the tower leaves no manager behind for the guide's actions.
+        Levels.LevelLoader.Instance.loadLevel(Scenes.Tutorial);
+        Assert.True(Settled(Scenes.Tutorial));
+        Assert.DoesNotContain(GuideManager.instances, m => ReferenceEquals(m, guide));
     }
 
     [Fact]

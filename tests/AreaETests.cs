@@ -152,6 +152,8 @@ public class AreaETests : GameTest
         StartTower();
         var finger = GameObject.Find("HUD/CubeTouchHint").GetComponent<CubeTouchHint>().finger.gameObject;
         var piece = Drop(2, Runner.stepCorrected + 3);
+        // A piece falling beside the runner hides no hint over another.
+        Drop(2, Runner.stepCorrected - 2);
         Assert.True(Engine.RunUntil(() => finger.activeSelf, 2));
         Assert.Contains("Hint: Tap the piece to drop it", Commands.Texts());
         Engine.Run(1);

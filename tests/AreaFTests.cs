@@ -111,7 +111,7 @@ public class AreaFTests : GameTest
         {
             conditions = new[]
             {
-                new GestureCondition { result = true, rules = new Rule[] { new StepIs { step = mc.stepCorrected }, new DirectionIs { direction = mc.direction }, new GroundLess { ground = 0.5f } } },
+                new GestureCondition { result = true, rules = new Rule[] { null, new StepIs { step = mc.stepCorrected }, new DirectionIs { direction = mc.direction }, new GroundLess { ground = 0.5f } } },
                 new GestureCondition { result = false, rules = new Rule[] { new OtherIsAllowed { gesture = 3 } } },
             }
         };
@@ -120,9 +120,22 @@ public class AreaFTests : GameTest
         Assert.True(own.isAllowed);
         Assert.Equal(mc.stepCorrected, pad.checkPositions[0].step);
         Assert.NotSame(pad.checkPositions[0], pad.checkPositions[1]);
-        ((StepIs)own.conditions[0].rules[0]).step = mc.stepCorrected + 1;
+        ((StepIs)own.conditions[0].rules[1]).step = mc.stepCorrected + 1;
         own.resolveIfAllowed();
         Assert.False(own.isAllowed);
+
+        // A terrain check passing for a wall gone keeps no offset from when it stood; one with no terrain fails.
+        var wall = new TerrainCheck { terrain = new Beldera.Terrain.TerrainMacro("", "=0>0"), maxTerrainDistace = 3, okIf = TrueFalse.notEqual };
+        var at = pad.checkPositions[0];
+        var predicted = mc.terrain.predictedTerrain;
+        for (int i = 0; i < predicted.Length; i++) predicted[i] = 0;
+        predicted[CollisionResolver.normalizeStep(at.step + 3 * pad.direction)] = 1;
+        Assert.False(wall.resolve(pad, at));
+        predicted[CollisionResolver.normalizeStep(at.step + 3 * pad.direction)] = 0;
+        Assert.True(wall.resolve(pad, at));
+        Assert.Equal(0, wall.offsetToDestinationStep);
+        wall.terrain = null;
+        Assert.False(wall.resolve(pad, at));
         NoErrors();
     }
 

@@ -134,12 +134,22 @@ public class AreaGTests : GameTest
         PickUp("pauseCubes");
         Engine.Run(0.3f);
         Assert.Equal(0f, TimeScaler.Instance.terrainTimeScale, 2);
+        // Taken again while paused, it still ends at the speed it found first.
+        PickUp("pauseCubes");
         Assert.True(Engine.RunUntil(() => TimeScaler.Instance.terrainTimeScale == 1f, 4));
 
         // While flash is on neither shield nor flash comes, die never comes first: random runs levels add or pause cubes.
         PickUp("random");
         Engine.Run(0.3f);
         Assert.True(level.terrain.fakeFloorCount == floors + 2 || TimeScaler.Instance.terrainTimeScale < 0.1f);
+        // With every other point waiting on the tower, random finds none and runs nothing.
+        var spawner = BonusSpawner.Instance;
+        foreach (var other in Enumerable.Range(0, 40).Select(i => spawner.PickRandomBonus()).Where(p => p != null && !(p.info.handler is RandomBonus)).Distinct().ToList())
+        {
+            other.gameObject.SetActive(true);
+            other.Spawn(new RoundVector(CollisionResolver.normalizeStep(level.Mc.stepCorrected + 10), 0.5f));
+        }
+        PickUp("random");
 
         PickUp("die");
         Engine.Run(0.3f);

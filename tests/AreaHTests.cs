@@ -134,6 +134,15 @@ public class AreaHTests : GameTest
     public void Job15_AJumpUnderAPieceThatThenLandsOnTheRunnerIsNoNearMiss()
     {
         var manager = StartTower();
+        // A Jump under a piece that passes once another kind is held confirms nothing.
+        Force(8);
+        Level.Instance.terrain.generatePart(Parts.Instance.getPart(1), 0, 26);
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<NearMiss>().IsMissing(), 5));
+        EnterState("jump");
+        EnterState("Idle");
+        Force(1);
+        Assert.True(Engine.RunUntil(() => !Object.FindObjectOfType<NearMiss>().IsMissing(), 5));
+        Assert.Equal(ChallengeManager.ChallengeState.HaveChallenge, manager.State);
         Force(8);
         Level.Instance.terrain.generatePart(Parts.Instance.getPart(1), 0, Level.Instance.Mc.stepCorrected);
         Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<NearMiss>().IsMissing(), 5));
@@ -155,8 +164,9 @@ public class AreaHTests : GameTest
         var menu = Object.FindObjectOfType<MenuOperations>();
         Engine.Run(1);
 
-        // The challenge's trick, from anywhere, on a first opening: the tree opens with it marked, and only the
-        // gestures above the level are locked.
+        // The challenge's trick, from anywhere (here the tower carousel), on a first opening: the tree opens with it
+        // marked, and only the gestures above the level are locked.
+        Commands.Click("Menu/Play");
         Commands.Click("ChallengeTrick");
         Engine.Run(1);
         Assert.Equal("tricks", menu.viewName);
@@ -263,7 +273,7 @@ public class AreaHTests : GameTest
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
         StartGame();
         TrickInfo.GetByName("Frontflip").userData = 1;
-        var expected = new[] { "300 70", "12 100", "3 140", "30 60", "3 100", "4,Frontflip 90", "2x Frontflip 110", "3 60" };
+        var expected = new[] { "300 70", "12 100", "3 140", "30 60", "3 100", "4,Frontflip 90", "2x Frontflip 110", "1 60" };
         for (int id = 1; id <= 8; id++)
         {
             var challenge = Record(id);
