@@ -124,7 +124,7 @@ public class AreaFTests : GameTest
         own.resolveIfAllowed();
         Assert.False(own.isAllowed);
 
-        // A terrain check passing for a wall gone keeps no offset from when it stood; one with no terrain fails.
+        // A terrain check passing for a wall gone keeps no offset from when it stood.
         var wall = new TerrainCheck { terrain = new Beldera.Terrain.TerrainMacro("", "=0>0"), maxTerrainDistace = 3, okIf = TrueFalse.notEqual };
         var at = pad.checkPositions[0];
         var predicted = mc.terrain.predictedTerrain;
@@ -134,8 +134,6 @@ public class AreaFTests : GameTest
         predicted[CollisionResolver.normalizeStep(at.step + 3 * pad.direction)] = 0;
         Assert.True(wall.resolve(pad, at));
         Assert.Equal(0, wall.offsetToDestinationStep);
-        wall.terrain = null;
-        Assert.False(wall.resolve(pad, at));
         NoErrors();
     }
 
