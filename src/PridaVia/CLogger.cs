@@ -270,7 +270,7 @@ namespace PridaVia
         // Debug interface
         public void LogFormat(UnityEngine.LogType logType, UnityEngine.Object context, string format, params object[] args)
         {
-            ((ILogHandler)logger).LogFormat(logType, context, format, args);
+            logger.LogFormat(logType, context, format, args);
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace PridaVia
         /// </summary>
         public void LogException(Exception exception, UnityEngine.Object context)
         {
-            ((ILogHandler)logger).LogException(exception, context);
+            logger.LogException(exception, context);
         }
     }
 }
