@@ -23,14 +23,14 @@ public class SoundInfo : MonoBehaviour {
 	{
 		float[] data = new float[256];
 		AudioListener.GetOutputData(data, 0);
-		float a = 0;
+		float peak = 0;
 		foreach (var s in data) {
-			if (s > a) {
-				a = s;
+			if (s > peak) {
+				peak = s;
 			}
 		}
 		// The value is the log of Epsilon with the peak as the base, as a quotient of natural logs:
 		// silence gives 0 rather than NaN.
-		return Mathf.Log(Mathf.Epsilon) / Mathf.Log(a);
+		return Mathf.Log(Mathf.Epsilon) / Mathf.Log(peak);
 	}
 }

@@ -28,9 +28,9 @@ public class WarningBlur : MonoBehaviour
 		}
 
 		// Width factor peaks at 90 degrees: y=90 gives (90+10)/100 = 1.0, y=0 or 180 gives 0.1.
-		float ytIMPORTANTIWANNAKMS = (Mathf.Abs(90 - Mathf.Abs(rot.eulerAngles.y - 90) ) + 10) / 100.0f;
+		float widthFactor = (Mathf.Abs(90 - Mathf.Abs(rot.eulerAngles.y - 90) ) + 10) / 100.0f;
 
-		Vector3 vec = new Vector3(ytIMPORTANTIWANNAKMS * size , size,1);
+		Vector3 vec = new Vector3(widthFactor * size , size,1);
 		this.transform.localScale = vec;
 		this.transform.localPosition = Vector3.zero;
 		// Shift one unit along the blur's own back axis after resetting to the parent origin.

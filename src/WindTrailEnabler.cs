@@ -39,12 +39,12 @@ public class WindTrailEnabler:MonoBehaviour {
 	}
 	// Update is called once per frame
 	void Update () {
-		var E=!motionControl.inWalkRun;
+		var emit=!motionControl.inWalkRun;
 		// Emission is touched only when the state flips, not every frame.
-		if(E!=emitting){
+		if(emit!=emitting){
 			var emission=particles.emission;
-			emission.enabled=E;
-			emitting=E;
+			emission.enabled=emit;
+			emitting=emit;
 		}
 	}
 }
