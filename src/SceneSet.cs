@@ -206,21 +206,21 @@ public class SceneSet : Singleton<SceneSet, DestroyOnLoad>
         if(state != (LevelStats.Instance.maxfloor + debugFloorOffset)) {
             state = LevelStats.Instance.maxfloor + debugFloorOffset;
 
-            var a = targetSc;
+            var sceneId = targetSc;
             for(int i = levels.Length - 1; i >= 0; --i) {
 
 
                 if(state > levels[i].start) {
-                    a = levels[i].sceneId;
+                    sceneId = levels[i].sceneId;
                     levelId = i;
                     break;
                 }
             }
             // A new target makes the old target the blend source, so an unfinished blend jumps
             // from its previous target.
-            if(a != targetSc) {
+            if(sceneId != targetSc) {
                 actualSc = targetSc;
-                targetSc = a;
+                targetSc = sceneId;
             }
         }
 

@@ -58,13 +58,13 @@ public class SerializableSystemType
 
     public override bool Equals(object obj)
     {
-        SerializableSystemType methodInfo = obj as SerializableSystemType;
-        if (methodInfo == null)
+        SerializableSystemType other = obj as SerializableSystemType;
+        if (other == null)
         {
             return false;
         }
 
-        return Equals(methodInfo);
+        return Equals(other);
     }
 
     /// <summary>

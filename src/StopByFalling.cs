@@ -52,8 +52,8 @@ public class StopByFalling : StateMachineBehaviour
             {
                 // Angle from the hand to the next column turned into length, then used to lower
                 // the hand estimate.
-                float angle = CollisionResolver.angleToLength * Mathf.DeltaAngle(hands[0].lastData.posAngle, CollisionResolver.getPositionAngle(step));
-                float handPosition = (hands[0].point.position.y + hands[1].point.position.y) / 2 - angle* distanceMultiplicator;
+                float distance = CollisionResolver.angleToLength * Mathf.DeltaAngle(hands[0].lastData.posAngle, CollisionResolver.getPositionAngle(step));
+                float handPosition = (hands[0].point.position.y + hands[1].point.position.y) / 2 - distance* distanceMultiplicator;
                 float handPositionBack = mc.direction == MotionControl.Direction.Left ? handler.part.heights[handler.rotation][0] + handler.transform.position.y : handler.part.heights[handler.rotation][handler.part.heights[handler.rotation].Length-1] + handler.transform.position.y;
 				float stepPositionBack = handler.transform.position.y;
 				Debug.DrawLine(new Vector3(hands[0].point.position.x, handPosition, hands[0].point.position.z), new Vector3(hands[0].point.position.x, handPositionBack, hands[0].point.position.z), Color.red);
