@@ -152,7 +152,7 @@ public class TowerSelect : MonoBehaviour
 
             // The normalized scroll position times the last tower index gives a fractional index,
             // e.g. 0.5 with 5 towers becomes 2.
-            scrolledObject.localPosition = scrollMultiplier * (scroll.normalizedPosition.x * (float)(towers.Length - 1));
+            scrolledObject.localPosition = scrollMultiplier * (scroll.normalizedPosition.x * (towers.Length - 1));
 
             if (!moveStart)
             {

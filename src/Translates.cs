@@ -9,7 +9,7 @@ public class Translates : Dictionary<string, Dictionary<string, string>>
 
     public static Translates Load(string path)
     {
-        TextAsset info = (TextAsset)Resources.Load(path, typeof(TextAsset)) as TextAsset;
+        TextAsset info = Resources.Load(path, typeof(TextAsset)) as TextAsset;
 		Translates result = new Translates();
         string[][] values = CsvParser2.Parse(info.ToString());
         string[] header = null;
