@@ -96,7 +96,7 @@ public class SceneSet : Singleton<SceneSet, DestroyOnLoad>
             actualScene.cubeColors[i] = scenes[actualSc].cubeColors[i % scenes[actualSc].cubeColors.Length];
         }
 
-		updateMaterialColors2();
+		updateDefMaterialColors();
 
         backgroundAnimator = FindObjectOfType<BackgroundAnimator2>();
 
@@ -127,7 +127,7 @@ public class SceneSet : Singleton<SceneSet, DestroyOnLoad>
     public void updateMaterialColors() {
     }
 
-    public void updateMaterialColors2() {
+    public void updateDefMaterialColors() {
         for(int i = 0; i < defMaterial.Length; ++i) {
             // Indices wrap modulo the colour count, so fewer than four cube colours still fill
             // every slot.
@@ -264,7 +264,7 @@ public class SceneSet : Singleton<SceneSet, DestroyOnLoad>
         backgroundAnimator.animate();
 
          updateMaterialColors();
-        updateMaterialColors2();
+        updateDefMaterialColors();
         lastLerpAtFrame = Time.frameCount;
     }
 

@@ -17,7 +17,7 @@ public static class TerrainRecorder
         return recording;
     }
 
-    private static bool isRecordingNon()
+    private static bool isNotRecording()
     {
         return !recording;
     }
@@ -25,7 +25,7 @@ public static class TerrainRecorder
     /// <summary>
     /// Shown in the inspector only while not recording.
     /// </summary>
-    [Inspect("isRecordingNon")]
+    [Inspect(nameof(isNotRecording))]
     public static void startRecord()
     {
         recording = true;
