@@ -10,8 +10,8 @@ public class WindTrailEnabler:MonoBehaviour {
 	private bool emitting;
 	
 	// Quality level thresholds
-	public int useIfHigher=3;
-	public int bakeColorIfHigher=2;
+	public int useIfHigher=QualityManager.Mode.HIGH;
+	public int bakeColorIfHigher=QualityManager.Mode.MEDIUM;
 	// Use this for initialization
 	void Start () {
 		QualityManager.OnQualityChanged+=QualityChanged;
