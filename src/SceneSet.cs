@@ -96,7 +96,7 @@ public class SceneSet : Singleton<SceneSet, DestroyOnLoad>
             actualScene.cubeColors[i] = scenes[actualSc].cubeColors[i % scenes[actualSc].cubeColors.Length];
         }
 
-		updateMaterialColors2();
+		updateDefMaterialColors();
 
         backgroundAnimator = FindObjectOfType<BackgroundAnimator2>();
 
@@ -127,7 +127,7 @@ public class SceneSet : Singleton<SceneSet, DestroyOnLoad>
     public void updateMaterialColors() {
     }
 
-    public void updateMaterialColors2() {
+    public void updateDefMaterialColors() {
         for(int i = 0; i < defMaterial.Length; ++i) {
             // Indices wrap modulo the colour count, so fewer than four cube colours still fill
             // every slot.
@@ -206,21 +206,21 @@ public class SceneSet : Singleton<SceneSet, DestroyOnLoad>
         if(state != (LevelStats.Instance.maxfloor + debugFloorOffset)) {
             state = LevelStats.Instance.maxfloor + debugFloorOffset;
 
-            var a = targetSc;
+            var sceneId = targetSc;
             for(int i = levels.Length - 1; i >= 0; --i) {
 
 
                 if(state > levels[i].start) {
-                    a = levels[i].sceneId;
+                    sceneId = levels[i].sceneId;
                     levelId = i;
                     break;
                 }
             }
             // A new target makes the old target the blend source, so an unfinished blend jumps
             // from its previous target.
-            if(a != targetSc) {
+            if(sceneId != targetSc) {
                 actualSc = targetSc;
-                targetSc = a;
+                targetSc = sceneId;
             }
         }
 
@@ -264,7 +264,7 @@ public class SceneSet : Singleton<SceneSet, DestroyOnLoad>
         backgroundAnimator.animate();
 
          updateMaterialColors();
-        updateMaterialColors2();
+        updateDefMaterialColors();
         lastLerpAtFrame = Time.frameCount;
     }
 

@@ -10,8 +10,8 @@ public class WindTrailEnabler:MonoBehaviour {
 	private bool emitting;
 	
 	// Quality level thresholds
-	public int useIfHigher=3;
-	public int bakeColorIfHigher=2;
+	public int useIfHigher=QualityManager.Mode.HIGH;
+	public int bakeColorIfHigher=QualityManager.Mode.MEDIUM;
 	// Use this for initialization
 	void Start () {
 		QualityManager.OnQualityChanged+=QualityChanged;
@@ -39,12 +39,12 @@ public class WindTrailEnabler:MonoBehaviour {
 	}
 	// Update is called once per frame
 	void Update () {
-		var E=!motionControl.inWalkRun;
+		var emit=!motionControl.inWalkRun;
 		// Emission is touched only when the state flips, not every frame.
-		if(E!=emitting){
+		if(emit!=emitting){
 			var emission=particles.emission;
-			emission.enabled=E;
-			emitting=E;
+			emission.enabled=emit;
+			emitting=emit;
 		}
 	}
 }
