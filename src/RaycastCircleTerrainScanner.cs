@@ -28,11 +28,11 @@ public class RaycastCircleTerrainScanner : CircleTerrainScanner {
                                      Mathf.Sin(ax * Mathf.Deg2Rad) * Level.Instance.radius);
             RaycastHit hit;
             // Cast vertical ray to get height of terrain.
-            if (Physics.Raycast(v0, -Vector3.up, out hit, 100f, (int) Level.Instance.stayCubes)) {
+            if (Physics.Raycast(v0, -Vector3.up, out hit, 100f, Level.Instance.stayCubes)) {
                 float height = hit.distance;
                 // Terrain height relative to the player: a hit 3 units down with maxheight 5 gives
                 // 2. Columns with no hit keep last frame's value.
-                structure[i] = this.maxheight - (int) Mathf.RoundToInt(height);
+                structure[i] = this.maxheight - Mathf.RoundToInt(height);
                 Debug.DrawLine(v0, hit.point, Color.cyan);
                 this.mc.animator.SetInteger("terrain" + i, structure[i]);
             }
@@ -65,7 +65,7 @@ public class RaycastCircleTerrainScanner : CircleTerrainScanner {
             RaycastHit hit = new RaycastHit();
             // Reaching 1.1 along the chord covers the gap to the next column with a little
             // overlap, so a cube on the boundary is not missed.
-            if (Physics.Raycast(v0, d, out hit, 1.1f, (int) Level.Instance.stayCubes)) {
+            if (Physics.Raycast(v0, d, out hit, 1.1f, Level.Instance.stayCubes)) {
                 // Whole columns passed plus the fraction of the chord hit.
                 this.distanceLow = ij + hit.distance;
                 Debug.DrawLine(v0, hit.point, Color.green);
@@ -106,7 +106,7 @@ public class RaycastCircleTerrainScanner : CircleTerrainScanner {
             Vector3 d = v1 - v0;
             // raycast to find terrain obstacle in 1.1f forward.
             RaycastHit hit = new RaycastHit();
-            if (Physics.Raycast(v0, d, out hit, 1.1f, (int) Level.Instance.stayCubes)) {
+            if (Physics.Raycast(v0, d, out hit, 1.1f, Level.Instance.stayCubes)) {
                 this.distanceHigh = ij + hit.distance;
                 Debug.DrawLine(v0, hit.point, Color.green);
                 found = true;
