@@ -40,18 +40,18 @@ public class RaycastCircleTerrainScanner : CircleTerrainScanner {
         // Get circle divider
         bool found = false;
         // Counts whole columns walked from the player's own angle before a hit.
-        int ij = 0;
+        int columns = 0;
 
         // Looks for the nearest obstacle at knee height, half a unit above the player.
         while (!found) {
             float ax, bx;
             if (this.mc.direction == MotionControl.Direction.Left) {
                 // Move by one unit left
-                ax = this.mc.positionAngle - ij * Level.Instance.angleStep;
+                ax = this.mc.positionAngle - columns * Level.Instance.angleStep;
                 bx = ax - Level.Instance.angleStep;
             } else {
                 // Move by one unit right
-                ax = this.mc.positionAngle + ij * Level.Instance.angleStep;
+                ax = this.mc.positionAngle + columns * Level.Instance.angleStep;
                 bx = ax + Level.Instance.angleStep;
             }
             Vector3 v0 = new Vector3(Mathf.Cos(ax * Mathf.Deg2Rad) * Level.Instance.radius,
@@ -67,7 +67,7 @@ public class RaycastCircleTerrainScanner : CircleTerrainScanner {
             // overlap, so a cube on the boundary is not missed.
             if (Physics.Raycast(v0, d, out hit, 1.1f, Level.Instance.stayCubes)) {
                 // Whole columns passed plus the fraction of the chord hit.
-                this.distanceLow = ij + hit.distance;
+                this.distanceLow = columns + hit.distance;
                 Debug.DrawLine(v0, hit.point, Color.green);
                 found = true;
             } else {
@@ -75,26 +75,26 @@ public class RaycastCircleTerrainScanner : CircleTerrainScanner {
                 Debug.DrawLine(v0, v1, Color.green);
             }
             // Caps the walk at one full circle so an empty ring still ends the loop.
-            if (ij > Level.Instance.circleSteps) {
+            if (columns > Level.Instance.circleSteps) {
                 found = true;
-                this.distanceLow = ij;
+                this.distanceLow = columns;
             }
-            ij++;
+            columns++;
         }
 
         found = false;
-        ij = 0;
+        columns = 0;
         // Same walk at head height, one and a half units above the player, to catch overhangs the
         // low ray passes under.
         while (!found) {
             float ax, bx;
             if (this.mc.direction == MotionControl.Direction.Left) {
                 // Move by one unit left
-                ax = this.mc.positionAngle - ij * Level.Instance.angleStep;
+                ax = this.mc.positionAngle - columns * Level.Instance.angleStep;
                 bx = ax - Level.Instance.angleStep;
             } else {
                 // Move by one unit right
-                ax = this.mc.positionAngle + ij * Level.Instance.angleStep;
+                ax = this.mc.positionAngle + columns * Level.Instance.angleStep;
                 bx = ax + Level.Instance.angleStep;
             }
             Vector3 v0 = new Vector3(Mathf.Cos(ax * Mathf.Deg2Rad) * Level.Instance.radius,
@@ -107,18 +107,18 @@ public class RaycastCircleTerrainScanner : CircleTerrainScanner {
             // raycast to find terrain obstacle in 1.1f forward.
             RaycastHit hit = new RaycastHit();
             if (Physics.Raycast(v0, d, out hit, 1.1f, Level.Instance.stayCubes)) {
-                this.distanceHigh = ij + hit.distance;
+                this.distanceHigh = columns + hit.distance;
                 Debug.DrawLine(v0, hit.point, Color.green);
                 found = true;
             } else {
                 // else continue.
                 Debug.DrawLine(v0, v1, Color.green);
             }
-            if (ij > Level.Instance.circleSteps) {
+            if (columns > Level.Instance.circleSteps) {
                 found = true;
-                this.distanceHigh = ij;
+                this.distanceHigh = columns;
             }
-            ij++;
+            columns++;
         }
 
         // The animator gets the nearer of the two obstacles.
