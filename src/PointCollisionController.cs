@@ -120,8 +120,8 @@ public class PointCollisionController : MonoBehaviour
 			Transform tParent = tr.parent;
 			if (tParent==null)
 				return;
-			PointCollisionController pcc2 = tParent.GetComponent<PointCollisionController>();
-			if (pcc2!=null)
+			PointCollisionController parentController = tParent.GetComponent<PointCollisionController>();
+			if (parentController!=null)
 				return;
 			FindNearRigidbody(tParent);
 		}
@@ -202,10 +202,10 @@ public class PointCollisionController : MonoBehaviour
 	[Inspect]
 	void testReferencing ()
 	{
-		foreach (Point n1 in footParts) {
-			foreach (Point n2 in parts) {
-				if (n1.point==n2.point) {
-					Debug.Log(n1.ToString()+"test: "+(n1==n2));
+		foreach (Point footPart in footParts) {
+			foreach (Point part in parts) {
+				if (footPart.point==part.point) {
+					Debug.Log(footPart.ToString()+"test: "+(footPart==part));
 				}
 			}
 		}
@@ -234,13 +234,11 @@ public class PointCollisionController : MonoBehaviour
 			Point p = parts [i]; 
 			Vector3 cp = p.positionBeforeIk + move;
 
-			int nmode = 0;
+			CollisionResolver.mode mode = CollisionResolver.mode.all;
 
 			if (p.hand && alignHand || p.foot && alignFoot) { 
-				nmode = 1;
+				mode = CollisionResolver.mode.verticalActive;
 			}
-
-			CollisionResolver.mode mode = (CollisionResolver.mode)nmode;
 
 			p.lastData = collisionResolver.alignPosition2(cp, p.lastData, direction, mode);
 			// Peek can be null for an empty column. It is dereferenced only if a crush is
