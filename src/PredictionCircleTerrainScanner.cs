@@ -9,7 +9,6 @@ public class PredictionCircleTerrainScanner : CircleTerrainScanner
     public TerrainGenerator terrainGenerator;
     [ReadOnly]
     public float stepPosition;
-    int j;
 public	int[] localPredictedTerrain;
     public int[] predictedTerrain;
     [HideInInspector]
@@ -25,7 +24,7 @@ public	int[] localPredictedTerrain;
 	[SerializeField]
     Level level;
     int startEdgeReference;
-    int lastDistanceToGround;
+    int lastPlayerFloor;
     int updatedAtFrame;
     new void OnEnable()
     {
@@ -114,11 +113,11 @@ public	int[] localPredictedTerrain;
         distanceBack = 0;
         int dir = (int)mc.direction;
 
-        if (playerFloor != lastDistanceToGround)
+        if (playerFloor != lastPlayerFloor)
         {
 			LevelOperations.Instance.call(new PlayerHeightChanged(playerFloor));
         }
-        lastDistanceToGround = playerFloor;
+        lastPlayerFloor = playerFloor;
         forwardEdge = false;
         int v = 0;
 
@@ -132,7 +131,7 @@ public	int[] localPredictedTerrain;
         terrainGenerator.getPredictedHeight(CollisionResolver.normalizeStep(playerPos - dir), 1f/realSpeed, playerPos);
         for (int i = 0; i < level.circleSteps; i++)
         {
-            j = playerPos + i * dir;
+            int j = playerPos + i * dir;
 			// CaMath.mod wraps the result as well. Adding a full circle first keeps one step back
 			// from 0 on the ring.
 			if (j < 0) {
@@ -185,13 +184,13 @@ public	int[] localPredictedTerrain;
             {
                 
 				int step = CollisionResolver.normalizeStep(j - sample.position);
-				float h = sample.part.heights[sample.rotation][step] + sample.transform.position.y;
-				float top = sample.part.shapes[sample.rotation][step] + sample.transform.position.y;
-                // Active tile spanning the body: its bottom is above the feet and its top below
+				float top = sample.part.heights[sample.rotation][step] + sample.transform.position.y;
+				float bottom = sample.part.shapes[sample.rotation][step] + sample.transform.position.y;
+                // Active tile spanning the body: its top is above the feet and its bottom below
                 // the head.
-                if (mc.reference.position.y < h)
+                if (mc.reference.position.y < top)
                 {
-                    if (mc.head.position.y > top)
+                    if (mc.head.position.y > bottom)
                     {
                         distanceToActive = i - stepPosition;
                     }
@@ -276,8 +275,6 @@ public	int[] localPredictedTerrain;
             int dir = (int)mc.direction;
             for (int i = 0; i < localPredictedTerrain.Length; i++)
             {
-                Vector3 pos = new Vector3(0, localPredictedTerrain[i] - 1  + playerFloor, 0);
-                Quaternion rot = Quaternion.Euler(0, (playerPos + dir * i) * 360 / level.circleSteps, 0);
                 Gizmos.color = new Color(1, 0, 1, .2f);
 				// Only the nearest 8 and the last 8 ring steps are drawn.
 				if (i == 8)
@@ -287,8 +284,6 @@ public	int[] localPredictedTerrain;
 
             for (int i = 0; i < predictedTerrainOnStateStart.Length; i++)
             {
-                Vector3 pos = new Vector3(0, predictedTerrainOnStateStart[i] - 1 + .05f, 0);
-                Quaternion rot = Quaternion.Euler(0, (i) * 360 / level.circleSteps, 0);
                 Gizmos.color = new Color(1, 1, 0, .2f);
                 if (Mathf.Abs(Mathf.DeltaAngle(i * 360 / level.circleSteps, playerPos * 360/level.circleSteps)) < 45)
                 {
