@@ -174,7 +174,6 @@ public class RagdollControl : MonoBehaviour {
             foreach (Transform t in allBones)
             {
                 storedBones[u] = t.rotation;
-                storedBones[u] = t.rotation;
                 u++;
             }
             blendStart = Time.time;
