@@ -31,12 +31,10 @@ public class RaycastSpriteMask : MonoBehaviour, ICanvasRaycastFilter
         // The sprite is taken from the inspector field at Start, with no fallback to an Image.
         var spriteRect = _sprite.textureRect;
         var r = t.rect;
-        int x = 0;
-        int y = 0;
-                // For a 50-wide rect and a 100-wide sprite rect, lp.x 25 maps to texture x 50 plus
-                // the rect's offset.
-                x = Mathf.FloorToInt(spriteRect.x + spriteRect.width * lp.x / r.width);
-                y = Mathf.FloorToInt(spriteRect.y + spriteRect.height * lp.y / r.height);
+        // For a 50-wide rect and a 100-wide sprite rect, lp.x 25 maps to texture x 50 plus
+        // the rect's offset.
+        int x = Mathf.FloorToInt(spriteRect.x + spriteRect.width * lp.x / r.width);
+        int y = Mathf.FloorToInt(spriteRect.y + spriteRect.height * lp.y / r.height);
         try
         {
             var pixel = _sprite.texture.GetPixel(x, y);
