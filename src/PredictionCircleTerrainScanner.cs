@@ -96,7 +96,6 @@ public	int[] localPredictedTerrain;
         playerPos = mc.stepCorrected;
         int formeFloor = playerFloor;
 		playerFloor = mc.floor;
-        playerPos = mc.stepCorrected;
         stepPosition = mc.stepPosition;
 
         // Roll eligibility is recomputed only when the player changes column or floor, not every
