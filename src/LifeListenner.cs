@@ -20,7 +20,7 @@ public class LifeListener : MonoBehaviour
     private void OnCollisionEnter(Collision collider)
     {
         
-        if (collider.gameObject.layer == (int)lc.layerToDetect)
+        if (collider.gameObject.layer == lc.layerToDetect)
         {
             SetDie(collider.gameObject);
         }
@@ -35,7 +35,7 @@ public class LifeListener : MonoBehaviour
        
         // lc is read here before any null check, so a missing lc throws in both contact handlers
         // even though SetDie checks it.
-        if (collider.gameObject.layer == (int)lc.layerToDetect)
+        if (collider.gameObject.layer == lc.layerToDetect)
         {
             // Trigger mode set by SetTrigger lasts for one contact only; afterwards the collider
             // is solid again.
@@ -47,11 +47,11 @@ public class LifeListener : MonoBehaviour
     {
         if (lc != null)
         {
-            PartHandler Part = obj.GetComponent<PartHandler>();
+            PartHandler part = obj.GetComponent<PartHandler>();
             // If the struck object has no PartHandler, its direct parent is tried, and no further;
-            // Part may still be null when passed to die.
-            if (Part == null && obj.transform.parent != null) { Part = obj.transform.parent.GetComponent<PartHandler>(); }
-             lc.die(Part);
+            // part may still be null when passed to die.
+            if (part == null && obj.transform.parent != null) { part = obj.transform.parent.GetComponent<PartHandler>(); }
+             lc.die(part);
 
         }
     }
