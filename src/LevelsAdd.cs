@@ -71,10 +71,10 @@ public class LevelsAdd : BonusHandler
             for (int j = 0; j < count; j++)
             {
                 // Scans the whole circle from 5 steps behind the player in the player's direction.
-                int i1 = CollisionResolver.normalizeStep(start + (j - 5) * multiplier);
-                if(Level.Instance.terrain.terrain[i1] == startHeight + i)
+                int column = CollisionResolver.normalizeStep(start + (j - 5) * multiplier);
+                if(Level.Instance.terrain.terrain[column] == startHeight + i)
                 {
-                    Level.Instance.terrain.generatePart(part, 0, i1);
+                    Level.Instance.terrain.generatePart(part, 0, column);
                     yield return new WaitForSeconds(speed);
                 }
             }
