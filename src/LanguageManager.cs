@@ -216,8 +216,7 @@ public class LanguageManager : Singleton<LanguageManager>
 	public static string ParseKey(string key)
 	{
 		key = key.ToLower().Trim();
-		string result = Regex.Replace(key, @"\r\n?|\n", string.Empty);
-		return result;
+		return Regex.Replace(key, @"\r\n?|\n", string.Empty);
 	}
 
 	public Dictionary<string, string> getValues(string key)
@@ -227,8 +226,6 @@ public class LanguageManager : Singleton<LanguageManager>
             init();
         }
 		string parsedKey = ParseKey(key);
-		Dictionary<string, string> result = new Dictionary<string, string>();
-        string original = key;
 		if(data == null) {return null;}
         Dictionary<string, string> keys = null;
 		if(data.ContainsKey(parsedKey))
@@ -241,7 +238,7 @@ public class LanguageManager : Singleton<LanguageManager>
             keys = new Dictionary<string, string>();
             foreach (var lang in data.languages)
             {
-                keys.Add(lang, original);
+                keys.Add(lang, key);
             }
             data.Add(parsedKey, keys);
         }
