@@ -45,15 +45,15 @@ public class LeaderboardMark : MonoBehaviour {
         }
         // Player height counts real floors plus the terrain's fake floors, in the same units as
         // StatValue.
-        int playerMeters = Level.Instance.Mc.floor + Level.Instance.terrain.fakeFloorCount;
+        int playerFloor = Level.Instance.Mc.floor + Level.Instance.terrain.fakeFloorCount;
 
         if(entry == null)
         {
             return;
         }
-        float deltaPixels = entry.StatValue - playerMeters;
+        float deltaFloors = entry.StatValue - playerFloor;
         // Negative once the player is above the entry, which starts the exit animation.
-        if (deltaPixels < 0)
+        if (deltaFloors < 0)
         {
             hitted = true;
             ValueAnimator.ValAnimator.GetDefault().addAnimation(transform, new ValueAnimator.Anchors(new Vector2(1, 0.5f), new Vector2(2, 0.5f)), 0.3f, () => 
