@@ -222,10 +222,10 @@ public class LevelSelect : MonoBehaviour {
     /// Marks the clicked slot as the target for the next bonus and enlarges the plus of the bonus
     /// it holds.
     /// </summary>
-    public void activateButton(BonusButtonMenu id) {
+    public void activateButton(BonusButtonMenu button) {
         hoverSelected();
         for (int i = 0; i < buttons.Length; i++) {
-            if (id == buttons[i]) {
+            if (button == buttons[i]) {
                 buttonHovered = i;
                 buttons[i].hovered = true;
                 if (buttons[i].id != -1) {
@@ -237,21 +237,21 @@ public class LevelSelect : MonoBehaviour {
         }
     }
 
-    public void bonusClick(LevelSelectBonus id) {
+    public void bonusClick(LevelSelectBonus bonus) {
         // A bonus can sit in only one slot, so it is first removed from any slot holding it.
         for (int i = 0; i < buttons.Length; i++) {
-            if (buttons[i].id == id.id) {
+            if (buttons[i].id == bonus.id) {
                 buttons[i].empty();
             }
         }
-        buttons[buttonHovered].id = id.id;
+        buttons[buttonHovered].id = bonus.id;
         // Moves to the next slot only if it is empty, otherwise stays; e.g. with 3 slots, filling
         // slot 2 checks slot 0.
         buttonHovered = buttons[(buttonHovered + 1) % buttonCount].id == -1 ? (buttonHovered + 1) % buttonCount : buttonHovered;
         activateButton(buttons[buttonHovered]);
     }
 
-    public void addBonus(LevelSelectBonus id) {
+    public void addBonus(LevelSelectBonus bonus) {
         
     }
 
