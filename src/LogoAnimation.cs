@@ -16,7 +16,7 @@ public class LogoAnimation : MonoBehaviour {
 
     private Transform trans;
     private float timer;
-    private float timer2;
+    private float colorTimer;
     private float nextColorChange;
     private float opacityTarget;
     private Image image;
@@ -25,7 +25,7 @@ public class LogoAnimation : MonoBehaviour {
 
     private bool inited = false;
 
-    public float tempTimer = 0;
+    public float startDelay = 0;
 
     void Start() {
         init();
@@ -48,7 +48,7 @@ public class LogoAnimation : MonoBehaviour {
     // Update is called once per frame
     void Update () {
         // Holds the piece until its delay has passed, staggering the pieces by offset.
-        if (timer > tempTimer) {
+        if (timer > startDelay) {
             if (transform.localPosition.y != target.y) {
                 trans.localPosition = Vector3.SmoothDamp(trans.localPosition, target, ref vel, smooth);
             }
@@ -58,7 +58,7 @@ public class LogoAnimation : MonoBehaviour {
 
     public void setOptarget() {
         opacityTarget = Random.Range(200, 255);
-        timer2 = 0;
+        colorTimer = 0;
         nextColorChange = Random.Range(0.8f, 3f);
     }
     
@@ -66,7 +66,7 @@ public class LogoAnimation : MonoBehaviour {
         init();
         // The delay grows with offset on the way in and shrinks on the way out, e.g. offset 5
         // waits 0.25 s in and 0.5 s out, so the order reverses.
-        tempTimer = (offset) / 20f;
+        startDelay = (offset) / 20f;
         target = originalTarget;
         timer = 0f;
         fadingIn = true;
@@ -74,7 +74,7 @@ public class LogoAnimation : MonoBehaviour {
 
     public void fadeOut() {
         init();
-        tempTimer = (15 - offset) / 20f;
+        startDelay = (15 - offset) / 20f;
         fadingIn = false;
         target = originalTarget + new Vector3(0, 380, 0);
         timer = 0f;
