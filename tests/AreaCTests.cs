@@ -139,7 +139,7 @@ public class AreaCTests : GameTest
         connector.productId = id;
         connector.priceText = Scenes.Make("Price", go.transform, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
         int completed = 0;
-        connector.onPurchaseComplete2.AddListener(() => completed++);
+        connector.onPurchaseComplete.AddListener(() => completed++);
         go.SetActive(true);
         Assert.True(button.interactable);
 

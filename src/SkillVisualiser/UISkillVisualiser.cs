@@ -444,7 +444,7 @@ namespace SkillVisualiser
                 {
                     // Any completed purchase redraws the tree, re-hovers the selected trick so the
                     // buy area updates, and closes the popup.
-                    connectors[i].onPurchaseComplete2.AddListener(delegate
+                    connectors[i].onPurchaseComplete.AddListener(delegate
                     {
                         repaintAll();
                         if (actualTrick != null)

@@ -7,14 +7,14 @@ using UnityEngine.UI;
 namespace Beldera.InApp
 {
     // The buy button of one in-app product: shows its price, buys it on click, and is off while the
-    // product is owned or not offered. onPurchaseComplete2 runs when a purchase of it completes.
+    // product is owned or not offered. onPurchaseComplete runs when a purchase of it completes.
     public class ProductConnector : MonoBehaviour, IIAPStoreObject
     {
         public string productId;
         public Button button;
         public TMP_Text priceText;
         public string purchasedText = "Purchased";
-        public UnityEvent onPurchaseComplete2 = new UnityEvent();
+        public UnityEvent onPurchaseComplete = new UnityEvent();
         public UnityEvent onPurchaseFailed = new UnityEvent();
 
         public void Awake()
@@ -58,7 +58,7 @@ namespace Beldera.InApp
         public void ProcessPurchase(Product product)
         {
             UpdateObject(product);
-            onPurchaseComplete2.Invoke();
+            onPurchaseComplete.Invoke();
         }
 
         public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
