@@ -238,11 +238,11 @@ public class AreaHTests : GameTest
         PlayerPrefs.SetString(DataStoreConnector.key, "{\"tutorialDoneKey\":1}");
         StartGame();
         var trick = Record(6);
-        int marks = trick.userData2;
+        int marks = trick.emptyPicks;
         // Nothing bought: the trick challenge has no trick, so it is marked and another one is drawn.
         Force(6);
         Assert.Null(trick.Type.GetTrickPreviewName());
-        Assert.Equal(marks + 1, trick.userData2);
+        Assert.Equal(marks + 1, trick.emptyPicks);
         int previous = ChallengeManager.ActualChallengeId;
         for (int i = 0; i < 20; i++)
         {
@@ -252,7 +252,7 @@ public class AreaHTests : GameTest
             Assert.NotEqual(previous, ChallengeManager.ActualChallengeId);
             previous = ChallengeManager.ActualChallengeId;
         }
-        trick.userData2 = 0;
+        trick.emptyPicks = 0;
         Force(7);
         Assert.Equal("missing trick", Record(7).Type.GetTrickPreviewName());
 

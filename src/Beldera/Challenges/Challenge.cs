@@ -10,7 +10,7 @@ namespace Beldera.Challenges
     public class Challenge : Storable
     {
         public Type Type;
-        public int userData2;
+        public int emptyPicks;
 
         [OnDeserialized]
         void LinkType(StreamingContext context)

@@ -83,7 +83,7 @@ namespace Beldera.Challenges
 
         /// <summary>
         /// Picks another challenge at random among those that can be done now. One whose custom value could not be
-        /// picked (userData2) is left out; with no candidate none is held.
+        /// picked (emptyPicks) is left out; with no candidate none is held.
         /// </summary>
         public static void RandomPickChallenge()
         {
@@ -91,7 +91,7 @@ namespace Beldera.Challenges
             List<Challenge> candidates = new List<Challenge>();
             foreach (Challenge challenge in JSONBaseManager.getDatabase<Challenge>().data.Values)
             {
-                if (challenge.Type != null && challenge.id != actual && challenge.userData2 == 0 && challenge.Type.CanBeDone())
+                if (challenge.Type != null && challenge.id != actual && challenge.emptyPicks == 0 && challenge.Type.CanBeDone())
                     candidates.Add(challenge);
             }
             ActualChallengeId = candidates.Count == 0 ? 0 : candidates[UnityEngine.Random.Range(0, candidates.Count)].id;

@@ -23,7 +23,7 @@ namespace Beldera.Challenges
                 // An empty pick marks the parent and draws another challenge instead.
                 if (string.IsNullOrEmpty(t) && ChallengeManager.GetActualChallenge() == Parent)
                 {
-                    Parent.userData2 ++;
+                    Parent.emptyPicks ++;
                     ChallengeManager.RandomPickChallenge();
                 }
                 ChallengeManager.ChallengeCustomValue = t;
