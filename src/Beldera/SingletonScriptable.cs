@@ -10,10 +10,10 @@ public abstract class SingletonScriptable<T> : ScriptableObject, ISingletonScrip
     static private T _instance;
     public static string GetPath<V>()
     {
-        Type T = typeof(V);
+        Type type = typeof(V);
         // Example: GameSettings becomes CONFIG_GAME_SETTINGS, the asset name looked up in
         // Resources.
-        string name = Regex.Replace(T.Name, "([A-Z])", "_$0");
+        string name = Regex.Replace(type.Name, "([A-Z])", "_$0");
         return "CONFIG" + name.ToUpper();
     }
 

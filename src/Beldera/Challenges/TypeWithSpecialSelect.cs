@@ -19,16 +19,16 @@ namespace Beldera.Challenges
             // otherwise the stored value is reused.
             if(ChallengeManager.LastChallengeTime != ChallengeManager.ChallengeCustomTime && ChallengeManager.ActualChallengeId == Parent.id)
             {
-                string t = PickCustom();
+                string picked = PickCustom();
                 // An empty pick marks the parent and draws another challenge instead.
-                if (string.IsNullOrEmpty(t) && ChallengeManager.GetActualChallenge() == Parent)
+                if (string.IsNullOrEmpty(picked) && ChallengeManager.GetActualChallenge() == Parent)
                 {
                     Parent.emptyPicks ++;
                     ChallengeManager.RandomPickChallenge();
                 }
-                ChallengeManager.ChallengeCustomValue = t;
+                ChallengeManager.ChallengeCustomValue = picked;
                 ChallengeManager.ChallengeCustomTime = ChallengeManager.LastChallengeTime;
-                tempCustom = t;
+                tempCustom = picked;
             }
             // Instances that did not pick take the manager's shared value, so all instances show
             // the same trick.
