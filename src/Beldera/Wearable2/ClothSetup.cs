@@ -155,9 +155,9 @@ namespace Beldera.Wearable2 {
                 if (_ids == null || lastLoad + 10 < Time.realtimeSinceStartup) {
                     _ids = new Dictionary<int, string>();
                     var products = StoreManager.Instance.products;
-                    foreach (var i in products) {
-                        if (i.Value.productType.Equals("WearableProduct")) {
-                            _ids.Add(i.Key, i.Value.name);
+                    foreach (var product in products) {
+                        if (product.Value.productType.Equals("WearableProduct")) {
+                            _ids.Add(product.Key, product.Value.name);
                         }
                     }
                     lastLoad = Time.realtimeSinceStartup;

@@ -29,6 +29,6 @@ namespace Beldera.Wearable2 {
     public class Part : MonoBehaviour {
         public int itemId;
         [NonSerialized, HideInInspector]
-        public Item i;
+        public Item item;
     }
 }

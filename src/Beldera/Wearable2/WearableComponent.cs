@@ -60,13 +60,12 @@ namespace Beldera.Wearable2 {
         /// from Item's ordering and not from the order ids were added.
         /// </summary>
         void loadItems() {
-            List<Item> aList = new List<Item>();
+            List<Item> items = new List<Item>();
             for(int i = 0; i < wearedIds.Length; ++i) {
-                aList.Add(cloth.GetItem(wearedIds[i]));
+                items.Add(cloth.GetItem(wearedIds[i]));
             }
-            aList.Sort();
-            aList.ToArray();
-            toLoad = aList.ToArray();
+            items.Sort();
+            toLoad = items.ToArray();
         }
 
         /// <summary>
@@ -75,9 +74,9 @@ namespace Beldera.Wearable2 {
         /// </summary>
         void deleteAllParts() {
             if(root == null) return;
-            var ar = root.GetComponentsInChildren<Part>(true);
-            for(int i = 0; i < ar.Length; ++i) {
-                DestroyImmediate(ar[i].gameObject);
+            var parts = root.GetComponentsInChildren<Part>(true);
+            for(int i = 0; i < parts.Length; ++i) {
+                DestroyImmediate(parts[i].gameObject);
             }
         }
 
