@@ -27,8 +27,7 @@ namespace Beldera {
         {
             // Integer Random.Range excludes the maximum, so each channel is 0 or 1, giving eight
             // possible colours.
-            Color color = new Color(Random.Range(0, 2), Random.Range(0, 2), Random.Range(0, 2));
-            return color;
+            return new Color(Random.Range(0, 2), Random.Range(0, 2), Random.Range(0, 2));
         }
 
         public static void BakeScaleToFilter(Transform transform)

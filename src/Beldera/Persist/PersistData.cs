@@ -432,8 +432,7 @@ namespace Beldera.Persist
 				{
 					try
 					{
-						var result = (T) data[key];
-						return result;
+						return (T) data[key];
 					}
 					catch (Exception e)
 					{

@@ -54,7 +54,7 @@ namespace Beldera.Terrain
                 {
                     // Single digit only: '7' gives 7, while a non-digit gives an out-of-range
                     // value such as ':' giving 10.
-                    terrainCondition[i / 2].treshold = (int) (terrain[i] - '0');
+                    terrainCondition[i / 2].treshold = terrain[i] - '0';
                 }
             }
 
