@@ -15,10 +15,6 @@ namespace Beldera.Guide {
     {
         public int minMoneyToContinue;
 
-        public MinMoneyCondition()
-        {
-        }
-
         public override bool Result()
         {
             return MoneyManager.GetMoneyAmount() >= minMoneyToContinue;
@@ -29,10 +25,6 @@ namespace Beldera.Guide {
     public class MultiCondition : GuideCondition
     {
         public GuideCondition[] conditions;
-
-        public MultiCondition()
-        {
-        }
 
         public override bool Result()
         {
@@ -62,10 +54,6 @@ namespace Beldera.Guide {
 
         Database<TrickInfo> db;
         TrickInfo trick;
-
-        public TrickPurchased()
-        {
-        }
 
         public void Awake()
         {

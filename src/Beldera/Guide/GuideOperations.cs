@@ -9,10 +9,6 @@ namespace Beldera.Guide {
     /// </summary>
     public class GuideOperations : MonoBehaviour
     {
-        public GuideOperations()
-        {
-        }
-
         public void PerfowmActual()
         {
             if (GuideManager.instances.Count == 0)
@@ -58,10 +54,6 @@ namespace Beldera.Guide {
         /// </summary>
         public Button buttonToPerform;
         public bool canStartFrom;
-
-        public GuideStep()
-        {
-        }
 
         public void Show()
         {

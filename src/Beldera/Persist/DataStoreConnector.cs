@@ -11,18 +11,12 @@ namespace Beldera.Persist
     /// </summary>
     public class DataStoreConnector : Connector
     {
-        public const string key = ("PERSIST");
+        public const string key = "PERSIST";
 
         /// <summary>
         /// The value is "PERSIST_VERSION".
         /// </summary>
         public const string versionKey = key + "_VERSION";
-
-        private Source source;
-
-        public DataStoreConnector()
-        {
-        }
 
         public override void LoadSerialisedData(Action<string, Source, int> processDataAfterLoad)
         {
