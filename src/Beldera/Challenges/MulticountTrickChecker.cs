@@ -1,12 +1,13 @@
 using UnityEngine;
 
 namespace Beldera.Challenges
-{public class MulticountTrickChecker : ChallengeChecker
 {
-    /// <summary>
-    /// Each checker is enabled only while a challenge of its own type is active; Check turns it off
-    /// when the challenge type does not match.
-    /// </summary>
+/// <summary>
+/// Each checker is enabled only while a challenge of its own type is active; Check turns it off
+/// when the challenge type does not match.
+/// </summary>
+public class MulticountTrickChecker : ChallengeChecker
+{
     private MotionControl mc;
     private MulticountTrickChallegne challenge;
     private UIChallengeVisualiser visualiser;

@@ -1,7 +1,8 @@
 using UnityEngine;
+using Beldera.JSONBase;
 
 namespace Beldera.Challenges
-{using Beldera.JSONBase;
+{
 public class TrickOnTopChecker : ChallengeChecker
 {
     private MotionControl mc;
