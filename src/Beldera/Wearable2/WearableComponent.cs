@@ -140,10 +140,10 @@ namespace Beldera.Wearable2 {
                     // Tiling is the inverse of scale, so a scale of zero on either axis divides by
                     // zero.
                     processingMaterial.SetVector("_ST", new Vector4((item.stampSetup.clip.x * item.stampSetup.scale.x) - item.stampSetup.offset.x, (item.stampSetup.clip.y * item.stampSetup.scale.y) - item.stampSetup.offset.y, 1 / item.stampSetup.scale.x, 1 / item.stampSetup.scale.y));
-                    Vector4 v4 = new Vector4(item.stampSetup.offset.x, item.stampSetup.offset.x + item.stampSetup.clip.width, item.stampSetup.offset.y, item.stampSetup.offset.y + item.stampSetup.clip.height);
+                    Vector4 unscaledArea = new Vector4(item.stampSetup.offset.x, item.stampSetup.offset.x + item.stampSetup.clip.width, item.stampSetup.offset.y, item.stampSetup.offset.y + item.stampSetup.clip.height);
                     // The rotation centre uses the unscaled clip size, so it differs from the
                     // middle of _Area whenever scale is not 1.
-                    processingMaterial.SetVector("_Center", new Vector4((v4.x + v4.y) / 2, (v4.z + v4.w) / 2, 1, 1));
+                    processingMaterial.SetVector("_Center", new Vector4((unscaledArea.x + unscaledArea.y) / 2, (unscaledArea.z + unscaledArea.w) / 2, 1, 1));
                     processingMaterial.SetFloat("_Corelation", item.stampSetup.corelation);
                     processingMaterial.SetTexture("_ItemTex", item.stampSetup.texture);
 
