@@ -48,15 +48,15 @@ namespace Beldera {
             return output;
         }
 
-        public static void printMatrix<T>(T[][] o) {
+        public static void printMatrix<T>(T[][] matrix) {
             // Only logs in the editor; player builds return at once.
             if (!Application.isEditor) return;
 
             string outMessage = string.Empty;
-            for (int i = 0; i < o.Length; i++) {
+            for (int i = 0; i < matrix.Length; i++) {
                 outMessage += "\n";
-                for (int j = 0; j < o[i].Length; j++) {
-                    outMessage += o[i][j] + " - ";
+                for (int j = 0; j < matrix[i].Length; j++) {
+                    outMessage += matrix[i][j] + " - ";
                 }
             }
             Debug.Log(outMessage);

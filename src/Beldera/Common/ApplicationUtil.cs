@@ -13,12 +13,12 @@ namespace Beldera.Common {
         /// non-numeric parts are skipped without advancing the weight.
         /// </summary>
         public static int IntVersion(){
-            string[] s = UnityEngine.Application.version.Split (new char[]{ '.' });
+            string[] parts = UnityEngine.Application.version.Split (new char[]{ '.' });
             int multiplier = 1;
             int version = 0;
-            for (int i = s.Length - 1; i >= 0; i--) {
+            for (int i = parts.Length - 1; i >= 0; i--) {
                 int v;
-                if (int.TryParse (s [i], out v)) {
+                if (int.TryParse (parts [i], out v)) {
                     version += v * multiplier;
                     multiplier *= 100;
                 }
