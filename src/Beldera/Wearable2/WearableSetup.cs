@@ -35,7 +35,7 @@ namespace Beldera.Wearable2 {
             // differs from lastStruct.
             if(_struct == null || !lastStruct.Equals(refernceStructure.name)) {
                 _struct = new List<StructureItem>();
-                AddToDict(refernceStructure.transform, string.Empty);
+                AddToStructure(refernceStructure.transform, string.Empty);
             }
 
             return _struct;
@@ -45,14 +45,14 @@ namespace Beldera.Wearable2 {
         /// Root and its direct children get paths without a prefix; deeper nodes are prefixed with
         /// their parent chain, so children of the root resolve through Transform.Find from root.
         /// </summary>
-        void AddToDict(Transform tr, string prefix, int deep = 0) {
+        void AddToStructure(Transform tr, string prefix, int deep = 0) {
             _struct.Add(new StructureItem(tr.name, prefix + tr.name));
             for(int i = 0; i < tr.childCount; ++i) {
                 if(deep == 0) {
-                    AddToDict(tr.GetChild(i), prefix, deep + 1);
+                    AddToStructure(tr.GetChild(i), prefix, deep + 1);
                 }
                 else {
-                    AddToDict(tr.GetChild(i), prefix + tr.name + "/", deep + 1);
+                    AddToStructure(tr.GetChild(i), prefix + tr.name + "/", deep + 1);
                 }
             }
         }
