@@ -228,10 +228,10 @@ public class ClothAchievementChecker : MonoBehaviour
         // Same first-run scheme as PeriodicActionWithContidion.Check, under its own PlayerPrefs
         // key: the first alert is due firstDisplayPeriodInSeconds after the first call.
         var last = PlayerPrefs.GetInt("lastClothMessageTime", 0);
-        var date1 = new System.DateTime(1970, 01, 01, 0, 0, 0, System.DateTimeKind.Utc);
+        var epoch = new System.DateTime(1970, 01, 01, 0, 0, 0, System.DateTimeKind.Utc);
         // Seconds since the Unix epoch as an int; the cast overflows once the value passes
         // int.MaxValue.
-        int now = (int)(System.DateTime.UtcNow - date1).TotalSeconds;
+        int now = (int)(System.DateTime.UtcNow - epoch).TotalSeconds;
 
         if (last == 0)
         {
@@ -375,7 +375,7 @@ namespace Beldera.Gameserver
                 {
                     Render(list.Friends);
                 },
-                (PlayFabError) =>
+                (PlayFabError errorMessage) =>
                 {
                     if (error != null)
                         error.gameObject.SetActive(true);
@@ -407,18 +407,18 @@ namespace Beldera.Gameserver
                 int value = 0;
 
                 if (item.Profile.Statistics != null)
-                    foreach (var cond in item.Profile.Statistics)
+                    foreach (var statistic in item.Profile.Statistics)
                     {
                         // The friend's score is the statistic whose name matches the leaderboard
                         // id for leaderboardKey; friends without it show 0.
-                        if (cond.Name.Equals(SingletonScriptable<GameserverSettings>.Instance.GetLeaderboardId(leaderboardKey).ToString()))
+                        if (statistic.Name.Equals(SingletonScriptable<GameserverSettings>.Instance.GetLeaderboardId(leaderboardKey).ToString()))
                         {
-                            value = cond.Value;
+                            value = statistic.Value;
                             break;
                         }
                     }
 
-                string name = showAsLevel ? scorePrefix + Info.CalculateLevel(value) + scorePostfix : scorePrefix + value + scorePostfix;
+                string score = showAsLevel ? scorePrefix + Info.CalculateLevel(value) + scorePostfix : scorePrefix + value + scorePostfix;
                 {
                     System.Action buttonAction = default;
 
@@ -430,7 +430,7 @@ namespace Beldera.Gameserver
                     // Rank i starts at 1 here, so the colour index is i - 1, clamped to the last
                     // colour for lower ranks.
                     var color = colorByPosition.Length == 0 ? Color.black : colorByPosition[Mathf.Min(i - 1, colorByPosition.Length - 1)];
-                    var uiListItem = viewer.Add(User.ValidateUsername(item.Profile.DisplayName, item.Profile.PlayerId), name, buttonAction, "" + i++, color);
+                    var uiListItem = viewer.Add(User.ValidateUsername(item.Profile.DisplayName, item.Profile.PlayerId), score, buttonAction, "" + i++, color);
                     if (uiListItem.images.Length > 0)
                         item.Profile.LoadProfileImage(uiListItem.images[0]);
                 }
@@ -717,7 +717,7 @@ namespace Beldera.Gameserver
                 if (i == item.Position)
                 {
 
-                    string name = showAsLevel ? scorePrefix + Info.CalculateLevel(item.StatValue) + scorePostfix : scorePrefix + item.StatValue + scorePostfix;
+                    string score = showAsLevel ? scorePrefix + Info.CalculateLevel(item.StatValue) + scorePostfix : scorePrefix + item.StatValue + scorePostfix;
                     {
                         System.Action buttonAction = default;
                         if (enableUserDetail)
@@ -733,7 +733,7 @@ namespace Beldera.Gameserver
                             entryString = "<b>" + entryString + "</b>";
                         }
                         // Positions are zero-based, so the shown rank adds one.
-                        var uiListItem = viewer.Add(entryString, name, buttonAction, "" + (item.Position + 1), color);
+                        var uiListItem = viewer.Add(entryString, score, buttonAction, "" + (item.Position + 1), color);
                         if (uiListItem.images.Length > 0)
                             item.Profile.LoadProfileImage(uiListItem.images[0]);
                         i++;
@@ -825,8 +825,8 @@ public abstract class PeriodicActionWithContidion : MonoBehaviour
         // instead of minDisplayPeriodInSeconds. Example: min 86400, first 1800, now 1000000 stores
         // 1000000 - 86400 + 1800 = 915400, and 915400 + 86400 passes now after 1800 seconds.
         var last = PlayerPrefs.GetInt("periodic_" + prefsKey, 0);
-        var date1 = new System.DateTime(1970, 01, 01, 0, 0, 0, System.DateTimeKind.Utc);
-        int now = (int)(System.DateTime.UtcNow - date1).TotalSeconds;
+        var epoch = new System.DateTime(1970, 01, 01, 0, 0, 0, System.DateTimeKind.Utc);
+        int now = (int)(System.DateTime.UtcNow - epoch).TotalSeconds;
 
         if (last == 0)
         {
