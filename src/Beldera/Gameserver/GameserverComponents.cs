@@ -419,21 +419,19 @@ namespace Beldera.Gameserver
                     }
 
                 string score = showAsLevel ? scorePrefix + Info.CalculateLevel(value) + scorePostfix : scorePrefix + value + scorePostfix;
+                System.Action buttonAction = default;
+
+                if (enableUserDetail)
                 {
-                    System.Action buttonAction = default;
-
-                    if (enableUserDetail)
-                    {
-                        BuildAction(item.FriendPlayFabId, out buttonAction);
-                    }
-
-                    // Rank i starts at 1 here, so the colour index is i - 1, clamped to the last
-                    // colour for lower ranks.
-                    var color = colorByPosition.Length == 0 ? Color.black : colorByPosition[Mathf.Min(i - 1, colorByPosition.Length - 1)];
-                    var uiListItem = viewer.Add(User.ValidateUsername(item.Profile.DisplayName, item.Profile.PlayerId), score, buttonAction, "" + i++, color);
-                    if (uiListItem.images.Length > 0)
-                        item.Profile.LoadProfileImage(uiListItem.images[0]);
+                    BuildAction(item.FriendPlayFabId, out buttonAction);
                 }
+
+                // Rank i starts at 1 here, so the colour index is i - 1, clamped to the last
+                // colour for lower ranks.
+                var color = colorByPosition.Length == 0 ? Color.black : colorByPosition[Mathf.Min(i - 1, colorByPosition.Length - 1)];
+                var uiListItem = viewer.Add(User.ValidateUsername(item.Profile.DisplayName, item.Profile.PlayerId), score, buttonAction, "" + i++, color);
+                if (uiListItem.images.Length > 0)
+                    item.Profile.LoadProfileImage(uiListItem.images[0]);
             }
 
             viewer.AutoResize();
@@ -661,9 +659,7 @@ namespace Beldera.Gameserver
 
         protected void RenderGlobalAndGetAround(PlayFab.ClientModels.GetLeaderboardResult list)
         {
-            {
-                Render(list, true, 0, null);
-            }
+            Render(list, true, 0, null);
             API.GetLeaderboardAroundPlayer(this.leaderboardKey, global, RenderAdditional,
                 (PlayFabError errorMessage) =>
                 {
@@ -718,26 +714,24 @@ namespace Beldera.Gameserver
                 {
 
                     string score = showAsLevel ? scorePrefix + Info.CalculateLevel(item.StatValue) + scorePostfix : scorePrefix + item.StatValue + scorePostfix;
+                    System.Action buttonAction = default;
+                    if (enableUserDetail)
                     {
-                        System.Action buttonAction = default;
-                        if (enableUserDetail)
-                        {
-                            BuildAction(item.PlayFabId, out buttonAction);
-                        }
-                        // Colour index uses the zero-based position directly, clamped to the last
-                        // colour.
-                        var color = colorByPosition.Length == 0 ? Color.black : colorByPosition[Mathf.Min(i, colorByPosition.Length - 1)];
-                        var entryString = User.ValidateUsername(item.DisplayName, item.Profile.PlayerId);
-                        if (item.PlayFabId == Beldera.Gameserver.GameserverManager.LocalUser.id)
-                        {
-                            entryString = "<b>" + entryString + "</b>";
-                        }
-                        // Positions are zero-based, so the shown rank adds one.
-                        var uiListItem = viewer.Add(entryString, score, buttonAction, "" + (item.Position + 1), color);
-                        if (uiListItem.images.Length > 0)
-                            item.Profile.LoadProfileImage(uiListItem.images[0]);
-                        i++;
+                        BuildAction(item.PlayFabId, out buttonAction);
                     }
+                    // Colour index uses the zero-based position directly, clamped to the last
+                    // colour.
+                    var color = colorByPosition.Length == 0 ? Color.black : colorByPosition[Mathf.Min(i, colorByPosition.Length - 1)];
+                    var entryString = User.ValidateUsername(item.DisplayName, item.Profile.PlayerId);
+                    if (item.PlayFabId == Beldera.Gameserver.GameserverManager.LocalUser.id)
+                    {
+                        entryString = "<b>" + entryString + "</b>";
+                    }
+                    // Positions are zero-based, so the shown rank adds one.
+                    var uiListItem = viewer.Add(entryString, score, buttonAction, "" + (item.Position + 1), color);
+                    if (uiListItem.images.Length > 0)
+                        item.Profile.LoadProfileImage(uiListItem.images[0]);
+                    i++;
                 }
             }
 
