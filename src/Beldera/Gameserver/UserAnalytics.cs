@@ -9,10 +9,6 @@ namespace Beldera.Gameserver
     {
         private bool onceDataSent;
 
-        public UserAnalytics()
-        {
-        }
-
         public void Start()
         {
             GameserverManager.OnSignedIn += SendStats;
