@@ -246,11 +246,11 @@ namespace Beldera.Gameserver.Model {
         /// </summary>
         public static User FromPlayFab(PlayerProfileModel result, Dictionary<string, UserDataRecord> userData = null)
         {
-            var user = (new User()
+            var user = new User()
             {
                 name = result.DisplayName,
                 icon = result.AvatarUrl,
-            });
+            };
             user.originalPlayer = result;
             var settings = SingletonScriptable<GameserverSettings>.Instance;
             if (result.LinkedAccounts != null)
@@ -277,14 +277,14 @@ namespace Beldera.Gameserver.Model {
                 {
                     PridaVia.CLogger.LogFormat("#gameserver# deserialising {0}", item.Name);
 
-                    int staticIndex = 0;
+                    int statisticIndex = 0;
                     // Statistic names must be numeric indexes, mapped to leaderboard keys; other
                     // names are skipped.
-                    if (int.TryParse(item.Name, out staticIndex))
+                    if (int.TryParse(item.Name, out statisticIndex))
                     {
-                        PridaVia.CLogger.LogFormat("#gameserver# added {0}", settings.GetLeaderboardKey(staticIndex));
+                        PridaVia.CLogger.LogFormat("#gameserver# added {0}", settings.GetLeaderboardKey(statisticIndex));
 
-                        user.statistic.Add(settings.GetLeaderboardKey(staticIndex), item.Value);
+                        user.statistic.Add(settings.GetLeaderboardKey(statisticIndex), item.Value);
                     }
                 }
 
