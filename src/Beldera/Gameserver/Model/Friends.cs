@@ -16,18 +16,18 @@ namespace Beldera.Gameserver.Model
 		public Leaderboard ToLeaderboard()
 		{
 			// Rows keep the friends' list order; nothing here sorts them by level.
-			var friends = new Leaderboard { name = "Friends"};
-			friends.data = new ScoreItem[this.friends.Count];
+			var leaderboard = new Leaderboard { name = "Friends"};
+			leaderboard.data = new ScoreItem[this.friends.Count];
 			int index = 0;
 			foreach (var item in this.friends)
 			{
-				var score = new Model.ScoreItem();
+				var score = new ScoreItem();
 				// Note a present but unparseable level yields 0.
 				score.score = 1; int.TryParse(item.userData.ContainsKey("level") ? item.userData["level"] : "1", out score.score);
 				score.user = item;
-				friends.data[index++] = score;
+				leaderboard.data[index++] = score;
 			}
-			return friends;
+			return leaderboard;
 		}
 	}
 
