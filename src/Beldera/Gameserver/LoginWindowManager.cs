@@ -87,7 +87,7 @@ namespace Beldera.Gameserver
                     // Counted here as well so that both counters track the same number of answers.
                     returnCount++;
                     authorised = true;
-                    GameserverManager.SignIn (currentPlatform.Key, (a) => {
+                    GameserverManager.SignIn (currentPlatform.Key, (user) => {
                         PridaVia.CLogger.LogFormat<GameserverConnector> ("#login window# signed on platform {0}", currentPlatform.Key);
                         if (spinner != null) 
                         {
@@ -99,7 +99,7 @@ namespace Beldera.Gameserver
                             afterSignIn();
                         }
 
-                    }, (a) =>
+                    }, (error) =>
                     {
                         PridaVia.CLogger.LogFormat<GameserverConnector> ("#login window# sign failed on platform {0}", currentPlatform.Key);
                         // A failed server sign-in goes straight to the form without waiting for
