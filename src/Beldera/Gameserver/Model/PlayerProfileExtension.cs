@@ -12,14 +12,14 @@ namespace Beldera.Gameserver.Model
         /// Shows an avatar in the given Image: the profile's own URL first, then a linked Facebook
         /// picture, else the default image tinted by player id.
         /// </summary>
-        public static void LoadProfileImage(this PlayerProfileModel item, Image sprite)
+        public static void LoadProfileImage(this PlayerProfileModel item, Image image)
         {
             // Black until a picture arrives, so a late async load never shows a stale tint.
-            sprite.color = Color.black;
+            image.color = Color.black;
 
             if (!string.IsNullOrEmpty(item.AvatarUrl))
             {
-                Connection.Instance.LoadImage(item.AvatarUrl, sprite);
+                Connection.Instance.LoadImage(item.AvatarUrl, image);
             }
             else
             {
@@ -30,7 +30,7 @@ namespace Beldera.Gameserver.Model
                     {
                         FacebookPlatformManager.GetProfileImageUrl(linkedPlatforms[i].PlatformUserId, (url) =>
                         {
-                            Connection.Instance.LoadImage(url, sprite);
+                            Connection.Instance.LoadImage(url, image);
                         });
                         // Returns at the first Facebook account, so the default image is not
                         // applied over the pending load.
@@ -38,8 +38,8 @@ namespace Beldera.Gameserver.Model
                     }
                 }
 
-                sprite.sprite = SingletonScriptable<GameserverSettings>.Instance.defaultUserImage;
-                sprite.color = GameserverSettings.GetUserColorByName(item.PlayerId);
+                image.sprite = SingletonScriptable<GameserverSettings>.Instance.defaultUserImage;
+                image.color = GameserverSettings.GetUserColorByName(item.PlayerId);
             }
         }
     }
