@@ -11,7 +11,7 @@ public class Translates : Dictionary<string, Dictionary<string, string>>
     {
         TextAsset info = (TextAsset)Resources.Load(path, typeof(TextAsset)) as TextAsset;
 		Translates result = new Translates();
-        string[][] values = CsvParser2.Parse(info.ToString());
+        string[][] values = CsvParser.Parse(info.ToString());
         string[] header = null;
         foreach (string[] row in values)
         {

@@ -3,7 +3,7 @@ using System.Text;
 
 // Splits CSV text into rows of cells: commas between cells, CRLF or LF between rows, quoted cells
 // may hold commas and line breaks, "" inside quotes is one quote. Blank lines are skipped.
-public static class CsvParser2
+public static class CsvParser
 {
 	public static string[][] Parse(string text)
 	{
