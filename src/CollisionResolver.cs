@@ -188,7 +188,7 @@ public class CollisionResolver : MonoBehaviour
     /// Mode 1 (verticalActive) also snaps a point hovering just above a landed block down onto it.
     /// The step reported is the column the point was in, so after a push out of a falling part it is that part's column.
     /// </summary>
-    public CorrectedData alignPosition2(Vector3 position, CorrectedData last, CorrectionDirection direction, mode mode)
+    public CorrectedData alignPosition(Vector3 position, CorrectedData last, CorrectionDirection direction, mode mode)
     {
         CorrectedData data = new CorrectedData();
         data.originalPosition = position;
@@ -230,7 +230,7 @@ public class CollisionResolver : MonoBehaviour
         CorrectionDirection direction = new CorrectionDirection();
         direction.angle = getPositionAngle(reference);
         direction.height = reference.y;
-        CorrectedData data = alignPosition2(position, new CorrectedData(), direction, mode);
+        CorrectedData data = alignPosition(position, new CorrectedData(), direction, mode);
         posAngle = data.posAngle;
         step = data.step;
         stepPosition = getStepPosition(posAngle, 1f);

@@ -242,7 +242,7 @@ public class PointCollisionController : MonoBehaviour
 
 			CollisionResolver.mode mode = (CollisionResolver.mode)nmode;
 
-			p.lastData = collisionResolver.alignPosition2(cp, p.lastData, direction, mode);
+			p.lastData = collisionResolver.alignPosition(cp, p.lastData, direction, mode);
 			// Peek can be null for an empty column. It is dereferenced only if a crush is
 			// detected.
 			PartHandler sample = columns.strictActiveFallings [p.lastData.step].Peek ();

@@ -273,16 +273,16 @@ public class AreaETests : GameTest
         bar.transform.position = new Vector3(0, 2.9f, 0);
         var direction = new CollisionResolver.CorrectionDirection { angle = CollisionResolver.getPositionAngle(4) };
         var head = CollisionResolver.toWorldPos(CollisionResolver.getPositionAngle(5), 3f);
-        var crushed = col.alignPosition2(head, new CollisionResolver.CorrectedData(), direction, CollisionResolver.mode.all);
+        var crushed = col.alignPosition(head, new CollisionResolver.CorrectedData(), direction, CollisionResolver.mode.all);
         Assert.Equal(CollisionResolver.mode.verticalActive, crushed.mode);
         Assert.True(crushed.correctedPosition.y < 2.9f);
         var side = CollisionResolver.toWorldPos(5 * 12 + 1, 3.6f);
-        var pushed = col.alignPosition2(side, new CollisionResolver.CorrectedData(), direction, CollisionResolver.mode.all);
+        var pushed = col.alignPosition(side, new CollisionResolver.CorrectedData(), direction, CollisionResolver.mode.all);
         Assert.Equal(CollisionResolver.mode.horizontalActive, pushed.mode);
         Assert.Equal(5, pushed.step);
 
         bar.placeAt(0);
-        var sunk = col.alignPosition2(CollisionResolver.toWorldPos(CollisionResolver.getPositionAngle(6), 0.8f), new CollisionResolver.CorrectedData(), direction, CollisionResolver.mode.all);
+        var sunk = col.alignPosition(CollisionResolver.toWorldPos(CollisionResolver.getPositionAngle(6), 0.8f), new CollisionResolver.CorrectedData(), direction, CollisionResolver.mode.all);
         Assert.True(sunk.corrected);
         Assert.Equal(1f, sunk.correctedPosition.y);
         Assert.Equal(0.5f, col.getVDistanceFromTerrain(1.5f, 6));
