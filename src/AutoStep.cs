@@ -47,23 +47,23 @@ public class AutoStep : StateMachineBehaviour
         if (!inited)
             init(animator);
         // Columns on either side of the current one, wrapped by normalizeStep.
-        int nextStep = CollisionResolver.normalizeStep(-(int)mc.direction + mc.stepCorrected);
-        int nextStep2 = CollisionResolver.normalizeStep((int)mc.direction + mc.stepCorrected);
-        var p = terrain.activeColumns.activeFallings[nextStep];
-        var p2 = terrain.activeColumns.activeFallings[nextStep2];
-        var ps = terrain.activeColumns.activeFallings[mc.stepCorrected];
+        int rearStep = CollisionResolver.normalizeStep(-(int)mc.direction + mc.stepCorrected);
+        int frontStep = CollisionResolver.normalizeStep((int)mc.direction + mc.stepCorrected);
+        var rearFalls = terrain.activeColumns.activeFallings[rearStep];
+        var frontFalls = terrain.activeColumns.activeFallings[frontStep];
+        var currentFalls = terrain.activeColumns.activeFallings[mc.stepCorrected];
         if (mc.correctAngle)
         {
             // Only below speed 0.05 and at least minTimeBetweenSteps seconds after the last step.
             if (!animator.IsInTransition(0) && mc.speed < 0.05f && lastStep + minTimeBetweenSteps < Time.timeSinceLevelLoad)
             {
-                if ((!mc.mp.GetBool(mc.mp.drawingGesture) && mc.mp.GetInteger(mc.mp.gesture) < 1) || (ps != null || p != null || p2 != null))
+                if ((!mc.mp.GetBool(mc.mp.drawingGesture) && mc.mp.GetInteger(mc.mp.gesture) < 1) || (currentFalls != null || rearFalls != null || frontFalls != null))
                 {
                     // Too far forward: past 1 - tresholdFront with the ground dropping ahead or a
                     // block only ahead, or on a block with none behind, in the first half, on
                     // level ground.
-                    tooFront = ((ts.localPredictedTerrain[1] < ts.localPredictedTerrain[0]) || (p2 != null && ps == null)) && mc.stepPosition > 1 - tresholdFront || (ps != null && p == null && mc.stepPosition < 0.5f && ts.localPredictedTerrain[ts.predictedTerrain.Length - 1] == ts.localPredictedTerrain[0]);
-                    tooBack = ((ts.localPredictedTerrain[ts.predictedTerrain.Length - 1] < ts.localPredictedTerrain[0]) || (ps == null && p != null)) && mc.stepPosition < tresholdBack || (ps != null && p2 == null && mc.stepPosition > 0.5f && ts.localPredictedTerrain[0] == ts.localPredictedTerrain[1]);
+                    tooFront = ((ts.localPredictedTerrain[1] < ts.localPredictedTerrain[0]) || (frontFalls != null && currentFalls == null)) && mc.stepPosition > 1 - tresholdFront || (currentFalls != null && rearFalls == null && mc.stepPosition < 0.5f && ts.localPredictedTerrain[ts.predictedTerrain.Length - 1] == ts.localPredictedTerrain[0]);
+                    tooBack = ((ts.localPredictedTerrain[ts.predictedTerrain.Length - 1] < ts.localPredictedTerrain[0]) || (currentFalls == null && rearFalls != null)) && mc.stepPosition < tresholdBack || (currentFalls != null && frontFalls == null && mc.stepPosition > 0.5f && ts.localPredictedTerrain[0] == ts.localPredictedTerrain[1]);
                     if (tooFront)
                     {
                         mc.mp.SetTrigger(mc.mp.universal1);
