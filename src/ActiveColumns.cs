@@ -174,11 +174,11 @@ public class ActiveColumns {
             if (this.activeFallings[i] != null) {
                 if (this.activeFallings[i].Peek() == handler
                         || this.activeFallings[i].Contains(handler)) {
-                    PartHandler told = null;
+                    PartHandler removed = null;
                     // Drops every entry ahead of the handler, so it also removes stale entries
                     // queued before it.
-                    while (told != handler) {
-                        told = this.activeFallings[i].Dequeue();
+                    while (removed != handler) {
+                        removed = this.activeFallings[i].Dequeue();
                     }
 
                     // Now plant the TB
@@ -218,10 +218,10 @@ public class ActiveColumns {
             if (this.strictActiveFallings[i] != null) {
                 if (this.strictActiveFallings[i].Peek() == handler
                         || this.strictActiveFallings[i].Contains(handler)) {
-                    PartHandler told = null;
+                    PartHandler removed = null;
                     // Loops until this handler comes out, dropping the earlier entries on the way.
-                    while (told != handler) {
-                        told = this.strictActiveFallings[i].Dequeue();
+                    while (removed != handler) {
+                        removed = this.strictActiveFallings[i].Dequeue();
                     }
 
                     // Now plant the TB
@@ -233,9 +233,9 @@ public class ActiveColumns {
             if (this.activeFallings[i] != null) {
                 if (this.activeFallings[i].Peek() == handler
                         || this.activeFallings[i].Contains(handler)) {
-                    PartHandler told = null;
-                    while (told != handler) {
-                        told = this.activeFallings[i].Dequeue();
+                    PartHandler removed = null;
+                    while (removed != handler) {
+                        removed = this.activeFallings[i].Dequeue();
                     }
                 }
             }
@@ -272,8 +272,8 @@ public class ActiveColumns {
             }
         }
         // Deleting happens after the scan so the queues are not changed while they are walked.
-        foreach (PartHandler unfound in found) {
-            unfound.delete();
+        foreach (PartHandler follower in found) {
+            follower.delete();
         }
     }
 }
