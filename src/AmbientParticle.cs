@@ -61,16 +61,16 @@ public class AmbientParticle : MonoBehaviour
         }
     }
 
-    public void setAmount(float i) {
+    public void setAmount(float amount) {
         // Does nothing outside play mode.
         if (!Application.isPlaying) return;
         if (ps == null) Init();
-        i = Mathf.Clamp01(i);
-        debugAmount = i;
+        amount = Mathf.Clamp01(amount);
+        debugAmount = amount;
 
         // Below 0.05 emission stops and the object is deactivated. The activated flag avoids
         // repeated SetActive calls.
-        if (i < 0.05f) {
+        if (amount < 0.05f) {
             em.enabled = false;
 
             if (activated) {
@@ -92,7 +92,7 @@ public class AmbientParticle : MonoBehaviour
             for (int j = 0; j < modifiedAlpha.Length; j++)
             {
                 // E.g. a key alpha of 0.8 at amount 0.5 becomes 0.4.
-                modifiedAlpha[j].alpha = originalAlpha[j].alpha*i;
+                modifiedAlpha[j].alpha = originalAlpha[j].alpha*amount;
             }
             // The gradient and the module colour must be assigned again for the new keys to reach
             // the system.
@@ -106,7 +106,7 @@ public class AmbientParticle : MonoBehaviour
         // without end.
         for (int j = 0; j < subParticles.Length; j++)
         {
-            subParticles[j].setAmount(i);
+            subParticles[j].setAmount(amount);
         }
         
         
