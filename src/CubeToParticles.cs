@@ -54,17 +54,16 @@ public class CubeToParticles : Singleton<CubeToParticles>
             for (int j = 0; j < numberOfSeparateParts; j++)
             {
                 // Particles are laid out cell-major: cell i, part j is at index i*parts+j.
-                int seed = i * numberOfSeparateParts + j;
-                parts[seed].position = position;
-                parts[seed].rotation3D = new Vector3(0f, posAngle * rotationMultiplier + rotationOffset, 0f);
-                parts[seed].startSize = 1f;
-                parts[seed].startColor = color;
+                int index = i * numberOfSeparateParts + j;
+                parts[index].position = position;
+                parts[index].rotation3D = new Vector3(0f, posAngle * rotationMultiplier + rotationOffset, 0f);
+                parts[index].startSize = 1f;
+                parts[index].startColor = color;
 
                 // Part slots beyond the seed table keep their default random seed.
                 if (randomSeeds.Length > j)
                 {
-                    uint randomSeed = randomSeeds[j].seeds[UnityEngine.Random.Range(0, randomSeeds[j].seeds.Length)];
-                    parts[seed].randomSeed = randomSeed;
+                    parts[index].randomSeed = randomSeeds[j].seeds[UnityEngine.Random.Range(0, randomSeeds[j].seeds.Length)];
                 }
             }
         }
