@@ -105,11 +105,10 @@ public class CameraSetupBlender {
             var ccdsizey = 24;
             double m = ccdsizey / (2.0 * actualLength);
             double atan = Math.Atan(m);
-            double degs = 2 * Mathf.Rad2Deg * atan;
             
 
             
-            return (float)degs;
+            return (float)(2 * Mathf.Rad2Deg * atan);
         }
     }
 
@@ -148,7 +147,7 @@ public class CameraSetupBlender {
     
         float b = numbers[first+1];
     
-        float n = (amount*(numbers.Length-1))-((int)first);
+        float n = (amount*(numbers.Length-1))-first;
         return Mathf.Lerp (a, b, n);
     }
     
