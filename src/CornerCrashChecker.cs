@@ -106,7 +106,7 @@ public class CornerCrashChecker : MonoBehaviour
     /// </summary>
     public bool[] debugStepUp;
 
-    public Vector3 acbpos;
+    public Vector3 actualBonePosition;
 
 	public static List<DebugLine> debugLines = new List<DebugLine> ();
 
@@ -457,7 +457,7 @@ public class CornerCrashChecker : MonoBehaviour
         if (actualBone == null)
             return;
 
-	    acbpos = actualBone.position;
+	    actualBonePosition = actualBone.position;
 		boneVector = RoundVector.FromVector (actualBone.position);
 
 		if (check) {
