@@ -6,17 +6,17 @@ using System.Collections.Generic;
 /// Support Queue for fall columns.
 /// </summary>
 public class ColumnQueue : Queue<PartHandler> {
-    private int c = 0;
+    private int count = 0;
     private PartHandler peekCache = null;
 
     /// <summary>
     /// The head only changes when the queue was empty, so the cache is set on the first entry only.
     /// </summary>
     new public void Enqueue(PartHandler handler) {
-        if (c == 0) {
+        if (count == 0) {
             peekCache = handler;
         }
-        ++c;
+        ++count;
         base.Enqueue(handler);
     }
 
@@ -27,23 +27,23 @@ public class ColumnQueue : Queue<PartHandler> {
     new public PartHandler Dequeue() {
         // Skip fallen not valid.
         while (true) {
-            --c;
-            if (c < 0) {
+            --count;
+            if (count < 0) {
                 // Guard against a negative count.
-                c = 0;
+                count = 0;
             }
             PartHandler p = base.Dequeue();
             // Refreshes the head cache, dropping the heads whose part is gone.
-            peekCache = c == 0 ? null : base.Peek();
+            peekCache = count == 0 ? null : base.Peek();
             while (peekCache != null && peekCache.part == null) {
                 // Skip an invalid head.
                 base.Dequeue();
-                peekCache = --c == 0 ? null : base.Peek();
+                peekCache = --count == 0 ? null : base.Peek();
             }
             if (p.part != null) {
                 return p;
             }
-            if (c == 0) {
+            if (count == 0) {
                 return null;
             }
         }

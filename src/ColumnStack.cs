@@ -7,14 +7,14 @@ using System.Collections.Generic;
 /// skipped.
 /// </summary>
 public class ColumnStack : Stack<PartHandler> {
-    private int c = 0;
+    private int count = 0;
     private PartHandler peekCache = null;
 
     /// <summary>
     /// The new handler is always the top, so the cache is set straight away.
     /// </summary>
     new public void Push(PartHandler handler) {
-        ++c;
+        ++count;
         peekCache = handler;
         base.Push(handler);
     }
@@ -27,21 +27,21 @@ public class ColumnStack : Stack<PartHandler> {
         // Skip fallen not valid.
         while (true) {
             PartHandler p = base.Pop();
-            --c;
-            if (c < 0) {
+            --count;
+            if (count < 0) {
                 // Guard against a negative count.
-                c = 0;
+                count = 0;
             }
             // Refreshes the cache, dropping the tops whose part is gone.
-            peekCache = c == 0 ? null : base.Peek();
+            peekCache = count == 0 ? null : base.Peek();
             while (peekCache != null && peekCache.part == null) {
                 base.Pop();
-                peekCache = --c == 0 ? null : base.Peek();
+                peekCache = --count == 0 ? null : base.Peek();
             }
             if (p.part != null) {
                 return p;
             }
-            if (c == 0) {
+            if (count == 0) {
                 return null;
             }
         }
