@@ -101,7 +101,7 @@ public class AnimatedTotalScoreUpdate : TextEffect
 
         // Fraction of the way through the current level. E.g. limits 1000 and 2000 with a sum of
         // 1500 give 0.5, which is the bar's right anchor.
-        float v = ((float)(totalScore + current) - (float)currentLimit) / (nextLimit - currentLimit);
+        float v = ((float)(totalScore + current) - currentLimit) / (nextLimit - currentLimit);
         slider.anchorMax = new Vector2(v, 1.0f);
 
         // Shows the stored total and the counted gain, with prefix and postfix between and after
