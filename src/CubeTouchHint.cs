@@ -198,8 +198,8 @@ public class CubeTouchHint : MonoBehaviour
         // maxDistanceLimit; heightLimitsByDistance needs at least maxDistanceLimit entries.
         for (int i = minDistanceLimit; i < maxDistanceLimit; i++)
 		{
-			int key = CollisionResolver.normalizeStep( mc.stepCorrected + i * (int)mc.direction);
-			ColumnQueue queue = this.columns.activeFallings[key];
+			int step = CollisionResolver.normalizeStep( mc.stepCorrected + i * (int)mc.direction);
+			ColumnQueue queue = this.columns.activeFallings[step];
 			PartHandler handler = queue.Peek();
 			if (handler != null)
 			{
@@ -210,7 +210,7 @@ public class CubeTouchHint : MonoBehaviour
 					continue;
 				}
 				// Height of the block above the predicted terrain at that step.
-				float height = handler.transform.position.y - scanner.predictedTerrain[key] + terrain.fakeFloorCount;
+				float height = handler.transform.position.y - scanner.predictedTerrain[step] + terrain.fakeFloorCount;
 				if (height > heightLimitsByDistance[i].x && height < heightLimitsByDistance[i].y && !handler.isPassed())
 				{
 					this.SetPartHandler(queue.Peek());
