@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class CornerCrashMatcher : StateMachineBehaviour
 {
-    CornerCrashChecker ccm;
+    CornerCrashChecker checker;
     MotionControl mc;
     public float distanceFromCorner;
     public float boneYOffset = 0.1f;
@@ -19,16 +19,16 @@ public class CornerCrashMatcher : StateMachineBehaviour
     public float actualDuration;
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        ccm = animator.GetComponent<CornerCrashChecker>();
+        checker = animator.GetComponent<CornerCrashChecker>();
         mc = animator.GetComponent<MotionControl>();
         endPos = Vector3.zero;
 
         // CrashUp aims distanceFromCorner past the upper column; CrashDown measures from stepDown
         // one unit further. Both use the upper column's height.
         if (type == Type.CrashUp)
-            endPos = CollisionResolver.toWorldPos(CollisionResolver.getPositionAngle(ccm.stepUp) + (int)mc.direction * distanceFromCorner * CollisionResolver.lengthToAngle, mc.terrain.predictedTerrain[ccm.stepUp]);
+            endPos = CollisionResolver.toWorldPos(CollisionResolver.getPositionAngle(checker.stepUp) + (int)mc.direction * distanceFromCorner * CollisionResolver.lengthToAngle, mc.terrain.predictedTerrain[checker.stepUp]);
         else
-            endPos = CollisionResolver.toWorldPos(CollisionResolver.getPositionAngle(ccm.stepDown) + (int)mc.direction * (distanceFromCorner + 1) * CollisionResolver.lengthToAngle, mc.terrain.predictedTerrain[ccm.stepUp]);
+            endPos = CollisionResolver.toWorldPos(CollisionResolver.getPositionAngle(checker.stepDown) + (int)mc.direction * (distanceFromCorner + 1) * CollisionResolver.lengthToAngle, mc.terrain.predictedTerrain[checker.stepUp]);
         bone = animator.GetBoneTransform(PointCollisionController.IKConverter.toBodyBone(target));
         // Speed to close the bone-to-target gap in transitionDuration, e.g. 0.5 over 0.2 s gives
         // 2.5.
