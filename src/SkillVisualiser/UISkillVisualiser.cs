@@ -99,7 +99,7 @@ namespace SkillVisualiser
             }
             // Leaves are instantiated under leafParent when it is set, or under this object
             // otherwise.
-            GameObject skillRoot = (GameObject)GameObject.Instantiate(template.gameObject, leafParent == null ? this.transform : leafParent);
+            GameObject skillRoot = GameObject.Instantiate(template.gameObject, leafParent == null ? this.transform : leafParent);
             UIGesture skillPart = skillRoot.GetComponent<UIGesture>();
             skillRoot.name = "skill " + skill.gesture.gesture;
             skillRoot.SetActive(true);
@@ -170,7 +170,7 @@ namespace SkillVisualiser
             // When totalTricks is 0 the division gives NaN, not an exception, so the percentage
             // depends on how Mathf.RoundToInt treats NaN. For example, 3 purchased of 8 gives
             // 37.5, which rounds to 38%.
-            int percentReal = Mathf.RoundToInt((float)purchasedTricks / (float)totalTricks * 100);
+            int percentReal = Mathf.RoundToInt((float)purchasedTricks / totalTricks * 100);
             percent.SetTranslatedText(percentReal + "%");
             // The rounded completion percentage is also sent to the game server as the "skill"
             // user data on every repaint.
@@ -340,26 +340,26 @@ namespace SkillVisualiser
                 // the root named by the first digit. The parent must already be in allSkils when a
                 // child arrives, or the indexer below throws.
                 int[] digit = CaMath.intToDigits(item.Value.gesture);
-                SkillGesture add = new SkillGesture();
-                add.gesture = item.Value;
+                SkillGesture skill = new SkillGesture();
+                skill.gesture = item.Value;
                 // Dictionary.Add throws when two gestures share a number.
-                allSkils.Add(item.Value.gesture, add);
+                allSkils.Add(item.Value.gesture, skill);
                 if (digit.Length > 1)//children
                 {
-                    List<SkillGesture> tmp = new List<SkillGesture>(allSkils[digit[0]].childrens);
-                    tmp.Add(add);
-                    allSkils[digit[0]].childrens = tmp.ToArray();
-                    add.parent = allSkils[digit[0]];
+                    List<SkillGesture> children = new List<SkillGesture>(allSkils[digit[0]].childrens);
+                    children.Add(skill);
+                    allSkils[digit[0]].childrens = children.ToArray();
+                    skill.parent = allSkils[digit[0]];
                     // Each child digit turns the leaf 45 degrees from 90. Digit 1 gives 45, and
                     // digit 3 gives -45.
-                    add.rotation = 90 - (digit[1] * 45);
+                    skill.rotation = 90 - (digit[1] * 45);
                 }
                 else // parent
                 {
                     // Each root gesture turns its leaf 45 degrees from 135. Gesture 1 gives 90,
                     // and gesture 3 gives 0.
-                    add.rotation = 135 - (add.gesture.gesture * 45);
-                    parents.Add(item.Value.gesture, add);
+                    skill.rotation = 135 - (skill.gesture.gesture * 45);
+                    parents.Add(item.Value.gesture, skill);
                 }
             }
             foreach (var item in data.data)
@@ -532,12 +532,11 @@ namespace SkillVisualiser
                             actualTrick = TrickInfo.GetByName(item.name);
                             // The preview uses previewTerrain when setPreviewTerain is set, and
                             // the tutorial terrain pattern otherwise.
-                            var r =trickPreview.getTerrainFromString(item.setPreviewTerain? item.previewTerrain: item.tutorialTerrainPattern);
-                            trickPreview.previewTrick(item.name, r);
+                            var terrain =trickPreview.getTerrainFromString(item.setPreviewTerain? item.previewTerrain: item.tutorialTerrainPattern);
+                            trickPreview.previewTrick(item.name, terrain);
                         })
                         });
-                    var trickInfo = item;
-                    if (trickInfo.name.Equals(trickNameInChallenge))
+                    if (item.name.Equals(trickNameInChallenge))
                     {
                         connectedItem.svgImages[0].gameObject.SetActive(true);
                     }
