@@ -102,10 +102,10 @@ namespace Gesturator
         /// Built once and cached for the whole session, so states added later do not appear in the
         /// dropdown.
         /// </summary>
-        private static String[] l;
+        private static String[] states;
         public System.Collections.IList getStates()
         {
-            if (l == null)
+            if (states == null)
             {
                 List<string> statesList = new List<string>();
                 statesList.Add("Any state");
@@ -119,10 +119,10 @@ namespace Gesturator
                     statesList.Add("! Missing AnimatorStateSniffer in scene to build select.");
                 }
 
-                l = statesList.ToArray();
+                states = statesList.ToArray();
             }
 
-            return l;
+            return states;
         }
 
         private bool inspectIfNotDerived()
@@ -175,10 +175,10 @@ namespace Gesturator
                 // The parent is set before resolve because AutoTerrainCheck reads the parent's
                 // autoRun.
                 rules[i].setParet(this);
-                bool r = rules[i].resolve(context, checkPosition);
-                rules[i].lastResult = r;
+                bool ruleResult = rules[i].resolve(context, checkPosition);
+                rules[i].lastResult = ruleResult;
                 stepAfterStateWithOffset = stepAfterState + rules[i].offsetToDestinationStep;
-                if (rules[i] != null && r == false)
+                if (rules[i] != null && ruleResult == false)
                 {
                     return false;
                 }

@@ -50,11 +50,11 @@ namespace Gesturator
                         AutoTerrainCheck atc = autoGestureCond.gesture;
                         // fromTransition must be of the form "A -> B". The target state name is
                         // looked up, and names not tied to a trick count as purchased.
-                        var fromState = atc.fromTransition.Split(new string[]{" -> "}, StringSplitOptions.None);
+                        var transitionStates = atc.fromTransition.Split(new string[]{" -> "}, StringSplitOptions.None);
                         
-                        if (allowByStates.ContainsKey(fromState[1]))
+                        if (allowByStates.ContainsKey(transitionStates[1]))
                         {
-                            atc.purchased = allowByStates[fromState[1]];
+                            atc.purchased = allowByStates[transitionStates[1]];
                         }
                         else
                         {
@@ -69,13 +69,13 @@ namespace Gesturator
         public static void MapTricksToGestures()
         {
             Dictionary<int, List<TrickInfo>> gestureToTricks = new Dictionary<int, List<TrickInfo>>();
-            foreach (var grstr in gestureDb.data)
+            foreach (var gesture in gestureDb.data)
             {
                 // Existing lists are cleared and reused rather than replaced, so references held
                 // elsewhere stay valid.
-                var tricksCollection = grstr.Value.hasTricks() ? grstr.Value.tricks : new List<TrickInfo>();
+                var tricksCollection = gesture.Value.hasTricks() ? gesture.Value.tricks : new List<TrickInfo>();
                 tricksCollection.Clear();
-                gestureToTricks.Add(grstr.Value.gesture, tricksCollection);
+                gestureToTricks.Add(gesture.Value.gesture, tricksCollection);
             }
 
             foreach (var it in trickInfoDb.data)
@@ -89,12 +89,12 @@ namespace Gesturator
 
             trickAllow.Clear();
             slotForTrick.Clear();
-            foreach (var grstr in gestureDb.data)
+            foreach (var gesture in gestureDb.data)
             {
-                gestureToTricks[grstr.Value.gesture].Sort();
-                grstr.Value.tricks = gestureToTricks[grstr.Value.gesture];
+                gestureToTricks[gesture.Value.gesture].Sort();
+                gesture.Value.tricks = gestureToTricks[gesture.Value.gesture];
                 List<int> tricks = new List<int>();
-                foreach (var it in gestureToTricks[grstr.Value.gesture])
+                foreach (var it in gestureToTricks[gesture.Value.gesture])
                 {
                     if (!it.defaultAllowed && it.similarTo == -1)
                     {
@@ -105,8 +105,8 @@ namespace Gesturator
                     }
                 }
 
-                trickAllow.Add(grstr.Value.gesture, tricks.ToArray());
-                grstr.Value.resolveAvailability();
+                trickAllow.Add(gesture.Value.gesture, tricks.ToArray());
+                gesture.Value.resolveAvailability();
             }
 
             // Must run after the tricks are remapped, because the purchase flags read the current
