@@ -98,14 +98,14 @@ namespace Gesturator
       // product is owned.
       return Beldera.Tetrun.Info.GetLevel() < levelToUnlock && (unlockedByInApp == String.Empty || 
                                                         (Application.isPlaying && !IAPStoreManager.Instance.IsPurchased(unlockedByInApp))) &&
-                                                        !IAPStoreManager.Instance.IsPurchased("com.tetrun.gestureall") &&
-                                                        !IAPStoreManager.Instance.IsPurchased("com.tetrun.premium");
+                                                        !IAPStoreManager.Instance.IsPurchased(Beldera.Tetrun.Info.UNLOCK_ALL_GESTURES_ID) &&
+                                                        !IAPStoreManager.Instance.IsPurchased(Beldera.Tetrun.Info.UNLOCK_PREMIUM);
     }
     
     public bool unlockedWithInApp() {
       return (unlockedByInApp != String.Empty && IAPStoreManager.Instance.IsPurchased(unlockedByInApp) ||
-              IAPStoreManager.Instance.IsPurchased("com.tetrun.gestureall") ||
-              IAPStoreManager.Instance.IsPurchased("com.tetrun.premium"));
+              IAPStoreManager.Instance.IsPurchased(Beldera.Tetrun.Info.UNLOCK_ALL_GESTURES_ID) ||
+              IAPStoreManager.Instance.IsPurchased(Beldera.Tetrun.Info.UNLOCK_PREMIUM));
     }
 
     public void resolveAvailability()

@@ -66,7 +66,7 @@ namespace Gesturator
         gestureMapper.Add(gesture.Value.gesture, gesture.Value);
         // The !menuMode term makes this branch unreachable in menu mode, so the menu only gets
         // trick hints.
-        if (!IAPStoreManager.Instance.IsPurchased("com.tetrun.gestureall") && !IAPStoreManager.Instance.IsPurchased("com.tetrun.premium") && !menuMode &&
+        if (!IAPStoreManager.Instance.IsPurchased(Info.UNLOCK_ALL_GESTURES_ID) && !IAPStoreManager.Instance.IsPurchased(Info.UNLOCK_PREMIUM) && !menuMode &&
             gesture.Value.levelToUnlock <= levelAfter && gesture.Value.levelToUnlock > levelBefore)
         {
           // UI and logging calls must run on the Unity main thread, so execution jumps back before

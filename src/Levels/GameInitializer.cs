@@ -36,7 +36,7 @@ namespace Levels
             }
             // The tutorial counts as done only when the stored value is nonzero. A missing key
             // defaults to 0, which means a first start.
-            bool isFirstStart = Singleton<PersistData, DontDestroyOnLoad>.Instance.Get<int>("tutorialDoneKey", 0) == 0;
+            bool isFirstStart = Singleton<PersistData, DontDestroyOnLoad>.Instance.Get<int>(TutorialManager.tutorialDoneKey, 0) == 0;
             
             // The always event fires before either branch, so its listeners run ahead of the
             // start-specific ones.
