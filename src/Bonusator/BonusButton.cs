@@ -15,20 +15,20 @@ namespace Bonusator
             set { _button = value; }
         }
         
-        public void setIcon(Sprite i)
+        public void setIcon(Sprite sprite)
         {
-            icon.sprite = i;
+            icon.sprite = sprite;
         }
 
         /// <summary>
         /// A count above zero shows e.g. "3" with a small X, full icon alpha and an enabled button.
         /// Zero or below shows "0", a disabled button and the icon at half alpha.
         /// </summary>
-        public void setCount(int i)
+        public void setCount(int amount)
         {
-            if (i > 0)
+            if (amount > 0)
             {
-                count.text = i + "<size=30>X</size>";
+                count.text = amount + "<size=30>X</size>";
                 button.interactable = true;
                 Color temp = icon.color;
                 temp.a = 1;

@@ -176,8 +176,8 @@ namespace Bonusator
                 if (this.spawnable.Count > 0)
                 {
                     RoundVector vector = this.getSpawnPosition();
-                    Vector3 v3vec = vector.GetVector();
-                    if (v3vec.y < 0)
+                    Vector3 position = vector.GetVector();
+                    if (position.y < 0)
                     {
                         // On failure this backdates lastSpawn so the next attempt comes after
                         // about 0.5 s instead of a full interval.
@@ -188,7 +188,7 @@ namespace Bonusator
                     if (point != null)
                     {
                         this.lastSpawnedBonus = point;
-                        point.transform.position = v3vec;
+                        point.transform.position = position;
                         point.Spawn(vector);
                         point.gameObject.SetActive(true);
                         this.spawned = true;
@@ -216,8 +216,8 @@ namespace Bonusator
             this.ShuffleBonuses();
             // The integer Range excludes its maximum, so the index is always below the count. The
             // walk then tries each point once, wrapping round, and returns null if none can spawn.
-            this.lastSpawned = Mathf.RoundToInt(UnityEngine.Random.Range(0, this.spawnable.Count));
-            int req = this.lastSpawned;
+            this.lastSpawned = UnityEngine.Random.Range(0, this.spawnable.Count);
+            int firstTried = this.lastSpawned;
             while (true)
             {
                 AbstractBonusPoint p = this.preloaded[this.lastSpawned];
@@ -227,7 +227,7 @@ namespace Bonusator
                 }
                 this.lastSpawned = (this.lastSpawned + 1) % this.spawnable.Count;
 
-                if (this.lastSpawned == req)
+                if (this.lastSpawned == firstTried)
                 {
                     PridaVia.CLogger.LogWarningFormat("#bonus# now bonus that can be spwaned!");
                     return null;

@@ -79,20 +79,20 @@ namespace Bonusator
             {
                 this.source = Input.mousePosition;
             }
-            RaycastHit h;
+            RaycastHit hit;
             Ray ray = Camera.main.ScreenPointToRay(this.source);
             if (this.source != Vector3.zero)
             {
-                if (Physics.Raycast(ray, out h, 1000f, this.mask))
+                if (Physics.Raycast(ray, out hit, 1000f, this.mask))
                 {
                     if (this.rayStart == null)
                     {
                         // The piece root is two parents above the hit collider.
-                        this.rayStart = h.collider.transform.parent.parent;
+                        this.rayStart = hit.collider.transform.parent.parent;
                     }
                     else if (this.rayStart != this)
                     {
-                        this.rayEnd = h.collider.transform.parent.parent;
+                        this.rayEnd = hit.collider.transform.parent.parent;
                     }
                 }
                 else
@@ -109,8 +109,8 @@ namespace Bonusator
                 // the last drag.
                 if (this.rayStart == this.rayEnd && this.rayStart != null)
                 {
-                    PartHandler p = this.rayStart.GetComponent<PartHandler>();
-                    p.delete();
+                    PartHandler part = this.rayStart.GetComponent<PartHandler>();
+                    part.delete();
                     this.end();
                 }
                 this.rayStart = null;

@@ -185,10 +185,10 @@ namespace Bonusator
             }
             else
             {
-                (price).SetTranslatedText(fullyUpgradedText);
+                price.SetTranslatedText(fullyUpgradedText);
             }
 
-            (bonusName).SetTranslatedText(bonus.bonusName);
+            bonusName.SetTranslatedText(bonus.bonusName);
         }
 
         public void OnDestroy()
