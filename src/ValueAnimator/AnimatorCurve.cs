@@ -12,30 +12,26 @@ namespace ValueAnimator{
     public class EaseIn : IAnimatorCurve{
         public float process(float time){
             // Quarter cosine: at t = 0.5 this gives 1 - cos(45°) ≈ 0.293, so the start is slow.
-            time = 1-Mathf.Cos (time*Mathf.PI*.5f);
-            return time;
+            return 1-Mathf.Cos (time*Mathf.PI*.5f);
         }
     }
     public class EaseOut : IAnimatorCurve{
         public float process(float time){
             // Quarter sine: at t = 0.5 this gives sin(45°) ≈ 0.707, so the start is fast.
-            time = Mathf.Sin (time*Mathf.PI*.5f);
-            return time;
+            return Mathf.Sin (time*Mathf.PI*.5f);
         }
     }
     public class EaseInOut : IAnimatorCurve{
         public float process(float time){
             // Smoothstep 3t² - 2t³: its slope is zero at both ends, and t = 0.5 gives 0.5.
-            time = time*time*(3f-2f*time);
-            return time;
+            return time*time*(3f-2f*time);
         }
     }
     public class SmoothestEaseInOut : IAnimatorCurve{
         public float process(float time){
             // Smootherstep 6t⁵ - 15t⁴ + 10t³: the first and second derivatives are zero at both
             // ends.
-            time = time*time*time*(time*(6.0f*time-15.0f)+10.0f);
-            return time;
+            return time*time*time*(time*(6.0f*time-15.0f)+10.0f);
         }
     }
     public class CustomAnimationCurve : IAnimatorCurve {

@@ -193,9 +193,9 @@ namespace ValueAnimator{
             if(data is MultiValue) {
                 MultiValue mv  = ((MultiValue)data);
                 foreach(var value in mv.values){
-                    int instanceIdD = transform.GetInstanceID() + value.getId();
-                    if (animated.ContainsKey(instanceIdD)) {
-                        animated[instanceIdD].disableProccess = true;
+                    int valueInstanceId = transform.GetInstanceID() + value.getId();
+                    if (animated.ContainsKey(valueInstanceId)) {
+                        animated[valueInstanceId].disableProccess = true;
                     }
                 }
             }
@@ -244,12 +244,12 @@ namespace ValueAnimator{
                 var pair = animated.ElementAt(i);
                 // Each tween picks scaled or unscaled time by its own time type.
                 float dt = fallback?maxDelta:(pair.Value.timeType==TimeType.RealTime?Time.unscaledDeltaTime:Time.deltaTime);
-                Data animatedTransform = pair.Value;
+                Data tween = pair.Value;
 
-                if (!animatedTransform.process(dt)) {
+                if (!tween.process(dt)) {
                     indexOfFinished[indexInIndexes] = pair.Key;
                     indexInIndexes++;
-                    animatedTransform.end();
+                    tween.end();
                 }
             }
             // The array is zero-filled, so a key of 0 marks the end of the finished keys.
