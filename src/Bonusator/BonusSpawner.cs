@@ -204,10 +204,10 @@ namespace Bonusator
         {
             for (int i = 0; i < this.preloaded.Count; i++)
             {
-                AbstractBonusPoint a = this.preloaded[i];
+                AbstractBonusPoint current = this.preloaded[i];
                 int next = UnityEngine.Random.Range(i, this.preloaded.Count);
                 this.preloaded[i] = this.preloaded[next];
-                this.preloaded[next] = a;
+                this.preloaded[next] = current;
             }
         }
 

@@ -221,19 +221,19 @@ namespace Levels
                     black.color = c;
                     black.gameObject.SetActive(true);
                 }
-                Color c2 = black.color;
-                c2.a += Time.unscaledDeltaTime * speed;
-                black.color = c2;
+                Color color = black.color;
+                color.a += Time.unscaledDeltaTime * speed;
+                black.color = color;
             } else if (black.IsActive())
             {
                 // async.isDone is read before the null check, so async must not be null when
                 // fadingOut is set.
                 if ((fadingOut && async.isDone) || async == null)
                 {
-                    Color c2 = black.color;
-                    c2.a -= Time.unscaledDeltaTime * speed;
-                    black.color = c2;
-                    if (c2.a <= 0)
+                    Color color = black.color;
+                    color.a -= Time.unscaledDeltaTime * speed;
+                    black.color = color;
+                    if (color.a <= 0)
                     {
                         black.gameObject.SetActive(false);
                         fadingOut = false;

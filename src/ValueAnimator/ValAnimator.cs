@@ -262,8 +262,7 @@ namespace ValueAnimator{
             inLoop = false;
             // Commands deferred during the loop are added now; they see the cleaned dictionary.
             while(waitngCommands.Count>0){
-                Command c = waitngCommands.Dequeue();
-                addAnimation(c);
+                addAnimation(waitngCommands.Dequeue());
             }
         }
 
