@@ -191,8 +191,7 @@ namespace ValueAnimator{
             // Each child type of a MultiValue stops any running single tween of the same type on
             // this transform, so they do not fight over it.
             if(data is MultiValue) {
-                MultiValue mv  = ((MultiValue)data);
-                foreach(var value in mv.values){
+                foreach(var value in ((MultiValue)data).values){
                     int valueInstanceId = transform.GetInstanceID() + value.getId();
                     if (animated.ContainsKey(valueInstanceId)) {
                         animated[valueInstanceId].disableProccess = true;
