@@ -147,14 +147,14 @@ public class AreaFTests : GameTest
         Assert.Equal(new[] { -1 }, GestureTrickMapper.trickAllow[83]);
         Assert.Equal(1, GestureTrickMapper.slotForTrick[3]);
         Assert.Empty(GestureTrickMapper.trickAllow[8]);
-        var checks = backflips.conditions.Cast<AutoGestureCondition>().Select(c => c.gesture).ToArray();
+        var checks = backflips.conditions.Cast<AutoGestureCondition>().Select(c => c.terrainCheck).ToArray();
         Assert.All(checks, c => Assert.False(c.purchased));
 
         TrickInfo.GetByName("Backflip").userData = 1;
         GestureTrickMapper.MapTricksToGestures();
         Assert.Equal(new[] { 3 }, GestureTrickMapper.trickAllow[83]);
         Assert.All(checks, c => Assert.True(c.purchased));
-        Assert.False(((AutoGestureCondition)Gesture.GetByCode(87).conditions[0]).gesture.purchased);
+        Assert.False(((AutoGestureCondition)Gesture.GetByCode(87).conditions[0]).terrainCheck.purchased);
         Assert.Equal(Gesture.Availability.False, backflips.availability);
 
         IAPStoreManager.Instance.BuyProductID(backflips.unlockedByInApp);

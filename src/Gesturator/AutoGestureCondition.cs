@@ -9,7 +9,7 @@ namespace Gesturator
   [Serializable]
   public class AutoGestureCondition : GestureCondition
   {
-    public AutoTerrainCheck gesture
+    public AutoTerrainCheck terrainCheck
     {
       get { return rules != null && rules.Length > 0 ? rules[0] as AutoTerrainCheck : null; }
     }

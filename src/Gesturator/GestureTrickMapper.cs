@@ -46,7 +46,7 @@ namespace Gesturator
                 {
                     if (cond is AutoGestureCondition)
                     {
-                        AutoTerrainCheck atc = ((AutoGestureCondition) cond).gesture;
+                        AutoTerrainCheck atc = ((AutoGestureCondition) cond).terrainCheck;
                         // fromTransition must be of the form "A -> B". The target state name is
                         // looked up, and names not tied to a trick count as purchased.
                         var transitionStates = atc.fromTransition.Split(new string[]{" -> "}, StringSplitOptions.None);
