@@ -66,7 +66,7 @@ namespace Gesturator
     public void UpdateScale()
     {
       var previousSize = size;
-      size = DataStore.Instance.GetFloat(GesutatorSizeKey);;
+      size = DataStore.Instance.GetFloat(GesutatorSizeKey);
       scale = size;
       transform.localScale = new Vector3(size,size,1);
       // The event fires only on a real change, so listeners such as countPointSize do not rerun
