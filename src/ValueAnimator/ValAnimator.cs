@@ -191,11 +191,10 @@ namespace ValueAnimator{
             // Each child type of a MultiValue stops any running single tween of the same type on
             // this transform, so they do not fight over it.
             if(data is MultiValue) {
-                MultiValue mv  = ((MultiValue)data);
-                foreach(var value in mv.values){
-                    int instanceIdD = transform.GetInstanceID() + value.getId();
-                    if (animated.ContainsKey(instanceIdD)) {
-                        animated[instanceIdD].disableProccess = true;
+                foreach(var value in ((MultiValue)data).values){
+                    int valueInstanceId = transform.GetInstanceID() + value.getId();
+                    if (animated.ContainsKey(valueInstanceId)) {
+                        animated[valueInstanceId].disableProccess = true;
                     }
                 }
             }
@@ -244,12 +243,12 @@ namespace ValueAnimator{
                 var pair = animated.ElementAt(i);
                 // Each tween picks scaled or unscaled time by its own time type.
                 float dt = fallback?maxDelta:(pair.Value.timeType==TimeType.RealTime?Time.unscaledDeltaTime:Time.deltaTime);
-                Data animatedTransform = pair.Value;
+                Data tween = pair.Value;
 
-                if (!animatedTransform.process(dt)) {
+                if (!tween.process(dt)) {
                     indexOfFinished[indexInIndexes] = pair.Key;
                     indexInIndexes++;
-                    animatedTransform.end();
+                    tween.end();
                 }
             }
             // The array is zero-filled, so a key of 0 marks the end of the finished keys.
@@ -262,8 +261,7 @@ namespace ValueAnimator{
             inLoop = false;
             // Commands deferred during the loop are added now; they see the cleaned dictionary.
             while(waitngCommands.Count>0){
-                Command c = waitngCommands.Dequeue();
-                addAnimation(c);
+                addAnimation(waitngCommands.Dequeue());
             }
         }
 
