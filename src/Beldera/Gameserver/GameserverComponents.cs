@@ -375,7 +375,7 @@ namespace Beldera.Gameserver
                 {
                     Render(list.Friends);
                 },
-                (PlayFabError errorMessage) =>
+                (PlayFabError failure) =>
                 {
                     if (error != null)
                         error.gameObject.SetActive(true);
@@ -588,7 +588,7 @@ namespace Beldera.Gameserver
                 // Global view loads the top list first and then the entries around the local
                 // player; the friends-scope view loads up to 40 entries in one call.
                 API.GetLeaderboard(this.leaderboardKey, global, RenderGlobalAndGetAround,
-                (PlayFabError errorMessage) =>
+                (PlayFabError failure) =>
                 {
                     if (error != null)
                         error.gameObject.SetActive(true);
@@ -604,7 +604,7 @@ namespace Beldera.Gameserver
             else
             {
                 API.GetLeaderboard(this.leaderboardKey, global, Render,
-                (PlayFabError errorMessage) =>
+                (PlayFabError failure) =>
                 {
                     if (error != null)
                         error.gameObject.SetActive(true);
@@ -661,7 +661,7 @@ namespace Beldera.Gameserver
         {
             Render(list, true, 0, null);
             API.GetLeaderboardAroundPlayer(this.leaderboardKey, global, RenderAdditional,
-                (PlayFabError errorMessage) =>
+                (PlayFabError failure) =>
                 {
                     if (error != null)
                         error.gameObject.SetActive(true);
